@@ -1,0 +1,6 @@
+[System.Serializable]
+public class KitchenShowLevel
+{
+	public int kitchenId;
+	public int level;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class LevelShow
+{
+	public GameObject target;
+	public int level;
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public class LevelShowFromOther
+{
+	public int kitchenId;
+	public int level;
+	public List<GameObject> targets;
+}

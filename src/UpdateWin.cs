@@ -1,0 +1,204 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using DG.Tweening;
+using UnityEngine.UI;
+using UnityEngine.AddressableAssets;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using UnityEngine.ResourceManagement.ResourceLocations;
+using System;
+using UnityEngine.ResourceManagement.ResourceProviders;
+using UnityEngine.AddressableAssets.ResourceLocators;
+
+/// <summary>
+/// Start screen: initializes Addressables, hands off to ResUpdate, then logs in through the SDK and
+/// shows the enter button.
+/// </summary>
+public class UpdateWin : MonoBehaviour
+{
+    public GameObject objLogo;
+    public GameObject objLogin;
+    public Image loadingGress;
+    public Text txtLoading;
+    public Button btnEnter;
+    Image btnBg;
+    Transform jin, ru, you, xi;
+    float btnbgt;
+    public float moveTime = 0.1f;
+    public float btnBgTime = 0.7f;
+    void Awake()
+    {
+        loadingGress.transform.parent.gameObject.SetActive(false);
+        btnEnter.gameObject.SetActive(false);
+        UIExp.addClick(btnEnter, () =>
+        {
+            // All tweens are killed before this object is destroyed so none still targets its
+            // children.
+            DTContorl.KillAll();
+            U8SDKInterface.Instance.UMLogin("单机", true);
+            Destroy(this.gameObject);
+            SingletonMono<GamePlay>.Instance.OnStart();
+        });
+
+        this.OnLogoEnd();
+
+        btnbgt = 0;
+        btnBg = btnEnter.GetComponent<Image>();
+        jin = btnEnter.transform.Find("jin");
+        ru = btnEnter.transform.Find("ru");
+        you = btnEnter.transform.Find("you");
+        xi = btnEnter.transform.Find("xi");
+
+    }
+
+    void Update()
+    {
+        // btnbgt counts down from btnBgTime; fill is 1 minus the remaining share, so 0.35 s left
+        // of 0.7 gives 0.5.
+        if (btnbgt > 0)
+        {
+            btnbgt -= Time.deltaTime;
+            if (btnbgt < 0)
+            {
+                btnbgt = 0;
+            }
+            var bgValue = 1 - btnbgt / btnBgTime;
+            btnBg.fillAmount = bgValue;
+            // Clamping btnbgt to 0 makes the fill reach exactly 1, so the letter tweens start
+            // once, on the frame the countdown ends.
+            if (bgValue >= 1)
+            {
+                Sequence sequence = DOTween.Sequence();
+                sequence.Append(jin.DOMoveX(-171, moveTime));
+                sequence.Append(ru.DOMoveX(-50, moveTime));
+                sequence.Append(you.DOMoveX(74, moveTime));
+                sequence.Append(xi.DOMoveX(196, moveTime));
+
+            }
+        }
+
+        // Progress is shown only while a download of positive size is running.
+        if (loadSize > 0 && downloadHandle.IsValid() && !downloadHandle.IsDone)
+        {
+            var downloadStatus = downloadHandle.GetDownloadStatus();
+            var size = downloadStatus.TotalBytes;
+            var dSize = downloadStatus.DownloadedBytes;
+            UIExp.setText(this.txtLoading, dSize + "/" + size);
+            loadingGress.fillAmount = (float)dSize / (float)size;
+            Debug.Log("UpdateSize:" + dSize + ":" + (dSize / size));
+        }
+
+    }
+
+    void OnLogoEnd()
+    {
+        objLogo.SetActive(false);
+        objLogin.SetActive(true);
+
+        InitAb();
+    }
+
+    void OnSdkLogin(U8LoginResult result)
+    {
+
+        if (result.isSuc)
+        {
+            // Starting the countdown reveals the enter button with its fill animation.
+            btnbgt = btnBgTime;
+            btnEnter.gameObject.SetActive(true);
+            SingletonMono<SoundMgr>.Instance.PlaySound((int)SoundType.BTN_CLICK);
+        }
+    }
+
+    IEnumerable<object> _updateKeys;
+    AsyncOperationHandle downloadHandle;
+    long loadSize;
+    void InitAb()
+    {
+        // Only initialization runs at startup; UpdateCatalog is not called from here.
+        Addressables.InitializeAsync().Completed += (AsyncOperationHandle<IResourceLocator> value) =>
+        {
+            this.OnDownLoadEnd();
+        };
+    }
+
+    public async void UpdateCatalog()
+    {
+        AsyncOperationHandle<List<string>> handle = Addressables.CheckForCatalogUpdates(false);//检查当前是否有可更新的内容
+        await handle.Task;
+        Debug.Log("更新检查状态 " + handle.Status);
+        if (handle.Status == AsyncOperationStatus.Succeeded)
+        {
+            List<string> catalogs = handle.Result;
+            if (catalogs != null && catalogs.Count > 0)
+            {
+                Debug.Log("开始下载Catalogs ");
+                var updateHandle = Addressables.UpdateCatalogs(catalogs, false);
+                await updateHandle.Task;
+                var locators = updateHandle.Result;
+                // Only the last locator's keys are kept for the download.
+                foreach (var locator in locators)
+                {
+                    this._updateKeys = locator.Keys;
+                }
+                Debug.Log("Ctalogs下载完成 " + updateHandle.Status);
+                this.DownLoad();
+            }
+            else
+            {
+                Debug.Log("无需更新catalogs");
+                this.OnDownLoadEnd();
+            }
+        }
+        else
+        {
+            this.OnDownLoadEnd();
+        }
+        // The check handle is released after the update or download has started.
+        Addressables.Release(handle);
+    }
+
+    public void DownLoad()
+    {
+        StartCoroutine(DownAssetImpl());
+    }
+
+    public IEnumerator DownAssetImpl()
+    {
+        var downloadsize = Addressables.GetDownloadSizeAsync(this._updateKeys);
+        yield return downloadsize;
+        Debug.Log("需要更新的资源大小:" + downloadsize.Result);
+        loadSize = downloadsize.Result;
+        // Zero bytes means everything is cached, so the download step is skipped.
+        if (loadSize > 0)
+        {
+            loadingGress.transform.parent.gameObject.SetActive(true);
+            downloadHandle = Addressables.DownloadDependenciesAsync(this._updateKeys, Addressables.MergeMode.Union);//下载依赖数据
+            Debug.Log("下载总大小：" + downloadHandle.GetDownloadStatus().TotalBytes);
+            yield return downloadHandle;
+            OnDownLoadEnd();
+        }
+        else
+        {
+            OnDownLoadEnd();
+        }
+        Addressables.Release(downloadsize);
+    }
+
+    void OnDownLoadEnd()
+    {
+        Debug.Log("下载完成");
+        SingletonMono<ResUpdate>.Instance.OnDownLoaded();
+    }
+    /// <summary>
+    /// Called once resources are ready; registers the login callback before Login so a result is
+    /// not missed.
+    /// </summary>
+    public void OnResInitEnd()
+    {
+        Debug.Log("资源初始化完成");
+        loadingGress.transform.parent.gameObject.SetActive(false);
+        U8SDKInterface.Instance.OnLoginSuc = OnSdkLogin;
+        U8SDKInterface.Instance.Login();
+    }
+}
