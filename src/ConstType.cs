@@ -75,7 +75,7 @@ public enum GuideHideC
 
 public enum GuideShowC
 {
-    LastHide,
+    Manual,
     WinShow,
     FunctionUnlock,
     KitchenShow,
@@ -151,7 +151,7 @@ public enum TaskType
 
 public enum FunctionOpenCondition
 {
-    Defult,
+    Default,
     PassLevel
 }
 
@@ -165,6 +165,7 @@ public enum StoreTagType
 public enum StateType
 {
     Start,
+    FirstStatus = Start,
     Make,
     Complate,
     Bad,

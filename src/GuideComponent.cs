@@ -1,6 +1,5 @@
 using Google.Protobuf.Collections;
 using System.Collections.Generic;
-using MoleMole;
 using System;
 
 /// <summary>

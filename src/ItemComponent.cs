@@ -1,10 +1,6 @@
 using Google.Protobuf.Collections;
-using MoleMole.Config;
 using System.Collections.Generic;
-using MoleMole;
 using System;
-using U8SDK;
-using GameSDK;
 
 public class ItemComponent : Singleton<ItemComponent>
 {

@@ -166,7 +166,7 @@ public class MainScene : SceneBase
     }
 
     //退场状态 true胜利 false失败
-    public void ComeFormFight(int eixtAway, bool fightresult)
+    public void ComeFormFight(int eixtAway, bool fightresult = false)
     {
         if (ShowYuYueGift())
         {

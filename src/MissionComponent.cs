@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 
-public enum FailType { Ashcan = 0, Bad = 1, Angry = 2 }
-
 /// <summary>
 /// Holds per-chapter star progress, the selected chapter and mission, and the running state of the
 /// current fight; the chapter currently unlocked is persisted under "curchapter".

@@ -23,7 +23,7 @@ public class SDKUtils : Singleton<SDKUtils> {
         U8SDKInterface.Instance.UMPlusGame("um_plus_game_use", plusGameData);
     }
 
-    public void UMCollectItemBuy(int id, int num, int price)//物品购买和埋点
+    public void UMCollectItemBuy(int id, int num, int price = 0)//物品购买和埋点
     {
         if (plusGameData == null)
             plusGameData = new Dictionary<string, string>();

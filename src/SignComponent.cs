@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-public enum SignState
-{
-    Signed = 0,//已签到
-    CanSign = 1, //可签到
-    NoSign = 2, //未签到
-}
 /// <summary>
 /// Seven-day sign-in cycle; lastSignDay is the last day claimed and lastSignTime is stored as text
 /// so today's sign can be detected after restart.

@@ -17,7 +17,7 @@ public class SpineAniHandle : MonoBehaviour
     /// <summary>
     /// SkeletonAnimation takes priority. Only one of the two components is expected to be set.
     /// </summary>
-    private AnimationState AnimationState
+    private Spine.AnimationState AnimationState
     {
         get
         {

@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public interface TableManager
-{
-    object TableData { get; }
-}
-
 /// <summary>
 /// Base for a table singleton: S is the concrete manager, T the row type. Rows are parsed once in
 /// Init and then served from memory.

@@ -293,7 +293,7 @@ public class TaskComponent : Singleton<TaskComponent>
             TaskConf taskConf = Singleton<TaskConfMgr>.Instance.GetModel(task.id);
             Singleton<ItemComponent>.Instance.AddMoney(taskConf.reward, taskConf.rewardnum);
             TipWinData tipItem = new TipWinData();
-            tipItem.itemId = (GoodsId)(int)taskConf.reward;
+            tipItem.itemId = taskConf.reward;
             tipItem.quality = 0;
             tipItem.num = (int)taskConf.rewardnum;
             tipItems.Add(tipItem);
@@ -326,7 +326,7 @@ public class TaskComponent : Singleton<TaskComponent>
                 TaskConf taskConf = Singleton<TaskConfMgr>.Instance.GetModel(task.id);
                 Singleton<ItemComponent>.Instance.AddMoney(taskConf.reward, taskConf.rewardnum);
                 TipWinData tipItem = new TipWinData();
-                tipItem.itemId = (GoodsId)(int)taskConf.reward;
+                tipItem.itemId = taskConf.reward;
                 tipItem.quality = 0;
                 tipItem.num = (int)taskConf.rewardnum;
                 tipItems.Add(tipItem);
@@ -361,14 +361,14 @@ public class TaskComponent : Singleton<TaskComponent>
             if (reward.id == Singleton<ItemComponent>.Instance.GoldId
                 || reward.id == Singleton<ItemComponent>.Instance.GotId)
             {
-                Singleton<ItemComponent>.Instance.AddMoney((GoodsId)reward.id, (uint)reward.num);
+                Singleton<ItemComponent>.Instance.AddMoney(reward.id, reward.num);
             }
             else
             {
                 Singleton<ItemComponent>.Instance.AddItemNum(reward.id, reward.num);
             }
             TipWinData tipItem = new TipWinData();
-            tipItem.itemId = (GoodsId)reward.id;
+            tipItem.itemId = reward.id;
             tipItem.quality = 0;
             tipItem.num = reward.num;
             tipItems.Add(tipItem);

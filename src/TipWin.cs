@@ -114,7 +114,7 @@ public class TipWin : WindowBase
                 {
                     Singleton<ResMgr>.Instance.RecycleObj(icon.transform.GetChild(k).gameObject);
                 }
-                Singleton<ResMgr>.Instance.InstantiateAsync<GameObject>(itemConf.icon, (GameObject obj) =>
+                Singleton<ResMgr>.Instance.InstantiateAsync(itemConf.icon, (GameObject obj) =>
                 {
                     obj.transform.localPosition = Vector3.zero;
                 }, icon.transform);

@@ -104,7 +104,7 @@ public static class UIUtils
     }
 
     //显示确认框
-    public static void ShowConfirmationPopUpWin(string des, Action callBackOK, Action callBackCANCEL)
+    public static void ShowConfirmationPopUpWin(string des, Action callBackOK, Action callBackCANCEL = null)
     {
         // Single shared confirmation window; a new call replaces the text and callbacks of one
         // already open.

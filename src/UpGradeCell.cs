@@ -139,7 +139,7 @@ public class UpGradeCell : ZScrollCell
             // The load is asynchronous. level and kitchenConf are read when the callback runs, and
             // kitchenConf can already belong to another index if the cell was reused in the
             // meantime.
-            Singleton<ResMgr>.Instance.InstantiateAsync<GameObject>(kitchenConf.icon_prefab,
+            Singleton<ResMgr>.Instance.InstantiateAsync(kitchenConf.icon_prefab,
                 obj =>
                 {
                     if (obj != null)

@@ -263,7 +263,7 @@ public class UpGradeTipsWin : WindowBase
             UIUtils.ShowPopAlert("铜币不足，请先兑换铜币");
             return;
         }
-        SingletonMono<SoundMgr>.Instance.PlaySound((int)SoundType.UpgradeSuccess);
+        SingletonMono<SoundMgr>.Instance.PlaySound((int)EnumSound.UpgradeSuccess);
         OnUpgradeSuccess();
         Hide();
         GameObject.Destroy(upGradeScript.transform.gameObject);

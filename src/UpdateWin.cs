@@ -106,7 +106,7 @@ public class UpdateWin : MonoBehaviour
             // Starting the countdown reveals the enter button with its fill animation.
             btnbgt = btnBgTime;
             btnEnter.gameObject.SetActive(true);
-            SingletonMono<SoundMgr>.Instance.PlaySound((int)SoundType.BTN_CLICK);
+            SingletonMono<SoundMgr>.Instance.PlaySound((int)EnumSound.BTN_CLICK);
         }
     }
 
