@@ -39,7 +39,7 @@ public static class Program
     {
         var go = Engine.Lookup(path);
         if (go == null || !go.activeInHierarchy) return false;
-        if (go.GetComponent<IPointerClickHandler>() == null && go.GetComponent<Collider>() != null)
+        if (go.GetComponents<IPointerClickHandler>().Length == 0 && go.GetComponents<Collider>().Length > 0)
         {
             EngineInput.Tap(go);
             return true;
@@ -89,13 +89,20 @@ public static class Program
             var c = t.GetChild(i);
             if (!c.gameObject.activeInHierarchy) continue;
             var p = path + "/" + c.name;
-            var text = c.GetComponent<Text>();
-            var toggle = c.GetComponent<Toggle>();
-            if (c.GetComponent<Button>() != null) sb.AppendLine("  button " + p);
+            var text = Has<Text>(c);
+            var toggle = Has<Toggle>(c);
+            if (Has<Button>(c) != null) sb.AppendLine("  button " + p);
             if (toggle != null) sb.AppendLine("  toggle " + p + (toggle.isOn ? " [on]" : " [off]"));
             if (text != null && !string.IsNullOrEmpty(text.text)) sb.AppendLine("  text   " + p + ": " + text.text.Replace("\n", " "));
             ListWidgets(c, p, sb);
         }
+    }
+
+    // Looks without creating: below a placeholder GetComponent would add what it asks for.
+    static T Has<T>(Component c) where T : Component
+    {
+        var all = c.gameObject.GetComponents<T>();
+        return all.Length > 0 ? all[0] : null;
     }
 
     /// <summary>Runs one typed command; false for quit.</summary>

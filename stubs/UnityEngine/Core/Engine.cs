@@ -40,7 +40,7 @@ namespace UnityEngine
         /// placeholder, so Find/GetComponent on it (and on its copies) create what they ask for.</summary>
         public static GameObject CreatePrefab(string address)
         {
-            var go = new GameObject(LastSegment(address)) { m_Placeholder = true, m_Asset = true };
+            var go = Placeholder(LastSegment(address), true);
             Prefabs[address] = go;
             return go;
         }
@@ -325,10 +325,20 @@ namespace UnityEngine
             finally { s_FillDepth--; }
         }
 
+        /// <summary>A blank placeholder object. It has a RectTransform from the start, as it may stand for UI, so
+        /// that a transform cached by the game never goes stale when a RectTransform is asked for.</summary>
+        static GameObject Placeholder(string name, bool asset)
+        {
+            var go = new GameObject(name) { m_Placeholder = true, m_Asset = asset };
+            MakeRect(go);
+            return go;
+        }
+
         /// <summary>A blank child object (a placeholder when its parent is one).</summary>
         internal static Transform BlankChild(Transform parent, string name)
         {
-            var go = new GameObject(name) { m_Placeholder = parent.m_GO.m_Placeholder, m_Active = false };
+            var go = parent.m_GO.m_Placeholder ? Placeholder(name, false) : new GameObject(name);
+            go.m_Active = false;
             go.m_Transform.SetParent(parent, false);
             go.SetActive(true);
             return go.m_Transform;
@@ -522,7 +532,7 @@ namespace UnityEngine
             if (tag == null) found = FindActive(name);
             else foreach (var go in s_All) if (!go.m_Destroyed && go.tag == tag && go.activeInHierarchy) { found = go; break; }
             if (found != null) return found;
-            var ph = new GameObject(LastSegment(name)) { m_Placeholder = true };
+            var ph = Placeholder(LastSegment(name), false);
             if (tag != null) ph.tag = tag;
             if (s_ActiveScene == BootScene && BootRoot != null) ph.m_Transform.SetParent(BootRoot.m_Transform, false);
             return ph;
@@ -565,7 +575,7 @@ namespace UnityEngine
             if (type.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(type))
             {
                 if (!s_Assets.TryGetValue("G|" + key, out var g))
-                    s_Assets["G|" + key] = g = new GameObject(LastSegment(key)) { m_Placeholder = true, m_Asset = true };
+                    s_Assets["G|" + key] = g = Placeholder(LastSegment(key), true);
                 var go = (GameObject)g;
                 return type.IsAssignableFrom(typeof(GameObject)) ? go : (object)go.GetComponent(type);
             }
