@@ -6,19 +6,10 @@ using Xunit;
 
 public class StartTest
 {
-    const string Enter = "Game/UIRoot/MainPanel/UpdateWin(Clone)/btnEnter/btnEnter";
-
-    static void BootToEnter()
-    {
-        TestWorld.Until(() => Engine.Lookup(Enter)?.activeInHierarchy == true);
-        Assert.True(Program.Tap(Enter));
-    }
-
     [Fact]
     public void NewPlayerEntersMission1001AndSeesTheComic()
     {
-        TestWorld.Boot();
-        BootToEnter();
+        TestWorld.BootAndEnter();
         TestWorld.Until(() => WindowMgr.Instance.HasShow("CartoonSimpleWin"));
         Assert.Equal("Chapter1", SceneManager.GetActiveScene().name);
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("LoadingWin"), 5);
@@ -31,8 +22,7 @@ public class StartTest
     [Fact]
     public void ReturningPlayerEntersTheMap()
     {
-        TestWorld.Boot(("chapterstarkey_1_1001", 3), ("firstplay", 1));
-        BootToEnter();
+        TestWorld.BootAndEnter(("chapterstarkey_1_1001", 3), ("firstplay", 1));
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MainWin"));
         Assert.Equal("Main", SceneManager.GetActiveScene().name);
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("LoadingWin"), 5);

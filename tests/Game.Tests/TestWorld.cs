@@ -34,6 +34,23 @@ public static class TestWorld
         return Program.Boot();
     }
 
+    public const string UI = "Game/UIRoot", Enter = UI + "/MainPanel/UpdateWin(Clone)/btnEnter/btnEnter";
+
+    /// <summary>Boots with the given save and taps UpdateWin's Enter button once it shows.</summary>
+    public static void BootAndEnter(params (string key, object value)[] save)
+    {
+        Boot(save);
+        Until(() => Engine.Lookup(Enter)?.activeInHierarchy == true);
+        Tap(Enter);
+    }
+
+    /// <summary>Taps by path as the host's `tap` does; fails when there is nothing to tap.</summary>
+    public static void Tap(string path)
+    {
+        if (!Program.Tap(path)) throw new InvalidOperationException("nothing to tap at " + path);
+        Frames(1);
+    }
+
     public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(1f / 30); }
 
     public static void Seconds(float s) { Program.Wait(s); }
