@@ -243,10 +243,12 @@ public class CurrencyMenu : MonoBehaviour
 
                     System.DateTime lastUpdateDataTime = System.Convert.ToDateTime(lastUpdateTime);
                     System.DateTime dataTime2 = lastUpdateDataTime.AddSeconds(60 * energyConfig[1]);
-                    // At most one point is granted per frame, once a full interval has passed
-                    // since the saved time.
+                    // One point is granted once a full interval has passed since the saved time,
+                    // and the saved time moves on by that interval.
                     if ((TimeUtils.Instance.GetCurrentTime() - dataTime2).TotalSeconds >= 0)
                     {
+                        lastUpdateTime = dataTime2.ToString();
+                        DataUtils.SaveData(EnergyUpdateKey, lastUpdateTime);
                         ItemComponent.Instance.AddMoney(ItemComponent.Instance.EnergyId, 1);
                     }
                     // The countdown is drawn only while still below the cap. Minutes and seconds

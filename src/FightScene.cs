@@ -580,6 +580,7 @@ public class FightScene : SceneBase
         int count = lPepoles.Count;
         if (count > 0)
         {
+            foreach (int value in lPepoles.Values) if (value == 0) count--;   // count the types with guests left
             foreach (int key in lPepoles.Keys)
             {
                 if (lPepoles[key] != 0)

@@ -283,7 +283,7 @@ public class MainScene : SceneBase
                     data.quality = 0;
                     data.num = conf.num[i];
                     ls.Add(data);
-                    Singleton<ItemComponent>.Instance.AddItemNum(conf.itemid[i], 1);
+                    Singleton<ItemComponent>.Instance.AddItemNum(conf.itemid[i], conf.num[i]);
                 }
                 Singleton<WindowMgr>.Instance.OpenWin("TipWin", ls, "YuYue");
                 DataUtils.SaveData("yuyue", 1);

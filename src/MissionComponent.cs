@@ -87,6 +87,10 @@ public class MissionComponent : Singleton<MissionComponent>
         DataUtils.SaveData("curchapter", CurChapter);
 
         Dictionary<int, int> missions = null;
+        // SetMissionStar writes under SelectChapter, so it points at this chapter while the stars
+        // are given.
+        int selectChapter = SelectChapter;
+        SelectChapter = chapter;
         if (missionDatas.TryGetValue(chapter, out missions))
         {
             // Gives one star to every earlier mission in the chapter, stopping before unlockId
@@ -96,9 +100,6 @@ public class MissionComponent : Singleton<MissionComponent>
                 if (!missions.ContainsKey(i))
                 {
                     UpdateIsAlreadyEnterLevel(i);
-                    // SetMissionStar writes under SelectChapter, not under the chapter computed
-                    // from unlockId, so both must match for these stars to land in the right
-                    // chapter.
                     SetMissionStar(i, 1);
                 }
             }
@@ -111,6 +112,7 @@ public class MissionComponent : Singleton<MissionComponent>
                 SetMissionStar(i, 1);
             }
         }
+        SelectChapter = selectChapter;
         Singleton<KitchenComponent>.Instance.SortKitchenConf();
 
 
@@ -747,7 +749,8 @@ public class MissionComponent : Singleton<MissionComponent>
         Singleton<ItemComponent>.Instance.AddMoney(Singleton<ItemComponent>.Instance.EnergyId, first, true); //返回体力
         Singleton<ItemComponent>.Instance.AddMoney(Singleton<ItemComponent>.Instance.GoldId, CurGold + PlotGold, true);
         Singleton<ItemComponent>.Instance.AddMoney(Singleton<ItemComponent>.Instance.GotId, starGot, true);
-        if (cNum < CurStarNum)
+        // Endless missions save no stars, so they cross no chapter gift threshold.
+        if (!curMissionConf.end && cNum < CurStarNum)
         {
             var starNum = GetChapterStarNum(SelectChapter); // 所有关卡星星数
             var conf = GetCurChapterConf();

@@ -47,6 +47,7 @@ public class SignWin : WindowBase
 
 		clipEventAttach = transform.GetComponent<ClipEventAttach>();
 		clipEventAttach.SetEventBack(OnCloseAni);
+		clipEventAttach.SetEventBack(OnOpenAni);
 		ani = transform.GetComponent<Animation>();
 
 		// The array order decides the day number, so day = index + 1.

@@ -86,6 +86,7 @@ namespace UnityEngine
                 bool moved;
                 try { moved = top.MoveNext(); }
                 catch (Exception e) { Engine.LogException(e); Stop(); return; }
+                if (m_Done) return;   // the routine stopped itself (StopCoroutine, or its object was deactivated)
                 if (!moved)
                 {
                     m_Stack.Pop();

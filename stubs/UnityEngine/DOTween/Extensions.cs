@@ -49,8 +49,10 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
 
+        /// <summary>A null tween is returned as is, as DOTween's settings do.</summary>
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
         {
+            if (t == null) return t;
             t.autoKill = autoKillOnCompletion;
             if (autoKillOnCompletion && t.completed) TweenManager.Kill(t);
             return t;

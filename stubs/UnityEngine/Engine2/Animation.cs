@@ -70,6 +70,7 @@ namespace UnityEngine
         [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
         [SerializeField] List<string> m_ClipNames = new List<string>();
         [SerializeField] WrapMode m_WrapMode;
+        [SerializeField] bool m_PlayAutomatically = true;
         Dictionary<string, AnimationState> states;
 
         static Animation()
@@ -85,6 +86,12 @@ namespace UnityEngine
         }
 
         public WrapMode wrapMode { get => m_WrapMode; set => m_WrapMode = value; }
+
+        /// <summary>As in Unity: when the Animation becomes enabled (its object activated) its default clip plays;
+        /// a placeholder's blank default clip does not.</summary>
+        public bool playAutomatically { get => m_PlayAutomatically; set => m_PlayAutomatically = value; }
+
+        void OnEnable() { if (m_PlayAutomatically && (Object)m_Clip != null && !m_Clip.m_Blank) Play(m_Clip.name); }
 
         // A copy made by Instantiate starts with no state playing (the states belong to the original).
         internal override void OnInstantiated(Component original) { states = null; }

@@ -91,7 +91,8 @@ namespace UnityEngine
     {
         readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
         public AnimationClip() { }
-        internal static AnimationClip Blank(string name) => new AnimationClip { name = name };
+        internal bool m_Blank;   // a placeholder's clip: never played automatically
+        internal static AnimationClip Blank(string name) => new AnimationClip { name = name, m_Blank = true };
         public bool legacy { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         public float length { get { float l = 1f; foreach (var e in m_Events) l = Math.Max(l, e.time); return l; } }

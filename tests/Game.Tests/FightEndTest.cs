@@ -1,0 +1,273 @@
+// J16-J19: failing and reviving, the win/lose screens, endless mode and the mission gift.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+public class FightEndTest
+{
+    const string Pop = TestWorld.UI + "/PopPanel/";
+    const string ReLive = Pop + "ReLiveWin/objReliveContent/";
+    const string EndWin = Pop + "FightEndWin/";
+    readonly ITestOutputHelper output;
+    public FightEndTest(ITestOutputHelper output) { this.output = output; }
+
+    static AnimationClip Clip(string name, params (float time, string handler, int param)[] events)
+    {
+        var clip = new AnimationClip { name = name };
+        foreach (var (time, handler, param) in events)
+            clip.AddEvent(new AnimationEvent { time = time, functionName = "OnClipEvent", stringParameter = handler, intParameter = param });
+        return clip;
+    }
+
+    // A result window with its combo fonts and multiplier sprites (three of each).
+    static GameObject AuthorBatter(string address)
+    {
+        var win = Engine.CreatePrefab(address);
+        var batter = win.AddComponent<FightEndWinBatter>();
+        batter.fonts = new List<Font>();
+        batter.multiplybgs = new List<Sprite>();
+        for (int i = 0; i < 3; i++)
+        {
+            batter.fonts.Add(Resources.Load<Font>("batter" + i));
+            batter.multiplybgs.Add(Resources.Load<Sprite>("multiply" + i));
+        }
+        return win;
+    }
+
+    // FightEndWin: the combo fonts and sprites, the win panel's clip (the stars arrive one by one) and the
+    // chapter gift's clips (the progress intro, then the chest move).
+    static void AuthorFightEndWin()
+    {
+        var win = AuthorBatter("FightEndWin");
+        var panel = win.transform.Find("animObj/objWin").gameObject;
+        panel.AddComponent<ClipEventAttach>();
+        panel.AddComponent<Animation>().clip = Clip("winAni", (0.3f, "StarArrived1", 0), (0.6f, "StarArrived2", 0),
+            (0.9f, "StarArrived3", 0), (1.2f, "StarArrivedOver", 0));
+        var gift = win.transform.Find("objChapterGift").gameObject;
+        gift.AddComponent<ClipEventAttach>();
+        var giftAni = gift.AddComponent<Animation>();
+        giftAni.AddClip(Clip("showProgress", (0.5f, "OnChapterGiftAni", 1)), "showProgress");
+        giftAni.AddClip(Clip("giftMove", (0.5f, "OnChapterGiftAni", 2)), "giftMove");
+    }
+
+    // GiftWin: its animator's states show the locked gift ("giftluck") and then the opened one ("GiftOpen"),
+    // as the controller's activation curves do.
+    static void AuthorGiftWin()
+    {
+        var animator = Engine.CreatePrefab("GiftWin").AddComponent<Animator>();
+        EngineAnimator.AddStateBehaviour(animator, "giftluck", new Shows { show = "Lock" });
+        EngineAnimator.AddStateBehaviour(animator, "GiftOpen", new Shows { show = "Opened", hide = "Lock" });
+    }
+
+    sealed class Shows : StateMachineBehaviour
+    {
+        public string show, hide;
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo info, int layer)
+        {
+            animator.transform.Find(show).gameObject.SetActive(true);
+            if (hide != null) animator.transform.Find(hide).gameObject.SetActive(false);
+        }
+    }
+
+    // The map scene's chapter 1 node and MissionWin's list of MissionCells (as MapMissionTest authors them).
+    static void AuthorMap()
+    {
+        Engine.SceneBuilders["Main"] = () =>
+        {
+            new GameObject("MapBounds").AddComponent<BoxCollider2D>().size = new Vector2(10.8f, 40f);
+            var node = new GameObject("Chapter1") { tag = "Chapter" };
+            node.SetActive(false);
+            node.transform.position = new Vector3(0, 5f, 0);
+            new GameObject("objlock").transform.SetParent(node.transform, false);
+            node.AddComponent<Animation>();
+            node.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+            node.AddComponent<ChapterControl>().chapterId = 1;
+            node.SetActive(true);
+        };
+        var list = Engine.CreatePrefab("MissionWin").transform.Find("animObj/ZScrollView").gameObject;
+        list.AddComponent<ScrollRect>().horizontal = false;
+        var cell = list.transform.Find("MissionCell").gameObject;
+        cell.AddComponent<MissionCell>();
+        list.AddComponent<ZScrollView>().templeCell = cell;
+    }
+
+    // A returning player (today's sign-in, wheel and 1001's gift done) who opens chapter 1 on the map, the mission in list
+    // slot `slot`, and starts it from its details window; returns once service has begun.
+    static void EnterFromMap(int slot, string dataWin, Action author, params (string, object)[] save)
+    {
+        var now = DateTime.Now.ToString();
+        TestWorld.Boot(new (string, object)[] { ("firstplay", 1), ("yuyue", 1), ("guidekey_7", 1), ("lastsigntimeKey", now),
+            ("lastrewardtime", now), ("chapterstarkey_1_1001", 3), ("missiongif_1001", 1), ("itemnumkey_1003", 5) }.Concat(save).ToArray());
+        FightWorld.Author();
+        AuthorMap();
+        author();
+        TestWorld.Until(() => Active(TestWorld.Enter));
+        TestWorld.Tap(TestWorld.Enter);
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("MainWin") && !WindowMgr.Instance.HasShow("LoadingWin"));
+        TestWorld.Tap("Chapter1");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionWin"));
+        var content = Engine.Lookup(Pop + "MissionWin/animObj/ZScrollView").GetComponent<ScrollRect>().content;
+        content.localPosition = new Vector3(0, slot * 100f, 0);
+        TestWorld.Frames(2);
+        TestWorld.Tap(Pop + "MissionWin/animObj/ZScrollView/m_Content/m_Content/MissionCell(Clone)/button");
+        TestWorld.Until(() => Active(Pop + dataWin + "/animObj/btnStart"));
+        TestWorld.Tap(Pop + dataWin + "/animObj/btnStart");
+        FightWorld.PastTarget();
+    }
+
+    static string Text(string path) => Engine.Lookup(path).GetComponent<Text>().text;
+    static bool Active(string path) => Engine.Lookup(path)?.activeInHierarchy == true;
+
+    // J16 on mission 1001 (3 guests, no fail types): nobody is served, so when the last guest has left with 0
+    // stars ReLiveWin offers a revive for global[1007] = 10 diamonds; paying gives a new budget of
+    // global[1006] = 5 guests and the fight goes on; when those run out too, closing gives up: the loss
+    // screen shows and the (zero) gold collected is paid.
+    [Fact]
+    public void RunningOutOfGuestsOffersARevive()
+    {
+        var errors = FightWorld.Exceptions();
+        FightWorld.EnterFight(("itemnumkey_1002", 15));
+        TestWorld.Until(() => Active(ReLive + "btnClose"), 200);
+        Assert.Equal("15", Text(ReLive + "txtGot"));
+        Assert.False(Active(ReLive + "objLayut/btnAd"));
+        TestWorld.Tap(ReLive + "objLayut/btnOk");
+        TestWorld.Until(() => !WindowMgr.Instance.HasShow("ReLiveWin"), 1);
+        Assert.Equal(5, ItemComponent.Instance.Got);
+        TestWorld.Frames(2);
+        Assert.Equal(4, MissionComponent.Instance.CurLimitNum.Value);   // 5, one guest already came in
+        TestWorld.Until(() => Active(ReLive + "btnClose"), 300);
+        TestWorld.Tap(ReLive + "btnClose");
+        TestWorld.Until(() => Active(EndWin + "animObj"));
+        Assert.True(Active(EndWin + "animObj/objFail"));
+        Assert.False(Active(EndWin + "animObj/objWin"));
+        Assert.Equal(0, ItemComponent.Instance.Gold);
+        Assert.False(DataUtils.HasKey("chapterstarkey_1_1001"));
+        Assert.Empty(errors);
+    }
+
+    // J17 and J19 on mission 1001: serving all 4 dishes wins 3 stars. OnWin saves them, pays the star
+    // rewards 5+5+10 diamonds, the gold, the first-clear energy refund and, as the chapter now has 3 stars,
+    // chapter gift 101 (10 diamonds, 200 gold); FightEndWin shows the stars as new. Next plays the chapter
+    // gift, shows its TipWin and returns to the map, where the mission's gift (giftmap 201: 100 gold and
+    // item 2) opens; the first gift ever is free, and once it is closed the next mission's details show.
+    [Fact]
+    public void WinningPaysTheRewardsAndTheGiftsThenShowsTheNextMission()
+    {
+        var errors = FightWorld.Exceptions();
+        FightWorld.Enter(("firstplay", 1), ("plotschedulekey_1", 1), ("yuyue", 1), ("guidekey_7", 1));
+        AuthorFightEndWin();
+        AuthorGiftWin();
+        FightWorld.PastTarget();
+        int energy = ItemComponent.Instance.Energy, item2 = ItemComponent.Instance.GetItemNum(2);
+        for (int dish = 0; dish < 4; dish++) FightWorld.Serve();
+        int gold = MissionComponent.Instance.CurGold;
+        TestWorld.Until(() => Active(EndWin + "animObj/objWin/getGot/objGot3"), 20);
+        Assert.Equal(3, DataUtils.GetIntData("chapterstarkey_1_1001", 0));
+        Assert.Equal(20 + 10, ItemComponent.Instance.Got);
+        Assert.Equal(gold + 200, ItemComponent.Instance.Gold);
+        Assert.Equal(energy + 1, ItemComponent.Instance.Energy);
+        Assert.Equal("20", Text(EndWin + "animObj/objWin/objGotAndGold/objGot/txtWinGot"));
+        Assert.False(Active(EndWin + "animObj/objWin/btnDouble"));   // 1001 is in global[1026]
+        TestWorld.Tap(EndWin + "animObj/objWin/btnNext");
+        TestWorld.Until(() => Active(Pop + "TipWin/Image"), 10);
+        Assert.Equal("3/3", Text(EndWin + "objChapterGift/txtStar"));
+        TestWorld.Tap(Pop + "TipWin/Image");
+        TestWorld.Until(() => Active(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen"), 15);
+        Assert.False(Active(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen/objAd"));
+        TestWorld.Tap(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen");
+        Assert.Equal(gold + 200 + 100, ItemComponent.Instance.Gold);
+        Assert.Equal(item2 + 1, ItemComponent.Instance.GetItemNum(2));
+        Assert.Equal("1", DataUtils.GetStringData("firstgift"));
+        Assert.Equal(1, DataUtils.GetIntData("missiongif_1001", 0));
+        TestWorld.Tap(TestWorld.UI + "/MainPanel/GiftWin/Opened");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionDataWin"), 2);
+        Assert.Equal(1002, MissionComponent.Instance.SelectMission);
+        Assert.Empty(errors);
+    }
+
+    // J18 and J19 on endless mission 1003 (45 s, target 3 guests served while still patient): each dish adds a
+    // second; when time runs out with stars, no stars are saved, the gold is paid and EndLessFightEndWin shows
+    // this run's count against the old record (0), saving the new one; as the max target is reached for the
+    // first time, Next opens the mission's gift, free for an endless mission even after a first gift.
+    [Fact]
+    public void EndlessRunSavesTheRecordAndFlagsTheGift()
+    {
+        var errors = FightWorld.Exceptions();
+        EnterFromMap(2, "EndLessMissionDataWin", () => { AuthorBatter("EndLessFightEndWin"); AuthorGiftWin(); },
+            ("chapterstarkey_1_1002", 1), ("missiongif_1002", 1), ("firstgift", "1"));
+        Assert.Equal(1003, MissionComponent.Instance.SelectMission);
+        float start = Time.time;
+        int dishes = 0;
+        for (; MissionComponent.Instance.CurTargetNum.Value < 3; dishes++) FightWorld.Serve();
+        int gold = ItemComponent.Instance.Gold;
+        TestWorld.Until(() => MissionComponent.Instance.CurLimitNum.Value == 0, 60);
+        Assert.InRange(Time.time - start, 45 + dishes - 1, 45 + dishes + 1);   // 45 s plus a second per dish
+        TestWorld.Until(() => Active(Pop + "EndLessFightEndWin/animObj/btnNext"), 5);
+        Assert.Equal(gold + MissionComponent.Instance.CurGold, ItemComponent.Instance.Gold);
+        Assert.False(DataUtils.HasKey("chapterstarkey_1_1003"));
+        int target = MissionComponent.Instance.CurTargetNum.Value;
+        Assert.Equal(target, DataUtils.GetIntData("endlesstargetrecord_1003", 0));
+        Assert.Equal(target.ToString(), Text(Pop + "EndLessFightEndWin/animObj/txtCurTargetNum"));
+        Assert.Equal("0", Text(Pop + "EndLessFightEndWin/animObj/txtRecordTarget"));
+        TestWorld.Tap(Pop + "EndLessFightEndWin/animObj/btnNext");
+        TestWorld.Until(() => Active(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen"), 15);
+        Assert.False(Active(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen/objAd"));
+        TestWorld.Tap(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen");
+        Assert.Equal(1, DataUtils.GetIntData("missiongif_1003", 0));
+        Assert.Empty(errors);
+    }
+
+    // J16 and J17 on mission 1002 (60 s, fails on Angry/Bad/Ashcan): an unserved guest's patience runs out,
+    // so ReLiveWin first highlights the failure; with 5 diamonds, paying the 10 is refused and FreeGetGotWin
+    // opens instead, then ReLiveWin comes back on its close; past mission global[1031] an ad revives (all
+    // guests' patience refills). When time runs out with 0 stars the revive offer is for time; giving up shows
+    // the loss screen, whose Upgrade opens UpGradeWin and whose Replay restarts 1002 in place (not passed).
+    [Fact]
+    public void AngryGuestsAndTimeOutOfferRevivesAndTheLossScreenReplays()
+    {
+        var errors = FightWorld.Exceptions();
+        EnterFromMap(1, "MissionDataWin", () =>
+        {
+            AuthorBatter("FightEndWin");
+            Engine.CreatePrefab("ReLiveWin").AddComponent<HoleImage>().dbCircleMT = Resources.Load<Material>("DBCircleHole");
+        }, ("itemnumkey_1002", 5));
+        Assert.Equal(1002, MissionComponent.Instance.SelectMission);
+        TestWorld.Until(() => Active(Pop + "ReLiveWin/btnFailTip"), 60);
+        Assert.Equal(ReLiveType.Angry, MissionComponent.Instance.reliveType);
+        Assert.False(Active(ReLive + "btnClose"));
+        TestWorld.Tap(Pop + "ReLiveWin/btnFailTip");
+        TestWorld.Tap(ReLive + "objLayut/btnOk");
+        TestWorld.Until(() => Active(Pop + "FreeGetGotWin/animObj/btnClose"), 2);
+        Assert.Equal(5, ItemComponent.Instance.Got);
+        TestWorld.Tap(Pop + "FreeGetGotWin/animObj/btnClose");
+        TestWorld.Until(() => Active(ReLive + "objLayut/btnAd"), 2);
+        TestWorld.Tap(ReLive + "objLayut/btnAd");
+        TestWorld.Until(() => !WindowMgr.Instance.HasShow("ReLiveWin"), 2);
+        Assert.Equal(5, ItemComponent.Instance.Got);
+        Func<bool> timeUp = () => MissionComponent.Instance.reliveType == ReLiveType.Time && Active(ReLive + "btnClose");
+        while (!timeUp())   // later guests get angry too: revive each by an ad
+        {
+            TestWorld.Until(() => timeUp() || Active(Pop + "ReLiveWin/btnFailTip"), 70);
+            if (timeUp()) break;
+            TestWorld.Tap(Pop + "ReLiveWin/btnFailTip");
+            TestWorld.Tap(ReLive + "objLayut/btnAd");
+            TestWorld.Until(() => !WindowMgr.Instance.HasShow("ReLiveWin"), 2);
+        }
+        TestWorld.Tap(ReLive + "btnClose");
+        TestWorld.Until(() => Active(EndWin + "animObj/objFail/btnUp"), 5);
+        TestWorld.Tap(EndWin + "animObj/objFail/btnUp");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("UpGradeWin"), 2);
+        TestWorld.Tap(Pop + "UpGradeWin/animObj/btnClose");
+        TestWorld.Until(() => Active(EndWin + "animObj/objFail/btnRePlay"), 2);
+        int energy = ItemComponent.Instance.Energy;
+        TestWorld.Tap(EndWin + "animObj/objFail/btnRePlay");
+        FightWorld.PastTarget();
+        Assert.Equal(energy - 1, ItemComponent.Instance.Energy);
+        Assert.Equal(60, MissionComponent.Instance.CurLimitNum.Value);
+        Assert.Empty(errors);
+    }
+}

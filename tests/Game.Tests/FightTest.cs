@@ -1,0 +1,174 @@
+// J10-J13, J15: playing a fight (service, throwing away, the universal dish, the story segment, pause).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+public class FightTest
+{
+    const string Hud = FightWorld.UI + "/MainPanel/FightWin/objFight/";
+    readonly ITestOutputHelper output;
+    public FightTest(ITestOutputHelper output) { this.output = output; }
+
+    static string Text(string path) => Engine.Lookup(path).GetComponent<Text>().text;
+
+    // J10: mission 1001 (4 dishes wanted, 3 guests, needs 1 and 2 = kitchens 111 and 112 at level 1: 10 and 12
+    // gold). Every dish served pays its price plus combo gold (2 from the third dish in a row), counts toward
+    // the target, and a guest whose order is complete leaves; when the last guest has left, the 4/4 target
+    // gives 3 stars and the gold is paid. (Needs the 3 guests to order 1, 1 and 2 dishes: see the RandomNum fix.)
+    [Fact]
+    public void ServingGuestsPaysGoldAndAdvancesTheTarget()
+    {
+        var errors = FightWorld.Exceptions();
+        FightWorld.EnterFight();
+        int gold = ItemComponent.Instance.Gold, expected = 0;
+        var price = new Dictionary<int, int> { [1] = 10, [2] = 12 };
+        for (int dish = 1; dish <= 4; dish++)
+        {
+            int need = FightWorld.Serve();
+            int combo = int.Parse(Text(Hud + "txtBatter"));
+            expected += price[need] + (combo >= 3 ? 2 : 0);
+            Assert.Equal(expected, MissionComponent.Instance.CurGold);
+            Assert.Equal(dish, MissionComponent.Instance.CurTargetNum.Value);
+        }
+        Assert.Equal("4", Text(Hud + "txtGetNum"));
+        Assert.Equal("0", Text(Hud + "txtLimt"));
+        TestWorld.Until(() => DataUtils.GetIntData("chapterstarkey_1_1001", 0) > 0, 20);
+        Assert.Equal(3, DataUtils.GetIntData("chapterstarkey_1_1001", 0));
+        Assert.Equal(gold + expected + 200, ItemComponent.Instance.Gold);   // + chapter 1's 3-star gift (pack 101)
+        Assert.Empty(errors);
+    }
+
+    // J13: mission 1001 with its plot (1: role 2, dish need 1) not done: the role walks in and talks; at the
+    // line that asks for food its dish is cooked and served (gold kept apart as plot gold), which saves the
+    // plot and unlocks the role; after the last line the role leaves and normal service starts.
+    [Fact]
+    public void StorySegmentPlaysBeforeService()
+    {
+        var errors = FightWorld.Exceptions();
+        FightWorld.Enter(("firstplay", 1));
+        TestWorld.Until(() => Engine.Lookup(Dialog)?.activeInHierarchy == true);
+        Assert.False(WindowMgr.Instance.HasShow("FightWin"));
+        for (int i = 0; i < 10 && FightWorld.Orders().Count == 0; i++) { TestWorld.Tap(Dialog); TestWorld.Seconds(1); }
+        Assert.Equal(1, FightWorld.Serve());
+        TestWorld.Seconds(2);
+        Assert.Equal(1, DataUtils.GetIntData("plotschedulekey_1", 0));
+        Assert.True(PlotComponent.Instance.RoleUnLock(2));
+        Assert.Equal((10, 0), (MissionComponent.Instance.PlotGold, MissionComponent.Instance.CurGold));
+        TestWorld.Until(() => Text(Dialog + "/objRole/txtRole") == "Delicious! I will tell my crew.");
+        TestWorld.Tap(Dialog);
+        FightWorld.PastTarget();
+        Assert.True(WindowMgr.Instance.HasShow("FightWin"));
+        FightWorld.Serve();
+        Assert.Equal(1, MissionComponent.Instance.CurTargetNum.Value);
+        Assert.Empty(errors);
+    }
+
+    const string Dialog = FightWorld.UI + "/PopPanel/PlotDialogWin";
+
+    // J12: on mission 1002 (item 1 unlocked there) with 2 of item 1, a tap on the item station ("WanNengCai",
+    // status i shows i items) serves the first dish of a waiting order and spends one.
+    [Fact]
+    public void UniversalDishServesAnOrder()
+    {
+        var errors = FightWorld.Exceptions();
+        FightWorld.EnterMission(1002, ItemStation, ("itemnumkey_1", 2));
+        TestWorld.Until(() => FightWorld.Orders().Count > 0);
+        FightWorld.TapWorld("WanNengCai");
+        TestWorld.Seconds(0.5f);
+        Assert.Equal(1, ItemComponent.Instance.GetItemNum(1));
+        Assert.Equal(1, DataUtils.GetIntData("itemnumkey_1", 0));
+        Assert.True(MissionComponent.Instance.CurGold > 0);
+        Assert.Equal(MissionComponent.Instance.CurGold, MissionComponent.Instance.CurTargetNum.Value);   // a gold target
+        Assert.Empty(errors);
+    }
+
+    static void ItemStation()
+    {
+        var all = new List<GameObject>();
+        var item = FightWorld.Station("WanNengCai", ControlType.Item, 0, new Vector3(4, -3, 0), all);
+        for (int i = 0; i <= 3; i++) item.status.Add(new ControlStatus { stateId = 200 + i });
+        new GameObject("num").transform.SetParent(item.transform, false);
+        var speed = new GameObject("SpeedMake");
+        speed.transform.SetParent(item.transform, false);
+        speed.AddComponent<Animation>();
+        item.gameObject.SetActive(true);
+    }
+
+    // J11: on mission 1002, whose fail types include Ashcan, a double tap on a complete bowl that nobody
+    // waits for opens ReLiveWin first and the bowl keeps its dish; reviving (10 diamonds) then throws the dish
+    // away and the bowl is empty again.
+    [Fact]
+    public void ThrowingAFinishedBowlAwayAsksForARevive()
+    {
+        var errors = FightWorld.Exceptions();
+        FightWorld.EnterMission(1002, ReLiveHighlight, ("itemnumkey_1002", 15));
+        TestWorld.Until(() => FightWorld.Orders().Count > 0);
+        int need = Unwanted();
+        FightWorld.Make(need);
+        need = Unwanted() == need ? need : throw new Exception("an order for the dish came in");
+        var bowl = Engine.Lookup("Bowl" + need).GetComponent<KitchenControl>();
+        int gold = MissionComponent.Instance.CurGold;
+        FightWorld.DoubleTap("Bowl" + need);
+        Assert.True(WindowMgr.Instance.HasShow("ReLiveWin"));
+        Assert.Equal(need, bowl.GetCurStatus().stateId);
+        const string ReLive = FightWorld.UI + "/PopPanel/ReLiveWin/";
+        TestWorld.Until(() => Engine.Lookup(ReLive + "btnFailTip")?.activeInHierarchy == true);
+        TestWorld.Tap(ReLive + "btnFailTip");   // dismisses the highlight of the bowl and the fail icon
+        TestWorld.Tap(ReLive + "objReliveContent/objLayut/btnOk");
+        TestWorld.Seconds(0.5f);
+        Assert.False(WindowMgr.Instance.HasShow("ReLiveWin"));
+        Assert.Equal(5, ItemComponent.Instance.Got);
+        Assert.Equal(0, bowl.GetCurStatus().stateId);
+        Assert.Equal(gold, MissionComponent.Instance.CurGold);   // nothing was sold
+        Assert.Empty(errors);
+    }
+
+    // ReLiveWin's hole mask highlights the failure point and the fail icon with its two-circle material.
+    static void ReLiveHighlight() =>
+        Engine.CreatePrefab("ReLiveWin").AddComponent<HoleImage>().dbCircleMT = Resources.Load<Material>("DoubleCircleHole");
+
+    // A need of the mission that no order on show wants (serving one dish when every need is wanted).
+    static int Unwanted()
+    {
+        while (true)
+        {
+            var wanted = FightWorld.Orders().ConvertAll(d => d.GetCurStatus().stateId);
+            foreach (int need in MissionComponent.Instance.GetCurMissionConf().foodmap)
+                if (!wanted.Contains(need)) return need;
+            FightWorld.Serve();
+        }
+    }
+
+    // J15: on mission 1002 once passed (the pause button shows), pausing opens PauseWin and freezes the fight
+    // time; GoOn resumes it; Exit asks, ends the fight and returns to the map without paying the fight's gold.
+    [Fact]
+    public void PauseResumeAndQuit()
+    {
+        var errors = FightWorld.Exceptions();
+        FightWorld.EnterMission(1002, ("chapterstarkey_1_1002", 1));
+        int gold = ItemComponent.Instance.Gold;
+        FightWorld.Serve();
+        TestWorld.Tap(FightWorld.Pause);
+        Assert.True(WindowMgr.Instance.HasShow("PauseWin"));
+        string left = Text(Hud + "txtLimt");
+        TestWorld.Seconds(3);
+        Assert.Equal(left, Text(Hud + "txtLimt"));
+        TestWorld.Tap(FightWorld.UI + "/PopPanel/PauseWin/animObj/btnGoOn");
+        TestWorld.Until(() => !WindowMgr.Instance.HasShow("PauseWin"), 1);
+        TestWorld.Seconds(3);
+        Assert.True(int.Parse(Text(Hud + "txtLimt")) <= int.Parse(left) - 2);
+        TestWorld.Tap(FightWorld.Pause);
+        TestWorld.Until(() => Engine.Lookup(FightWorld.UI + "/PopPanel/PauseWin")?.activeInHierarchy == true, 1);
+        TestWorld.Tap(FightWorld.UI + "/PopPanel/PauseWin/animObj/btnExit");
+        TestWorld.Until(() => Engine.Lookup(FightWorld.ConfirmOk)?.activeInHierarchy == true);
+        TestWorld.Tap(FightWorld.ConfirmOk);
+        TestWorld.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Main" && SceneMgr.Instance.GetCurScene() is MainScene);
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("MainWin"));
+        Assert.False(SceneMgr.Instance.GetCurScene() is FightScene);
+        Assert.Equal(gold, ItemComponent.Instance.Gold);
+        Assert.Empty(errors);
+    }
+}
