@@ -1,9 +1,10 @@
 using System;
-using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
 /// Window pop animation: scales in when the object is enabled and scales out on Close.
+/// It runs in Update rather than as a tween: entering a scene kills every tween (DTContorl.KillAll),
+/// and a killed close would leave the window shown.
 /// </summary>
 public class WinPopAni : MonoBehaviour
 {
@@ -16,6 +17,8 @@ public class WinPopAni : MonoBehaviour
     /// False skips the pop-in on the next enable only.
     /// </summary>
     private bool isPlayAni = true;
+    private float elapsed, duration;
+    private Action onClosed;
 
     void Awake()
     {
@@ -24,15 +27,11 @@ public class WinPopAni : MonoBehaviour
 
     void OnEnable()
     {
-        transform.DOKill();
-        if (!isPlayAni)
-        {
-            isPlayAni = true;
-            transform.localScale = normalScale;
-            return;
-        }
-        transform.localScale = normalScale * SmallScale;
-        transform.DOScale(normalScale, ShowTime).SetEase(Ease.OutBack);
+        onClosed = null;
+        elapsed = 0;
+        duration = isPlayAni ? ShowTime : 0;
+        isPlayAni = true;
+        transform.localScale = normalScale * (duration > 0 ? SmallScale : 1);
     }
 
     public void SetIsPlayAni(bool play)
@@ -45,11 +44,27 @@ public class WinPopAni : MonoBehaviour
     /// </summary>
     public void Close(Action onClosed)
     {
-        transform.DOKill();
-        transform.DOScale(normalScale * SmallScale, CloseTime).SetEase(Ease.InBack).OnComplete(() =>
-        {
-            transform.localScale = normalScale;
-            onClosed?.Invoke();
-        });
+        this.onClosed = onClosed;
+        elapsed = 0;
+        duration = CloseTime;
+        if (!isActiveAndEnabled) Finish();
+    }
+
+    void Update()
+    {
+        if (duration <= 0) return;
+        elapsed += Time.deltaTime;
+        float k = Mathf.Clamp01(elapsed / duration);
+        transform.localScale = normalScale * (onClosed != null ? 1 - (1 - SmallScale) * k : SmallScale + (1 - SmallScale) * k);
+        if (k >= 1) Finish();
+    }
+
+    void Finish()
+    {
+        duration = 0;
+        transform.localScale = normalScale;
+        var callBack = onClosed;
+        onClosed = null;
+        callBack?.Invoke();
     }
 }

@@ -167,7 +167,7 @@ public class FightTest
         TestWorld.Tap(FightWorld.ConfirmOk);
         TestWorld.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Main" && SceneMgr.Instance.GetCurScene() is MainScene);
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MainWin"));
-        Assert.False(SceneMgr.Instance.GetCurScene() is FightScene);
+        Assert.False(WindowMgr.Instance.HasShow("FightWin") || WindowMgr.Instance.HasShow("PauseWin"));
         Assert.Equal(gold, ItemComponent.Instance.Gold);
         Assert.Empty(errors);
     }
