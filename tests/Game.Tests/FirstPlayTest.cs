@@ -144,15 +144,21 @@ public class FirstPlayTest
         Assert.Equal(gold + 100, ItemComponent.Instance.Gold);
     }
 
-    // J14: guide 7 (shown over MainWin, hidden by a tap on the screen) for a player back on the map: GuideWin
-    // shows its talk and pauses the game; a tap hides it, saves the group and resumes; it never shows again.
+    // J14: guide group 7 (shown over MainWin, each step hidden by a tap on the screen) for a player back on the
+    // map: GuideWin shows its talk and pauses the game; a tap chains step 8, whose tap saves the group and
+    // resumes; it never shows again.
     [Fact]
     public void MapGuideShowsOnceAndPausesTheGameUntilTapped()
     {
-        var errors = Enter(() => Engine.CreatePrefab("GuideWin").transform.Find("TalkPos/talk_7/text"),
+        var errors = Enter(() => { var talk = Engine.CreatePrefab("GuideWin").transform; talk.Find("TalkPos/talk_7/text"); talk.Find("TalkPos/talk_8/text"); },
             ("chapterstarkey_1_1001", 3), ("firstplay", 1), ("yuyue", 1));
         TestWorld.Until(() => Shown(Guide + "/TalkPos/talk_7/text"));
         Assert.Equal("Welcome! Tap a chapter to start cooking.", Text(Guide + "/TalkPos/talk_7/text"));
+        Assert.True(GamePlay.Instance.isPause);
+        Assert.False(DataUtils.HasKey("guidekey_7"));
+        TestWorld.Tap(Guide);
+        TestWorld.Until(() => Shown(Guide + "/TalkPos/talk_8/text"), 2);
+        Assert.Equal("Upgrade your kitchens to earn more.", Text(Guide + "/TalkPos/talk_8/text"));
         Assert.True(GamePlay.Instance.isPause);
         Assert.False(DataUtils.HasKey("guidekey_7"));
         TestWorld.Tap(Guide);
