@@ -1,5 +1,6 @@
 // The start's loading of the data: every table, both chapters' CSVs and the atlas map, as ResUpdate
 // loads them, and a fact from each table that shows its columns landed in the right fields.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -52,7 +53,7 @@ public class DataTablesTest
         Assert.Equal(1, GiftCodeConfMgr.Instance.GetModel("ONCE").Times);
         Assert.Equal(0, GiftCodeConfMgr.Instance.GetModel("TEST").Times);
         var guide7 = GuideConfMgr.Instance.GetModel(7);
-        Assert.True(guide7.end);
+        Assert.Equal(new List<int> { 8 }, guide7.group);
         Assert.Null(guide7.param);
         Assert.Equal(GuideShowC.WinShow, guide7.showc);
         Assert.Equal("9999", GuideConfMgr.Instance.GetModel(26).param[0]);
