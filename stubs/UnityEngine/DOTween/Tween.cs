@@ -11,29 +11,28 @@ namespace DG.Tweening
 
     public enum LoopType { Restart, Yoyo }
 
-    /// <summary>Base of tweeners and sequences. Time runs from the tween's start, delay included.</summary>
+    /// <summary>Base of tweeners and sequences. Time runs from the tween's start.</summary>
     public abstract class Tween
     {
         public TweenCallback onComplete;
 
         internal object target;
-        internal float duration, delay, elapsed;
+        internal float duration, elapsed;
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease;
         internal bool active = true, playing = true, autoKill = true, started, completed;
         internal Sequence parent;
 
-        internal float FullDuration => loops < 0 ? float.PositiveInfinity : delay + duration * loops;
+        internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
 
         internal abstract void Startup();
         /// <summary>Renders the value at a position (0..1) inside one loop, before the ease.</summary>
         internal abstract void Apply(float position);
 
         /// <summary>Renders the tween at `time` seconds from its start; fires onComplete on reaching the end.</summary>
-        internal void Goto(float time)
+        internal void Goto(float t)
         {
-            float t = time - delay;
             if (t < 0) return;
             if (!started) { started = true; Startup(); }
             bool end = loops >= 0 && t >= duration * loops;
