@@ -38,7 +38,9 @@ namespace UnityEngine
             {
                 if (seg.Length == 0) continue;
                 Transform next = null;
-                foreach (var c in t.m_Children) if (c.m_GO.name == seg) { next = c; break; }
+                // Find takes the first child of that name; a lookup (the host's paths) prefers an active one.
+                foreach (var c in t.m_Children)
+                    if (c.m_GO.name == seg && (next == null || !create && !next.m_GO.m_Active && c.m_GO.m_Active)) next = c;
                 if (next == null)
                 {
                     if (!create || !t.m_GO.m_Placeholder) return null;
