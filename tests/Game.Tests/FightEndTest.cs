@@ -73,28 +73,6 @@ public class FightEndTest
         }
     }
 
-    // The map scene's chapter 1 node and MissionWin's list of MissionCells (as MapMissionTest authors them).
-    static void AuthorMap()
-    {
-        Engine.SceneBuilders["Main"] = () =>
-        {
-            new GameObject("MapBounds").AddComponent<BoxCollider2D>().size = new Vector2(10.8f, 40f);
-            var node = new GameObject("Chapter1") { tag = "Chapter" };
-            node.SetActive(false);
-            node.transform.position = new Vector3(0, 5f, 0);
-            new GameObject("objlock").transform.SetParent(node.transform, false);
-            node.AddComponent<Animation>();
-            node.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
-            node.AddComponent<ChapterControl>().chapterId = 1;
-            node.SetActive(true);
-        };
-        var list = Engine.CreatePrefab("MissionWin").transform.Find("animObj/ZScrollView").gameObject;
-        list.AddComponent<ScrollRect>().horizontal = false;
-        var cell = list.transform.Find("MissionCell").gameObject;
-        cell.AddComponent<MissionCell>();
-        list.AddComponent<ZScrollView>().templeCell = cell;
-    }
-
     // A returning player (today's sign-in, wheel and 1001's gift done) who opens chapter 1 on the map, the mission in list
     // slot `slot`, and starts it from its details window; returns once service has begun.
     static void EnterFromMap(int slot, string dataWin, Action author, params (string, object)[] save)
@@ -103,7 +81,7 @@ public class FightEndTest
         TestWorld.Boot(new (string, object)[] { ("firstplay", 1), ("yuyue", 1), ("guidekey_7", 1), ("lastsigntimeKey", now),
             ("lastrewardtime", now), ("chapterstarkey_1_1001", 3), ("missiongif_1001", 1), ("itemnumkey_1003", 5) }.Concat(save).ToArray());
         FightWorld.Author();
-        AuthorMap();
+        FightWorld.AuthorMap();
         author();
         TestWorld.Until(() => Active(TestWorld.Enter));
         TestWorld.Tap(TestWorld.Enter);

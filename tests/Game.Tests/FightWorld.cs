@@ -88,7 +88,7 @@ public static class FightWorld
     const string List = UI + "/PopPanel/MissionWin/animObj/ZScrollView";
 
     // Scene "Main" with one chapter node, and MissionWin's list (one cell in view) cloning a MissionCell.
-    static void AuthorMap()
+    public static void AuthorMap()
     {
         Engine.SceneBuilders["Main"] = () =>
         {

@@ -107,21 +107,10 @@ public class MapTest : IDisposable
         Assert.Equal(earlier, DataUtils.GetStringData("lastlogintimekey"));
     }
 
-    // J33: back from more than global 1029[0] = 60 s in the background, the map shows one interstitial.
+    // J33: back from more than global 1029[0] = 60 s in the background, the map shows one interstitial;
+    // back from less, none.
     [Fact]
     public void LongBackgroundShowsAnAdOnTheMap()
-    {
-        Map();
-        Program.Run("pause");
-        DataUtils.SaveData("BackGroundTimer", DateTime.Now.AddSeconds(-61).ToString());
-        Program.Run("resume");
-        TestWorld.Frames(2);
-        Assert.Equal(1, Ads);
-    }
-
-    // J33: a background shorter than 60 s shows nothing.
-    [Fact]
-    public void ShortBackgroundShowsNoAd()
     {
         Map();
         Program.Run("pause");
@@ -129,6 +118,11 @@ public class MapTest : IDisposable
         Program.Run("resume");
         TestWorld.Frames(2);
         Assert.Equal(0, Ads);
+        Program.Run("pause");
+        DataUtils.SaveData("BackGroundTimer", DateTime.Now.AddSeconds(-61).ToString());
+        Program.Run("resume");
+        TestWorld.Frames(2);
+        Assert.Equal(1, Ads);
     }
 
     // J33: a long background during a fight shows its interstitial once the player is back on the map
