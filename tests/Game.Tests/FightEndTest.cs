@@ -73,9 +73,8 @@ public class FightEndTest
         }
     }
 
-    // A returning player (today's sign-in, wheel and 1001's gift done) who opens chapter 1 on the map, the mission in list
-    // slot `slot`, and starts it from its details window; returns once service has begun.
-    static void EnterFromMap(int slot, string dataWin, Action author, params (string, object)[] save)
+    // A returning player (today's sign-in, wheel and 1001's gift done) launched onto the map; returns once MainWin shows.
+    static void Launch(Action author, params (string, object)[] save)
     {
         var now = DateTime.Now.ToString();
         TestWorld.Boot(new (string, object)[] { ("firstplay", 1), ("yuyue", 1), ("guidekey_7", 1), ("lastsigntimeKey", now),
@@ -86,6 +85,13 @@ public class FightEndTest
         TestWorld.Until(() => Active(TestWorld.Enter));
         TestWorld.Tap(TestWorld.Enter);
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MainWin") && !WindowMgr.Instance.HasShow("LoadingWin"));
+    }
+
+    // Launch, then open chapter 1 on the map, the mission in list slot `slot`, and start it from its details window;
+    // returns once service has begun.
+    static void EnterFromMap(int slot, string dataWin, Action author, params (string, object)[] save)
+    {
+        Launch(author, save);
         TestWorld.Tap("Chapter1");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionWin"));
         var content = Engine.Lookup(Pop + "MissionWin/animObj/ZScrollView").GetComponent<ScrollRect>().content;
@@ -246,6 +252,69 @@ public class FightEndTest
         FightWorld.PastTarget();
         Assert.Equal(energy - 1, ItemComponent.Instance.Energy);
         Assert.Equal(60, MissionComponent.Instance.CurLimitNum.Value);
+        Assert.Empty(errors);
+    }
+
+    // J17 on mission 1002 (gold target 100 in 60 s; not in global[1026]): every guest served until time runs out wins.
+    // The gold is at least global[1023] = "500,3,5000"[0], so LookAdDouble counts today's double offers (under 3: shown,
+    // saved as 1) and FightEndWin shows Double; its ad adds the won gold once more, counts the label up to twice it
+    // and hides the button.
+    [Fact]
+    public void DoubleOnTheWinScreenPaysTheGoldAgainForAnAd()
+    {
+        var errors = FightWorld.Exceptions();
+        EnterFromMap(1, "MissionDataWin", () => AuthorBatter("FightEndWin"));
+        while (MissionComponent.Instance.CurLimitNum.Value > 5) FightWorld.Serve();
+        TestWorld.Until(() => Active(EndWin + "animObj/objWin/btnNext"), 15);
+        int won = MissionComponent.Instance.CurGold, gold = ItemComponent.Instance.Gold;
+        Assert.True(won >= 500, "won " + won);
+        Assert.Equal(1, DataUtils.GetIntData(MissionComponent.TodayLookAdGetDoubleTimes, 0));
+        Assert.True(Active(EndWin + "animObj/objWin/btnDouble"));
+        TestWorld.Tap(EndWin + "animObj/objWin/btnDouble");
+        TestWorld.Until(() => !Active(EndWin + "animObj/objWin/btnDouble"), 2);
+        Assert.Equal(gold + won, ItemComponent.Instance.Gold);
+        TestWorld.Seconds(1.1f);
+        Assert.Equal((2 * won).ToString(), Text(EndWin + "animObj/objWin/objGotAndGold/objGold/txtWinGold"));
+        Assert.Empty(errors);
+    }
+
+    // J19 for a later mission, from the entry chain: 1002 passed but its gift (giftmap 202: 5 diamonds) not taken, after a
+    // first gift. GiftWin needs an ad; a failed ad grants and saves nothing; Close asks to confirm and leaves the gift
+    // unclaimed, so the next launch's entry chain shows it again, where a watched ad grants and saves it.
+    [Fact]
+    public void ALaterGiftTakesAnAdAndAClosedOneComesBackOnTheNextLaunch()
+    {
+        const string Gift = TestWorld.UI + "/MainPanel/GiftWin/";
+        var errors = FightWorld.Exceptions();
+        Launch(AuthorGiftWin, ("chapterstarkey_1_1002", 1), ("firstgift", "1"));
+        TestWorld.Until(() => Active(Gift + "Lock/btnOpen"), 5);
+        Assert.True(Active(Gift + "Lock/btnOpen/objAd"));
+        int got = ItemComponent.Instance.Got;
+        TestWorld.Seconds(3);   // AdManager drops reward ad requests in its first 5 s
+        SDKInterfaceAndroid.RewardFails = true;
+        TestWorld.Tap(Gift + "Lock/btnOpen");
+        TestWorld.Frames(3);
+        Assert.Equal("广告加载失败", Text(TestWorld.UI + "/TipPanel/AlertTip/txtAlertDes"));
+        Assert.Equal(got, ItemComponent.Instance.Got);
+        Assert.False(DataUtils.HasKey("missiongif_1002"));
+        TestWorld.Tap(Gift + "Lock/btnClose");
+        TestWorld.Until(() => Active(FightWorld.ConfirmOk), 2);
+        Assert.Equal("Give up this gift?", Text(TestWorld.UI + "/TipPanel/ConfirmationPopUpWin/objAni/txtOkDes"));
+        Assert.True(WindowMgr.Instance.HasShow("GiftWin"));
+        TestWorld.Tap(FightWorld.ConfirmOk);
+        TestWorld.Until(() => !WindowMgr.Instance.HasShow("GiftWin"), 2);
+        Assert.Equal(got, ItemComponent.Instance.Got);
+        Assert.False(DataUtils.HasKey("missiongif_1002"));
+
+        SDKInterfaceAndroid.RewardFails = false;
+        FirstPlayTest.Relaunch(AuthorGiftWin);
+        TestWorld.Until(() => Active(Gift + "Lock/btnOpen"), 10);
+        Assert.True(Active(Gift + "Lock/btnOpen/objAd"));
+        TestWorld.Seconds(3);
+        TestWorld.Tap(Gift + "Lock/btnOpen");
+        TestWorld.Until(() => Active(Gift + "Opened"), 2);
+        Assert.Equal(got + 5, ItemComponent.Instance.Got);
+        Assert.Equal(1, DataUtils.GetIntData("missiongif_1002", 0));
         Assert.Empty(errors);
     }
 }

@@ -94,7 +94,7 @@ public class FirstPlayTest
     }
 
     /// <summary>Launches again on the same save (the same day) and taps Enter.</summary>
-    static void Relaunch(Action author = null)
+    internal static void Relaunch(Action author = null)
     {
         var save = Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
         TestWorld.Reset();
