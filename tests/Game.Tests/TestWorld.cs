@@ -16,6 +16,7 @@ public static class TestWorld
         Directory.CreateDirectory(save);
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", save);
         Engine.Reset();
+        UnityEngine.Random.InitState(1);   // the same guests and draws every run
         foreach (var type in Game.GetTypes())
             for (var t = type; t != null && t.Assembly == Game; t = t.BaseType)
                 if (t.IsGenericType && !t.ContainsGenericParameters || t == typeof(U8SDKInterface) || t == typeof(UIUtils) || t == typeof(AudioManager))
