@@ -120,7 +120,8 @@ public class EconomyTest
     public void KitchenUpgradeChargesGoldAndDiamondsAndRaisesTheLevel()
     {
         var errors = Exceptions();
-        EnterMap(AuthorUpgradeRoute, ("alreadyenterlevel_1001", 1), ("itemnumkey_1001", 100), ("itemnumkey_1002", 2));
+        EnterMap(AuthorUpgradeRoute, ("alreadyenterlevel_1001", 1), ("itemnumkey_1001", 100), ("itemnumkey_1002", 2),
+            ("maintaskrecevedkey_1", 1));
         OpenKitchens();
         Row(Kitchens, 0); Row(Kitchens, 1); Row(Kitchens, 2);
         Assert.Equal(("50", "0"), (Text(Kitchens + "/row0/objCost/txtGold"), Text(Kitchens + "/row0/objCost/txtDiamonds")));
@@ -136,6 +137,7 @@ public class EconomyTest
         TestWorld.Tap(Tips + "/btnOk");
         Assert.Equal((50, 2), (ItemComponent.Instance.Gold, ItemComponent.Instance.Got));
         Assert.Equal(2, DataUtils.GetIntData("kitchen_1_111", 1));
+        Assert.Equal(50, DataUtils.GetIntData("maintasknumkey_4", 0));   // task 12: gold spent on upgrades
         Assert.Equal("<color=#FEAF3F>Burger</color>升到<color=#FCEC53>2级</color>了", Alert());
         TestWorld.Seconds(3);
         Assert.False(WindowMgr.Instance.HasShow("UpGradeTipsWin"));

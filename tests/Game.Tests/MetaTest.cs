@@ -161,9 +161,9 @@ public class MetaTest
         Assert.Equal("Star collector", Text(Cells + "cell0/txtAchievementTitle"));
         Assert.Equal("2/3", Text(Cells + "cell0/objNotReached/txtProgress"));
         Assert.False(Shown(Cells + "cell0/objNotReached/btnReceive"));
-        Assert.Equal("Win a mission", Text(Cells + "cell2/txtAchievementTitle"));
-        Assert.True(Shown(Cells + "cell2/objReceived"));
-        Assert.False(Shown(Cells + "cell2/objNotReached"));
+        Assert.Equal("Win a mission", Text(Cells + "cell3/txtAchievementTitle"));
+        Assert.True(Shown(Cells + "cell3/objReceived"));
+        Assert.False(Shown(Cells + "cell3/objNotReached"));
         Assert.Empty(errors);
     }
 
