@@ -19,7 +19,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public long TotalBytes;
         public long DownloadedBytes;
         public bool IsDone;
-        public float Percent { get { return TotalBytes > 0 ? (float)DownloadedBytes / TotalBytes : (IsDone ? 1f : 0f); } }
     }
 
     /// <summary>The shared state behind the handle structs.</summary>
@@ -73,7 +72,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public TObject Result { get { return m_Op != null && m_Op.result is TObject t ? t : default(TObject); } }
         public AsyncOperationStatus Status { get { return m_Op == null ? AsyncOperationStatus.None : m_Op.status; } }
         public bool IsDone { get { return m_Op != null && m_Op.done; } }
-        public float PercentComplete { get { return IsDone ? 1f : 0f; } }
         public bool IsValid() { return m_Op != null && !m_Op.released; }
         public Task<TObject> Task { get { var op = m_Op; return op.Task.ContinueWith(t => op.result is TObject r ? r : default(TObject), TaskContinuationOptions.ExecuteSynchronously); } }
         public DownloadStatus GetDownloadStatus() { return new DownloadStatus { IsDone = IsDone }; }

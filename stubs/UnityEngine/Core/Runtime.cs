@@ -98,7 +98,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
         public static bool HasKey(string key) { return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
 
         public static void Save()
         {
@@ -140,6 +139,5 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions s_Options = new JsonSerializerOptions { IncludeFields = true };
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, s_Options); }
-        public static string ToJson(object obj) { return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), s_Options); }
     }
 }

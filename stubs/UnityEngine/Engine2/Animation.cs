@@ -89,7 +89,6 @@ namespace UnityEngine
 
         /// <summary>As in Unity: when the Animation becomes enabled (its object activated) its default clip plays;
         /// a placeholder's blank default clip does not.</summary>
-        public bool playAutomatically { get => m_PlayAutomatically; set => m_PlayAutomatically = value; }
 
         void OnEnable() { if (m_PlayAutomatically && (Object)m_Clip != null && !m_Clip.m_Blank) Play(m_Clip.name); }
 

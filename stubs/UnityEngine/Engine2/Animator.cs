@@ -12,7 +12,6 @@ namespace UnityEngine
         public int shortNameHash => Animator.StringToHash(m_Name ?? "");
         public float normalizedTime { get; internal set; }
         public float length => 1f;
-        public bool IsName(string name) => name == m_Name;
     }
 
     public abstract class StateMachineBehaviour : Object

@@ -67,9 +67,7 @@ namespace UnityEngine
         }
         internal static Material Blank(string name) => new Material((Shader)null) { name = name };
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : default;
     }
 
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
@@ -78,9 +76,7 @@ namespace UnityEngine
     {
         public string functionName = "";
         public string stringParameter = "";
-        public float floatParameter;
         public int intParameter;
-        public Object objectReferenceParameter;
         public float time;
         /// <summary>The state that fired the event (set when it fires).</summary>
         public AnimationState animationState { get; internal set; }

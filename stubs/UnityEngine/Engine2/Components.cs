@@ -117,7 +117,6 @@ namespace UnityEngine
         internal override void OnInstantiated(Component original) { instance = null; }
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-        public Material sharedMaterial { get => m_SharedMaterial; set { m_SharedMaterial = value; instance = null; } }
 
         /// <summary>This renderer's own copy of its material, made on first read (a blank "Sprites-Default" when none is set).</summary>
         public Material material

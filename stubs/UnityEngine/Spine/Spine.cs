@@ -106,7 +106,6 @@ namespace Spine
             return entry;
         }
 
-        public TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
 
         /// <summary>Advances every track and raises Complete for the passes that ended.</summary>
         public void Update(float delta)
