@@ -113,13 +113,19 @@ public static class Program
         switch (parts[0])
         {
             case "tap": Console.WriteLine(parts.Length > 1 && Tap(parts[1]) ? "tapped" : "nothing to tap there"); break;
+            case "drag":
+                var p = parts.Length > 2 ? (parts[1] + " " + parts[2]).Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                if (p.Length < 4) { Console.WriteLine("drag X1 Y1 X2 Y2"); break; }
+                var v = Array.ConvertAll(p, x => float.Parse(x, CultureInfo.InvariantCulture));
+                EngineInput.Drag(new Vector2(v[0], v[1]), new Vector2(v[2], v[3]));
+                break;
             case "type": Console.WriteLine(parts.Length > 2 && Type(parts[1], parts[2]) ? "typed" : "no input field there"); break;
             case "wait": Wait(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1f); break;
             case "screen": Console.Write(Screen()); break;
             case "pause": Engine.Broadcast("OnApplicationPause", true); Engine.Broadcast("OnApplicationFocus", false); break;
             case "resume": Engine.Broadcast("OnApplicationPause", false); Engine.Broadcast("OnApplicationFocus", true); break;
             case "quit": return false;
-            default: Console.WriteLine("commands: tap PATH, type PATH TEXT, wait SECONDS, screen, pause, resume, quit"); break;
+            default: Console.WriteLine("commands: tap PATH, drag X1 Y1 X2 Y2, type PATH TEXT, wait SECONDS, screen, pause, resume, quit"); break;
         }
         return true;
     }

@@ -95,6 +95,13 @@ public class MapMissionTest : IDisposable
     {
         EnterMap(() => AuthorMap(1, 2, 3));
         Assert.Equal(5f, Camera.main.transform.position.y);   // focused on the current chapter
+        Program.Run("drag 540 1000 540 800");                  // the map follows a finger down: the camera goes up
+        TestWorld.Frames(8);
+        Assert.Equal(7f, Camera.main.transform.position.y, 2);
+        Program.Run("drag 540 1800 540 0");                    // far past the top: held inside MapBounds
+        TestWorld.Frames(8);
+        Assert.Equal(20f - Camera.main.orthographicSize, Camera.main.transform.position.y, 3);
+        Assert.False(WindowMgr.Instance.HasShow("MissionWin"));   // a drag opens no chapter
         TestWorld.Tap("Chapter1");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionWin"));
         Assert.Equal(1, MissionComponent.Instance.SelectChapter);

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Input, Touch and Event (IMGUI): only the members this game calls. Input comes from the
-// host's taps (EngineInput): a tap is one touch that begins in one frame and ends in the next.
+// host's taps and drags (EngineInput): a tap is one touch that begins in one frame and ends in the next; a drag
+// moves between them.
 using System;
 using System.Collections.Generic;
 
@@ -16,7 +17,9 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly Queue<Vector2> pending = new Queue<Vector2>();
+        static readonly Queue<Vector2[]> pending = new Queue<Vector2[]>();
+        static Vector2[] gesture;   // the touch under way: it began at [0] and moves through the rest
+        static int step;
         static Touch[] current = new Touch[0];
         static bool down, up;
         static Vector3 mouse;
@@ -27,7 +30,7 @@ namespace UnityEngine
             Engine.BeforeUpdate += Step;
             Engine.Resetting += () =>
             {
-                pending.Clear(); current = new Touch[0]; down = up = false; mouse = Vector3.zero; pressed.Clear();
+                pending.Clear(); gesture = null; current = new Touch[0]; down = up = false; mouse = Vector3.zero; pressed.Clear();
                 multiTouchEnabled = true;
             };
         }
@@ -45,16 +48,24 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetMouseButton(int button) => button == 0 && current.Length > 0 && current[0].phase != TouchPhase.Ended;
 
-        internal static void Enqueue(Vector2 screenPoint) { pending.Enqueue(screenPoint); }
+        internal static void Enqueue(params Vector2[] points) { pending.Enqueue(points); }
 
-        /// <summary>Start of a frame: a touch that began last frame ends (OnMouseUp to the objects that got
-        /// OnMouseDown); an ended touch goes away; then the next queued tap begins (OnMouseDown to the objects
-        /// whose colliders the main camera's ray meets, nearest 3D and nearest 2D, as Unity's mouse events).</summary>
+        /// <summary>Start of a frame: a touch under way moves to its next point, or ends after its last (OnMouseUp
+        /// to the objects that got OnMouseDown); an ended touch goes away; then the next queued touch begins
+        /// (OnMouseDown to the objects whose colliders the main camera's ray meets, nearest 3D and nearest 2D,
+        /// as Unity's mouse events).</summary>
         static void Step()
         {
             down = up = false;
-            if (current.Length > 0 && current[0].phase == TouchPhase.Began)
+            if (gesture != null && ++step < gesture.Length)
             {
+                mouse = gesture[step];
+                current = new[] { new Touch { fingerId = 0, position = gesture[step], phase = TouchPhase.Moved } };
+                return;
+            }
+            if (gesture != null)
+            {
+                gesture = null;
                 current = new[] { new Touch { fingerId = 0, position = current[0].position, phase = TouchPhase.Ended } };
                 up = true;
                 var targets = pressed.ToArray();
@@ -65,7 +76,9 @@ namespace UnityEngine
             }
             current = new Touch[0];
             if (pending.Count == 0) return;
-            Vector2 p = pending.Dequeue();
+            gesture = pending.Dequeue();
+            step = 0;
+            Vector2 p = gesture[0];
             mouse = p;
             current = new[] { new Touch { fingerId = 0, position = p, phase = TouchPhase.Began } };
             down = true;
@@ -80,8 +93,8 @@ namespace UnityEngine
 
     public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, Layout = 8 }
 
-    /// <summary>The IMGUI event: MouseDown in a tap's first frame, MouseUp in its second, else Layout;
-    /// mousePosition has y growing downward.</summary>
+    /// <summary>The IMGUI event: MouseDown in a touch's first frame, MouseDrag while it moves, MouseUp when it
+    /// ends, else Layout; mousePosition has y growing downward.</summary>
     public sealed class Event
     {
         public EventType type { get; set; }
@@ -93,6 +106,7 @@ namespace UnityEngine
                 var e = new Event { type = EventType.Layout, mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) };
                 if (Input.GetMouseButtonDown(0)) e.type = EventType.MouseDown;
                 else if (Input.GetMouseButtonUp(0)) e.type = EventType.MouseUp;
+                else if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Moved) e.type = EventType.MouseDrag;
                 return e;
             }
         }
@@ -114,6 +128,15 @@ namespace UnityEngine
             if ((Object)c != null && c.enabled) p = c.bounds.center;
             else if ((Object)c2 != null && c2.enabled) p = c2.bounds.center;
             Tap((Vector2)Camera.main.WorldToScreenPoint(p));
+        }
+
+        /// <summary>A drag from one screen point to another: the touch begins at `from`, moves there in `steps`
+        /// frames, then ends.</summary>
+        public static void Drag(Vector2 from, Vector2 to, int steps = 5)
+        {
+            var points = new Vector2[steps + 1];
+            for (int i = 0; i <= steps; i++) points[i] = from + (to - from) * ((float)i / steps);
+            Input.Enqueue(points);
         }
     }
 }
