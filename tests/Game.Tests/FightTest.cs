@@ -1,6 +1,7 @@
 // J10-J13, J15: playing a fight (service, throwing away, the universal dish, the story segment, pause).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -124,6 +125,57 @@ public class FightTest
         Assert.Equal(0, bowl.GetCurStatus().stateId);
         Assert.Equal(gold, MissionComponent.Instance.CurGold);   // nothing was sold
         Assert.Empty(errors);
+    }
+
+    // J11 + J16 (Bad): a fire pot (kitchen 113: 5 s to cook, burns 8 s after it is done). On mission 1002, whose fail
+    // types include Bad, the burnt pot opens ReLiveWin for the Bad cause and the fight pauses; paying the revive
+    // (10 diamonds) applies the Bad revive (KitchenControl.ReLiveBad): the burnt dish is done again, so on a Bad
+    // mission a burnt pot never stays to be thrown away. On endless mission 1003, which lists no fail type, the pot
+    // stays burnt and a double tap sends it to the trash can: the pot is empty again.
+    [Fact]
+    public void BurntPotGoesToTheTrashAndABadMissionOffersARevive()
+    {
+        var errors = FightWorld.Exceptions();
+        FightWorld.EnterMission(1002, () => { ReLiveHighlight(); HuoGuo(); }, ("itemnumkey_1002", 15));
+        var pot = Burn();
+        Assert.True(WindowMgr.Instance.HasShow("ReLiveWin"));
+        Assert.Equal(ReLiveType.Bad, MissionComponent.Instance.reliveType);
+        const string ReLive = FightWorld.UI + "/PopPanel/ReLiveWin/";
+        Assert.True(Engine.Lookup(ReLive + "objReliveContent/GameObject/objBad").activeSelf);
+        Assert.True(GamePlay.Instance.isPause);
+        TestWorld.Tap(ReLive + "btnFailTip");
+        TestWorld.Tap(ReLive + "objReliveContent/objLayut/btnOk");
+        TestWorld.Seconds(0.5f);
+        Assert.False(WindowMgr.Instance.HasShow("ReLiveWin") || GamePlay.Instance.isPause);
+        Assert.Equal(5, ItemComponent.Instance.Got);
+        Assert.Equal(StateType.Complate, pot.GetCurStatus().stateType);
+        Assert.Empty(errors);
+
+        errors = FightWorld.Exceptions();
+        FightWorld.EnterMission(1003, HuoGuo);
+        pot = Burn();
+        Assert.False(WindowMgr.Instance.HasShow("ReLiveWin"));
+        FightWorld.DoubleTap("HuoGuo");
+        TestWorld.Seconds(0.5f);   // the burnt dish flies to the trash can
+        var thrown = Engine.Roots().Single(r => r.name == "3");   // the flying copy, named by the burnt state
+        Assert.Equal(Engine.Lookup("Lajitong").transform.position, thrown.transform.position);
+        Assert.False(thrown.activeSelf);
+        Assert.Equal(StateType.FirstStatus, pot.GetCurStatus().stateType);
+        Assert.False(WindowMgr.Instance.HasShow("ReLiveWin"));
+        Assert.Empty(errors);
+    }
+
+    static void HuoGuo() => FightWorld.FirePot("HuoGuo", 113, new Vector3(3.5f, -0.5f, 0));
+
+    // Puts food 113 in the fire pot and waits until it has burnt; returns the pot.
+    static KitchenControl Burn()
+    {
+        var pot = Engine.Lookup("HuoGuo").GetComponent<KitchenControl>();
+        FightWorld.TapWorld("HuoGuoFood");
+        Assert.Equal(StateType.Make, pot.GetCurStatus().stateType);
+        TestWorld.Until(() => pot.GetCurStatus().stateType == StateType.Bad, 16);
+        TestWorld.Frames(2);
+        return pot;
     }
 
     // ReLiveWin's hole mask highlights the failure point and the fail icon with its two-circle material.

@@ -80,8 +80,10 @@ public static class FightWorld
         Engine.Lookup(List).GetComponent<ScrollRect>().content.localPosition = new Vector3(0, (mission - 1001) * 100f, 0);
         TestWorld.Frames(2);
         TestWorld.Tap(List + "/m_Content/m_Content/MissionCell(Clone)/button");
-        TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionDataWin"));
-        TestWorld.Tap(UI + "/PopPanel/MissionDataWin/animObj/btnStart");
+        // the last mission of a chapter is endless: its data window is EndLessMissionDataWin
+        string dataWin = Singleton<ChapterConfigHepler>.Instance.GetMission(1, mission).end ? "EndLessMissionDataWin" : "MissionDataWin";
+        TestWorld.Until(() => WindowMgr.Instance.HasShow(dataWin));
+        TestWorld.Tap(UI + "/PopPanel/" + dataWin + "/animObj/btnStart");
         PastTarget();
     }
 
@@ -204,6 +206,33 @@ public static class FightWorld
         k.targetControl = new List<KitchenControl>();
         all.Add(go);
         return k;
+    }
+
+    /// <summary>A FirePot "{name}" cooking kitchen k (states 0 empty, 1 cooking, 2 done, 3 burnt -> 0) with its make and burn
+    /// rings ("Time": MakeProgress), and a Food station "{name}Food" of kitchen k that feeds it; both active.</summary>
+    public static KitchenControl FirePot(string name, int k, Vector3 pos)
+    {
+        var all = new List<GameObject>();
+        var pot = Station(name, ControlType.FirePot, k, pos, all);
+        pot.status.AddRange(new[] {
+            new ControlStatus { stateId = 0, stateType = StateType.FirstStatus },
+            new ControlStatus { stateId = 1, needId = k, stateType = StateType.Make, nextStatus = 2 },
+            new ControlStatus { stateId = 2, needId = k, stateType = StateType.Complate, nextStatus = 3 },
+            new ControlStatus { stateId = 3, needId = k, stateType = StateType.Bad, nextStatus = 0 } });
+        var time = new GameObject("Time");
+        time.transform.SetParent(pot.transform, false);
+        foreach (var ring in new[] { "badGress", "makeGress", "makeVariantGress", "safeTip" })
+        {
+            var r = new GameObject(ring);
+            r.transform.SetParent(time.transform, false);
+            var m = new GameObject("material");
+            m.transform.SetParent(r.transform, false);
+            m.AddComponent<SpriteRenderer>();
+        }
+        time.AddComponent<MakeProgress>();
+        Station(name + "Food", ControlType.Food, k, pos + new Vector3(0, -2.5f, 0), all).targetControl.Add(pot);
+        foreach (var go in all) go.SetActive(true);
+        return pot;
     }
 
     // A bowl's states: 0 empty; for a two-food dish, 1 holding its last food; then the complete dish, whose
