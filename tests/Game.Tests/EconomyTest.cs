@@ -11,13 +11,6 @@ public class EconomyTest
     const string Days = Pop + "SignWin/animObj/GameObject/btnSign";
     const string Store = Pop + "StoreWin/animObj", Rows = Store + "/ZScrollView/viewport/content";
 
-    static List<string> Exceptions()
-    {
-        var list = new List<string>();
-        Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception) list.Add(msg + trace); };
-        return list;
-    }
-
     // A returning player (mission 1001 passed) whose entry chain opens nothing, plus the given keys;
     // today's daily tasks include 103 (watch an ad). The content is authored once the world is fresh.
     static void EnterMap(Action author, params (string key, object value)[] more)
@@ -33,7 +26,6 @@ public class EconomyTest
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MainWin") && !WindowMgr.Instance.HasShow("LoadingWin"));
     }
 
-    static string Alert() => Engine.Lookup(TestWorld.UI + "/TipPanel/AlertTip/txtAlertDes")?.GetComponent<Text>().text;
     static string Tip() => Engine.Lookup(Pop + "TipWin/animObj/objItemList/objItem1/txtDes").GetComponent<Text>().text;
 
     // A window prefab whose animObj/ZScrollView lists cells of type T, top to bottom, all in view.
@@ -113,38 +105,35 @@ public class EconomyTest
         TestWorld.Frames(2);
     }
 
-    static bool Shown(string path) => Engine.Lookup(path)?.activeInHierarchy == true;
-    static string Text(string path) => Engine.Lookup(path).GetComponent<Text>().text;
-
     [Fact]
     public void KitchenUpgradeChargesGoldAndDiamondsAndRaisesTheLevel()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap(AuthorUpgradeRoute, ("alreadyenterlevel_1001", 1), ("itemnumkey_1001", 100), ("itemnumkey_1002", 2),
             ("maintaskrecevedkey_1", 1));
         OpenKitchens();
         Row(Kitchens, 0); Row(Kitchens, 1); Row(Kitchens, 2);
-        Assert.Equal(("50", "0"), (Text(Kitchens + "/row0/objCost/txtGold"), Text(Kitchens + "/row0/objCost/txtDiamonds")));
-        Assert.True(Shown(Kitchens + "/row0/objRecommend"));
-        Assert.True(Shown(Kitchens + "/row2/imgLock"));                // 113 opens with mission 1002
+        Assert.Equal(("50", "0"), (TestWorld.Text(Kitchens + "/row0/objCost/txtGold"), TestWorld.Text(Kitchens + "/row0/objCost/txtDiamonds")));
+        Assert.True(TestWorld.Shown(Kitchens + "/row0/objRecommend"));
+        Assert.True(TestWorld.Shown(Kitchens + "/row2/imgLock"));                // 113 opens with mission 1002
 
         TestWorld.Tap(Kitchens + "/row0/imgIcon");                       // 111 at level 1
         TestWorld.Until(() => WindowMgr.Instance.HasShow("UpGradeTipsWin"));
         TestWorld.Frames(2);
         const string Price = Tips + "/objttribute/objUpGradeDes(Clone)/objNextLevel";
-        Assert.Equal(("售价升高", "10", "15"), (Text(Price + "/txtDes"), Text(Price + "/GameObject/txtCurValue"), Text(Price + "/GameObject/txtNextValue")));
-        Assert.Equal(("50", "0"), (Text(Tips + "/btnOk/txtCostNum"), Text(Tips + "/btnOk/txtCostDiamondsNum")));
+        Assert.Equal(("售价升高", "10", "15"), (TestWorld.Text(Price + "/txtDes"), TestWorld.Text(Price + "/GameObject/txtCurValue"), TestWorld.Text(Price + "/GameObject/txtNextValue")));
+        Assert.Equal(("50", "0"), (TestWorld.Text(Tips + "/btnOk/txtCostNum"), TestWorld.Text(Tips + "/btnOk/txtCostDiamondsNum")));
         TestWorld.Tap(Tips + "/btnOk");
         Assert.Equal((50, 2), (ItemComponent.Instance.Gold, ItemComponent.Instance.Got));
         Assert.Equal(2, DataUtils.GetIntData("kitchen_1_111", 1));
         Assert.Equal(50, DataUtils.GetIntData("maintasknumkey_4", 0));   // task 12: gold spent on upgrades
-        Assert.Equal("<color=#FEAF3F>Burger</color>升到<color=#FCEC53>2级</color>了", Alert());
+        Assert.Equal("<color=#FEAF3F>Burger</color>升到<color=#FCEC53>2级</color>了", TestWorld.Alert());
         TestWorld.Seconds(3);
         Assert.False(WindowMgr.Instance.HasShow("UpGradeTipsWin"));
-        Assert.Equal(("150", "5"), (Text(Kitchens + "/row0/objCost/txtGold"), Text(Kitchens + "/row0/objCost/txtDiamonds")));
-        Assert.True(Shown(Kitchens + "/row0/imgGrade2"));
-        Assert.True(Shown(Kitchens + "/row1/objRecommend"));             // now the lowest level
-        Assert.False(Shown(Kitchens + "/row0/objRecommend"));
+        Assert.Equal(("150", "5"), (TestWorld.Text(Kitchens + "/row0/objCost/txtGold"), TestWorld.Text(Kitchens + "/row0/objCost/txtDiamonds")));
+        Assert.True(TestWorld.Shown(Kitchens + "/row0/imgGrade2"));
+        Assert.True(TestWorld.Shown(Kitchens + "/row1/objRecommend"));             // now the lowest level
+        Assert.False(TestWorld.Shown(Kitchens + "/row0/objRecommend"));
 
         System.Threading.Thread.Sleep(600);                              // alerts are half a second apart
         TestWorld.Tap(Kitchens + "/row1/imgIcon");                       // 112: 80 gold, 2 diamonds
@@ -152,7 +141,7 @@ public class EconomyTest
         TestWorld.Frames(2);
         TestWorld.Tap(Tips + "/btnOk");
         Assert.True(WindowMgr.Instance.HasShow("StoreWin"));
-        Assert.Equal("铜币不足，请先兑换铜币", Alert());
+        Assert.Equal("铜币不足，请先兑换铜币", TestWorld.Alert());
         TestWorld.Tap(Pop + "StoreWin/animObj/btnClose");
         TestWorld.Seconds(1);
         TestWorld.Tap(Kitchens + "/row0/imgIcon");                       // 111 at level 2: 5 diamonds
@@ -168,7 +157,7 @@ public class EconomyTest
     [Fact]
     public void EnergyRegeneratesAndIsBoughtOrWatchedFor()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         // Saved 15 min less 8 s ago: two 5-minute points came while the game was closed, the third comes 8 s in.
         var saved = Convert.ToDateTime(DateTime.Now.AddMinutes(-15).AddSeconds(8).ToString());
         EnterMap(() =>
@@ -180,7 +169,7 @@ public class EconomyTest
         const string Bar = Pop + "UpGradeWin/CurrencyMenu";
         Assert.Equal(22, ItemComponent.Instance.Energy);
         Assert.Equal(saved.AddMinutes(10).ToString(), DataUtils.GetStringData("energyUpdateKey"));
-        Assert.Equal("22", Text(Bar + "/PhysicalStrength/strengthNum"));
+        Assert.Equal("22", TestWorld.Text(Bar + "/PhysicalStrength/strengthNum"));
         for (var end = DateTime.Now.AddSeconds(15); ItemComponent.Instance.Energy == 22 && DateTime.Now < end; System.Threading.Thread.Sleep(50))
             TestWorld.Frames(1);
         TestWorld.Frames(10);                                            // one point, then the next interval
@@ -191,7 +180,7 @@ public class EconomyTest
         TestWorld.Tap(Bar + "/PhysicalStrength");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("GetPhysicalStrengthWin"));
         TestWorld.Frames(2);
-        Assert.Equal(("每5分钟恢复一点体力", "20"), (Text(Refill + "/txtDes"), Text(Refill + "/btnSop/txtCost")));
+        Assert.Equal(("每5分钟恢复一点体力", "20"), (TestWorld.Text(Refill + "/txtDes"), TestWorld.Text(Refill + "/btnSop/txtCost")));
         TestWorld.Tap(Refill + "/btnAdd");                               // an ad: 5 points
         TestWorld.Frames(2);
         Assert.Equal(28, ItemComponent.Instance.Energy);
@@ -200,7 +189,7 @@ public class EconomyTest
         Assert.Equal((30, 5), (ItemComponent.Instance.Energy, ItemComponent.Instance.Got));
         Assert.Equal(30, DataUtils.GetIntData("itemnumkey_1003", 0));
         Assert.Equal("", DataUtils.GetStringData("energyUpdateKey"));
-        Assert.Equal("体力值已满", Alert());
+        Assert.Equal("体力值已满", TestWorld.Alert());
         TestWorld.Seconds(1);
         Assert.False(WindowMgr.Instance.HasShow("GetPhysicalStrengthWin"));
         Assert.Empty(errors);
@@ -228,7 +217,7 @@ public class EconomyTest
     [Fact]
     public void StoreSellsGoldAndUnlockedItemsForDiamondsOrAnAd()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap(() =>
         {
             var win = AuthorList<StoreCell>("StoreWin");
@@ -263,15 +252,15 @@ public class EconomyTest
         Assert.Equal(1, DataUtils.GetIntData("itemnumkey_2", 0));
         TestWorld.Tap(Row(Rows, 1) + "/btnShop");                      // item 5 opens at mission 2001
         Assert.Equal(0, ItemComponent.Instance.GetItemNum(5));
-        Assert.StartsWith("请前往", Alert());
-        Assert.EndsWith("解锁第1关", Alert());
+        Assert.StartsWith("请前往", TestWorld.Alert());
+        Assert.EndsWith("解锁第1关", TestWorld.Alert());
         Assert.Empty(errors);
     }
 
     [Fact]
     public void FreeDiamondsForAWatchedAd()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap(null);
         TestWorld.Seconds(5);
         TestWorld.Tap(Main + "/GameObject/btnReceive");
@@ -287,14 +276,14 @@ public class EconomyTest
         TestWorld.Tap(Main + "/GameObject/btnReceive");
         TestWorld.Frames(2);
         Assert.Equal(20, ItemComponent.Instance.Got);
-        Assert.Equal("广告加载失败", Alert());
+        Assert.Equal("广告加载失败", TestWorld.Alert());
         Assert.Empty(errors);
     }
 
     [Fact]
     public void SignInGrantsTodaysReward()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap(() => AddClip(Engine.CreatePrefab("SignWin"), "signCloseAni", "OnCloseAni"), ("lastsigndayKey", 1), ("lastsigntimeKey", DateTime.Now.AddDays(-1).ToString()));
         TestWorld.Until(() => WindowMgr.Instance.HasShow("SignWin"));
         TestWorld.Tap(Days + "2");                                      // today: 5 diamonds
@@ -304,11 +293,11 @@ public class EconomyTest
         Assert.Equal("x5", Tip());
         TestWorld.Tap(Days + "2");                                      // signed: nothing more
         Assert.Equal(5, ItemComponent.Instance.Got);
-        Assert.Equal(StringConfMgr.Instance.GetLanguage(10550), Alert());
+        Assert.Equal(StringConfMgr.Instance.GetLanguage(10550), TestWorld.Alert());
         System.Threading.Thread.Sleep(600);                              // alerts are half a second apart
         TestWorld.Tap(Days + "3");                                      // tomorrow's
         Assert.Equal(0, ItemComponent.Instance.GetItemNum(2));
-        Assert.Equal(StringConfMgr.Instance.GetLanguage(10551), Alert());
+        Assert.Equal(StringConfMgr.Instance.GetLanguage(10551), TestWorld.Alert());
         TestWorld.Tap(Pop + "SignWin/animObj/btnClose");
         Assert.True(WindowMgr.Instance.HasShow("SignWin"));             // until the close clip ends
         TestWorld.Seconds(1.5f);
@@ -327,7 +316,7 @@ public class EconomyTest
     [Fact]
     public void TurntableSpinsFreeOnceADayThenForAnAd()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap(() => AddClip(Engine.CreatePrefab("TurnTableWin"), "turnTableCloseAni", "OnCloseWin"), ("chapterstarkey_1_1002", 3), ("missiongif_1002", 1));
         TestWorld.Until(() => WindowMgr.Instance.HasShow("TurnTableWin"));
         const string Wheel = Pop + "TurnTableWin/animObj";
@@ -344,7 +333,7 @@ public class EconomyTest
         TestWorld.Tap(Wheel + "/btnAd");
         TestWorld.Seconds(4.2f);
         Assert.Equal(100, ItemComponent.Instance.Gold);
-        Assert.Equal("广告加载失败", Alert());
+        Assert.Equal("广告加载失败", TestWorld.Alert());
         SDKInterfaceAndroid.RewardFails = false;
         TestWorld.Seconds(1);
         NextSpinIsGold();

@@ -82,7 +82,7 @@ public class FightEndTest
         FightWorld.Author();
         FightWorld.AuthorMap();
         author();
-        TestWorld.Until(() => Active(TestWorld.Enter));
+        TestWorld.Until(() => TestWorld.Shown(TestWorld.Enter));
         TestWorld.Tap(TestWorld.Enter);
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MainWin") && !WindowMgr.Instance.HasShow("LoadingWin"));
     }
@@ -98,13 +98,11 @@ public class FightEndTest
         content.localPosition = new Vector3(0, slot * 100f, 0);
         TestWorld.Frames(2);
         TestWorld.Tap(Pop + "MissionWin/animObj/ZScrollView/m_Content/m_Content/MissionCell(Clone)/button");
-        TestWorld.Until(() => Active(Pop + dataWin + "/animObj/btnStart"));
+        TestWorld.Until(() => TestWorld.Shown(Pop + dataWin + "/animObj/btnStart"));
         TestWorld.Tap(Pop + dataWin + "/animObj/btnStart");
         FightWorld.PastTarget();
     }
 
-    static string Text(string path) => Engine.Lookup(path).GetComponent<Text>().text;
-    static bool Active(string path) => Engine.Lookup(path)?.activeInHierarchy == true;
 
     // J16 on mission 1001 (3 guests, no fail types): nobody is served, so when the last guest has left with 0
     // stars ReLiveWin offers a revive for global[1007] = 10 diamonds; paying gives a new budget of
@@ -113,21 +111,21 @@ public class FightEndTest
     [Fact]
     public void RunningOutOfGuestsOffersARevive()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.EnterFight(("itemnumkey_1002", 15));
-        TestWorld.Until(() => Active(ReLive + "btnClose"), 200);
-        Assert.Equal("15", Text(ReLive + "txtGot"));
-        Assert.False(Active(ReLive + "objLayut/btnAd"));
+        TestWorld.Until(() => TestWorld.Shown(ReLive + "btnClose"), 200);
+        Assert.Equal("15", TestWorld.Text(ReLive + "txtGot"));
+        Assert.False(TestWorld.Shown(ReLive + "objLayut/btnAd"));
         TestWorld.Tap(ReLive + "objLayut/btnOk");
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("ReLiveWin"), 1);
         Assert.Equal(5, ItemComponent.Instance.Got);
         TestWorld.Frames(2);
         Assert.Equal(4, MissionComponent.Instance.CurLimitNum.Value);   // 5, one guest already came in
-        TestWorld.Until(() => Active(ReLive + "btnClose"), 300);
+        TestWorld.Until(() => TestWorld.Shown(ReLive + "btnClose"), 300);
         TestWorld.Tap(ReLive + "btnClose");
-        TestWorld.Until(() => Active(EndWin + "animObj"));
-        Assert.True(Active(EndWin + "animObj/objFail"));
-        Assert.False(Active(EndWin + "animObj/objWin"));
+        TestWorld.Until(() => TestWorld.Shown(EndWin + "animObj"));
+        Assert.True(TestWorld.Shown(EndWin + "animObj/objFail"));
+        Assert.False(TestWorld.Shown(EndWin + "animObj/objWin"));
         Assert.Equal(0, ItemComponent.Instance.Gold);
         Assert.False(DataUtils.HasKey("chapterstarkey_1_1001"));
         Assert.Empty(errors);
@@ -141,7 +139,7 @@ public class FightEndTest
     [Fact]
     public void WinningPaysTheRewardsAndTheGiftsThenShowsTheNextMission()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.Enter(("firstplay", 1), ("plotschedulekey_1", 1), ("yuyue", 1), ("guidekey_7", 1));
         AuthorFightEndWin();
         AuthorGiftWin();
@@ -149,19 +147,19 @@ public class FightEndTest
         int energy = ItemComponent.Instance.Energy, item2 = ItemComponent.Instance.GetItemNum(2);
         for (int dish = 0; dish < 4; dish++) FightWorld.Serve();
         int gold = MissionComponent.Instance.CurGold;
-        TestWorld.Until(() => Active(EndWin + "animObj/objWin/getGot/objGot3"), 20);
+        TestWorld.Until(() => TestWorld.Shown(EndWin + "animObj/objWin/getGot/objGot3"), 20);
         Assert.Equal(3, DataUtils.GetIntData("chapterstarkey_1_1001", 0));
         Assert.Equal(20 + 10, ItemComponent.Instance.Got);
         Assert.Equal(gold + 200, ItemComponent.Instance.Gold);
         Assert.Equal(energy + 1, ItemComponent.Instance.Energy);
-        Assert.Equal("20", Text(EndWin + "animObj/objWin/objGotAndGold/objGot/txtWinGot"));
-        Assert.False(Active(EndWin + "animObj/objWin/btnDouble"));   // 1001 is in global[1026]
+        Assert.Equal("20", TestWorld.Text(EndWin + "animObj/objWin/objGotAndGold/objGot/txtWinGot"));
+        Assert.False(TestWorld.Shown(EndWin + "animObj/objWin/btnDouble"));   // 1001 is in global[1026]
         TestWorld.Tap(EndWin + "animObj/objWin/btnNext");
-        TestWorld.Until(() => Active(Pop + "TipWin/Image"), 10);
-        Assert.Equal("3/3", Text(EndWin + "objChapterGift/txtStar"));
+        TestWorld.Until(() => TestWorld.Shown(Pop + "TipWin/Image"), 10);
+        Assert.Equal("3/3", TestWorld.Text(EndWin + "objChapterGift/txtStar"));
         TestWorld.Tap(Pop + "TipWin/Image");
-        TestWorld.Until(() => Active(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen"), 15);
-        Assert.False(Active(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen/objAd"));
+        TestWorld.Until(() => TestWorld.Shown(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen"), 15);
+        Assert.False(TestWorld.Shown(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen/objAd"));
         TestWorld.Tap(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen");
         Assert.Equal(gold + 200 + 100, ItemComponent.Instance.Gold);
         Assert.Equal(item2 + 1, ItemComponent.Instance.GetItemNum(2));
@@ -180,7 +178,7 @@ public class FightEndTest
     [Fact]
     public void EndlessRunSavesTheRecordAndFlagsTheGift()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterFromMap(2, "EndLessMissionDataWin", () => { AuthorBatter("EndLessFightEndWin"); AuthorGiftWin(); },
             ("chapterstarkey_1_1002", 1), ("missiongif_1002", 1), ("firstgift", "1"));
         Assert.Equal(1003, MissionComponent.Instance.SelectMission);
@@ -190,16 +188,16 @@ public class FightEndTest
         int gold = ItemComponent.Instance.Gold;
         TestWorld.Until(() => MissionComponent.Instance.CurLimitNum.Value == 0, 60);
         Assert.InRange(Time.time - start, 45 + dishes - 1, 45 + dishes + 1);   // 45 s plus a second per dish
-        TestWorld.Until(() => Active(Pop + "EndLessFightEndWin/animObj/btnNext"), 5);
+        TestWorld.Until(() => TestWorld.Shown(Pop + "EndLessFightEndWin/animObj/btnNext"), 5);
         Assert.Equal(gold + MissionComponent.Instance.CurGold, ItemComponent.Instance.Gold);
         Assert.False(DataUtils.HasKey("chapterstarkey_1_1003"));
         int target = MissionComponent.Instance.CurTargetNum.Value;
         Assert.Equal(target, DataUtils.GetIntData("endlesstargetrecord_1003", 0));
-        Assert.Equal(target.ToString(), Text(Pop + "EndLessFightEndWin/animObj/txtCurTargetNum"));
-        Assert.Equal("0", Text(Pop + "EndLessFightEndWin/animObj/txtRecordTarget"));
+        Assert.Equal(target.ToString(), TestWorld.Text(Pop + "EndLessFightEndWin/animObj/txtCurTargetNum"));
+        Assert.Equal("0", TestWorld.Text(Pop + "EndLessFightEndWin/animObj/txtRecordTarget"));
         TestWorld.Tap(Pop + "EndLessFightEndWin/animObj/btnNext");
-        TestWorld.Until(() => Active(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen"), 15);
-        Assert.False(Active(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen/objAd"));
+        TestWorld.Until(() => TestWorld.Shown(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen"), 15);
+        Assert.False(TestWorld.Shown(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen/objAd"));
         TestWorld.Tap(TestWorld.UI + "/MainPanel/GiftWin/Lock/btnOpen");
         Assert.Equal(1, DataUtils.GetIntData("missiongif_1003", 0));
         Assert.Empty(errors);
@@ -213,40 +211,40 @@ public class FightEndTest
     [Fact]
     public void AngryGuestsAndTimeOutOfferRevivesAndTheLossScreenReplays()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterFromMap(1, "MissionDataWin", () =>
         {
             AuthorBatter("FightEndWin");
             Engine.CreatePrefab("ReLiveWin").AddComponent<HoleImage>().dbCircleMT = Resources.Load<Material>("DBCircleHole");
         }, ("itemnumkey_1002", 5));
         Assert.Equal(1002, MissionComponent.Instance.SelectMission);
-        TestWorld.Until(() => Active(Pop + "ReLiveWin/btnFailTip"), 60);
+        TestWorld.Until(() => TestWorld.Shown(Pop + "ReLiveWin/btnFailTip"), 60);
         Assert.Equal(ReLiveType.Angry, MissionComponent.Instance.reliveType);
-        Assert.False(Active(ReLive + "btnClose"));
+        Assert.False(TestWorld.Shown(ReLive + "btnClose"));
         TestWorld.Tap(Pop + "ReLiveWin/btnFailTip");
         TestWorld.Tap(ReLive + "objLayut/btnOk");
-        TestWorld.Until(() => Active(Pop + "FreeGetGotWin/animObj/btnClose"), 2);
+        TestWorld.Until(() => TestWorld.Shown(Pop + "FreeGetGotWin/animObj/btnClose"), 2);
         Assert.Equal(5, ItemComponent.Instance.Got);
         TestWorld.Tap(Pop + "FreeGetGotWin/animObj/btnClose");
-        TestWorld.Until(() => Active(ReLive + "objLayut/btnAd"), 2);
+        TestWorld.Until(() => TestWorld.Shown(ReLive + "objLayut/btnAd"), 2);
         TestWorld.Tap(ReLive + "objLayut/btnAd");
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("ReLiveWin"), 2);
         Assert.Equal(5, ItemComponent.Instance.Got);
-        Func<bool> timeUp = () => MissionComponent.Instance.reliveType == ReLiveType.Time && Active(ReLive + "btnClose");
+        Func<bool> timeUp = () => MissionComponent.Instance.reliveType == ReLiveType.Time && TestWorld.Shown(ReLive + "btnClose");
         while (!timeUp())   // later guests get angry too: revive each by an ad
         {
-            TestWorld.Until(() => timeUp() || Active(Pop + "ReLiveWin/btnFailTip"), 70);
+            TestWorld.Until(() => timeUp() || TestWorld.Shown(Pop + "ReLiveWin/btnFailTip"), 70);
             if (timeUp()) break;
             TestWorld.Tap(Pop + "ReLiveWin/btnFailTip");
             TestWorld.Tap(ReLive + "objLayut/btnAd");
             TestWorld.Until(() => !WindowMgr.Instance.HasShow("ReLiveWin"), 2);
         }
         TestWorld.Tap(ReLive + "btnClose");
-        TestWorld.Until(() => Active(EndWin + "animObj/objFail/btnUp"), 5);
+        TestWorld.Until(() => TestWorld.Shown(EndWin + "animObj/objFail/btnUp"), 5);
         TestWorld.Tap(EndWin + "animObj/objFail/btnUp");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("UpGradeWin"), 2);
         TestWorld.Tap(Pop + "UpGradeWin/animObj/btnClose");
-        TestWorld.Until(() => Active(EndWin + "animObj/objFail/btnRePlay"), 2);
+        TestWorld.Until(() => TestWorld.Shown(EndWin + "animObj/objFail/btnRePlay"), 2);
         int energy = ItemComponent.Instance.Energy;
         TestWorld.Tap(EndWin + "animObj/objFail/btnRePlay");
         FightWorld.PastTarget();
@@ -262,19 +260,19 @@ public class FightEndTest
     [Fact]
     public void DoubleOnTheWinScreenPaysTheGoldAgainForAnAd()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterFromMap(1, "MissionDataWin", () => AuthorBatter("FightEndWin"));
         while (MissionComponent.Instance.CurLimitNum.Value > 5) FightWorld.Serve();
-        TestWorld.Until(() => Active(EndWin + "animObj/objWin/btnNext"), 15);
+        TestWorld.Until(() => TestWorld.Shown(EndWin + "animObj/objWin/btnNext"), 15);
         int won = MissionComponent.Instance.CurGold, gold = ItemComponent.Instance.Gold;
         Assert.True(won >= 500, "won " + won);
         Assert.Equal(1, DataUtils.GetIntData(MissionComponent.TodayLookAdGetDoubleTimes, 0));
-        Assert.True(Active(EndWin + "animObj/objWin/btnDouble"));
+        Assert.True(TestWorld.Shown(EndWin + "animObj/objWin/btnDouble"));
         TestWorld.Tap(EndWin + "animObj/objWin/btnDouble");
-        TestWorld.Until(() => !Active(EndWin + "animObj/objWin/btnDouble"), 2);
+        TestWorld.Until(() => !TestWorld.Shown(EndWin + "animObj/objWin/btnDouble"), 2);
         Assert.Equal(gold + won, ItemComponent.Instance.Gold);
         TestWorld.Seconds(1.1f);
-        Assert.Equal((2 * won).ToString(), Text(EndWin + "animObj/objWin/objGotAndGold/objGold/txtWinGold"));
+        Assert.Equal((2 * won).ToString(), TestWorld.Text(EndWin + "animObj/objWin/objGotAndGold/objGold/txtWinGold"));
         Assert.Empty(errors);
     }
 
@@ -285,21 +283,21 @@ public class FightEndTest
     public void ALaterGiftTakesAnAdAndAClosedOneComesBackOnTheNextLaunch()
     {
         const string Gift = TestWorld.UI + "/MainPanel/GiftWin/";
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         Launch(AuthorGiftWin, ("chapterstarkey_1_1002", 1), ("firstgift", "1"));
-        TestWorld.Until(() => Active(Gift + "Lock/btnOpen"), 5);
-        Assert.True(Active(Gift + "Lock/btnOpen/objAd"));
+        TestWorld.Until(() => TestWorld.Shown(Gift + "Lock/btnOpen"), 5);
+        Assert.True(TestWorld.Shown(Gift + "Lock/btnOpen/objAd"));
         int got = ItemComponent.Instance.Got;
         TestWorld.Seconds(3);   // AdManager drops reward ad requests in its first 5 s
         SDKInterfaceAndroid.RewardFails = true;
         TestWorld.Tap(Gift + "Lock/btnOpen");
         TestWorld.Frames(3);
-        Assert.Equal("广告加载失败", Text(TestWorld.UI + "/TipPanel/AlertTip/txtAlertDes"));
+        Assert.Equal("广告加载失败", TestWorld.Text(TestWorld.UI + "/TipPanel/AlertTip/txtAlertDes"));
         Assert.Equal(got, ItemComponent.Instance.Got);
         Assert.False(DataUtils.HasKey("missiongif_1002"));
         TestWorld.Tap(Gift + "Lock/btnClose");
-        TestWorld.Until(() => Active(FightWorld.ConfirmOk), 2);
-        Assert.Equal("Give up this gift?", Text(TestWorld.UI + "/TipPanel/ConfirmationPopUpWin/objAni/txtOkDes"));
+        TestWorld.Until(() => TestWorld.Shown(FightWorld.ConfirmOk), 2);
+        Assert.Equal("Give up this gift?", TestWorld.Text(TestWorld.UI + "/TipPanel/ConfirmationPopUpWin/objAni/txtOkDes"));
         Assert.True(WindowMgr.Instance.HasShow("GiftWin"));
         TestWorld.Tap(FightWorld.ConfirmOk);
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("GiftWin"), 2);
@@ -308,11 +306,11 @@ public class FightEndTest
 
         SDKInterfaceAndroid.RewardFails = false;
         FirstPlayTest.Relaunch(AuthorGiftWin);
-        TestWorld.Until(() => Active(Gift + "Lock/btnOpen"), 10);
-        Assert.True(Active(Gift + "Lock/btnOpen/objAd"));
+        TestWorld.Until(() => TestWorld.Shown(Gift + "Lock/btnOpen"), 10);
+        Assert.True(TestWorld.Shown(Gift + "Lock/btnOpen/objAd"));
         TestWorld.Seconds(3);
         TestWorld.Tap(Gift + "Lock/btnOpen");
-        TestWorld.Until(() => Active(Gift + "Opened"), 2);
+        TestWorld.Until(() => TestWorld.Shown(Gift + "Opened"), 2);
         Assert.Equal(got + 5, ItemComponent.Instance.Got);
         Assert.Equal(1, DataUtils.GetIntData("missiongif_1002", 0));
         Assert.Empty(errors);

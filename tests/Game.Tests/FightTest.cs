@@ -13,7 +13,6 @@ public class FightTest
     readonly ITestOutputHelper output;
     public FightTest(ITestOutputHelper output) { this.output = output; }
 
-    static string Text(string path) => Engine.Lookup(path).GetComponent<Text>().text;
 
     // J10: mission 1001 (4 dishes wanted, 3 guests, needs 1 and 2 = kitchens 111 and 112 at level 1: 10 and 12
     // gold). Every dish served pays its price plus combo gold (2 from the third dish in a row), counts toward
@@ -22,20 +21,20 @@ public class FightTest
     [Fact]
     public void ServingGuestsPaysGoldAndAdvancesTheTarget()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.EnterFight();
         int gold = ItemComponent.Instance.Gold, expected = 0;
         var price = new Dictionary<int, int> { [1] = 10, [2] = 12 };
         for (int dish = 1; dish <= 4; dish++)
         {
             int need = FightWorld.Serve();
-            int combo = int.Parse(Text(Hud + "txtBatter"));
+            int combo = int.Parse(TestWorld.Text(Hud + "txtBatter"));
             expected += price[need] + (combo >= 3 ? 2 : 0);
             Assert.Equal(expected, MissionComponent.Instance.CurGold);
             Assert.Equal(dish, MissionComponent.Instance.CurTargetNum.Value);
         }
-        Assert.Equal("4", Text(Hud + "txtGetNum"));
-        Assert.Equal("0", Text(Hud + "txtLimt"));
+        Assert.Equal("4", TestWorld.Text(Hud + "txtGetNum"));
+        Assert.Equal("0", TestWorld.Text(Hud + "txtLimt"));
         TestWorld.Until(() => DataUtils.GetIntData("chapterstarkey_1_1001", 0) > 0, 20);
         Assert.Equal(3, DataUtils.GetIntData("chapterstarkey_1_1001", 0));
         Assert.Equal(gold + expected + 200, ItemComponent.Instance.Gold);   // + chapter 1's 3-star gift (pack 101)
@@ -48,7 +47,7 @@ public class FightTest
     [Fact]
     public void StorySegmentPlaysBeforeService()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.Enter(("firstplay", 1));
         TestWorld.Until(() => Engine.Lookup(Dialog)?.activeInHierarchy == true);
         Assert.False(WindowMgr.Instance.HasShow("FightWin"));
@@ -58,7 +57,7 @@ public class FightTest
         Assert.Equal(1, DataUtils.GetIntData("plotschedulekey_1", 0));
         Assert.True(PlotComponent.Instance.RoleUnLock(2));
         Assert.Equal((10, 0), (MissionComponent.Instance.PlotGold, MissionComponent.Instance.CurGold));
-        TestWorld.Until(() => Text(Dialog + "/objRole/txtRole") == "Delicious! I will tell my crew.");
+        TestWorld.Until(() => TestWorld.Text(Dialog + "/objRole/txtRole") == "Delicious! I will tell my crew.");
         TestWorld.Tap(Dialog);
         FightWorld.PastTarget();
         Assert.True(WindowMgr.Instance.HasShow("FightWin"));
@@ -74,7 +73,7 @@ public class FightTest
     [Fact]
     public void UniversalDishServesAnOrder()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.EnterMission(1002, ItemStation, ("itemnumkey_1", 2));
         TestWorld.Until(() => FightWorld.Orders().Count > 0);
         FightWorld.TapWorld("WanNengCai");
@@ -104,7 +103,7 @@ public class FightTest
     [Fact]
     public void ThrowingAFinishedBowlAwayAsksForARevive()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.EnterMission(1002, ReLiveHighlight, ("itemnumkey_1002", 15));
         TestWorld.Until(() => FightWorld.Orders().Count > 0);
         int need = Unwanted();
@@ -135,7 +134,7 @@ public class FightTest
     [Fact]
     public void BurntPotGoesToTheTrashAndABadMissionOffersARevive()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.EnterMission(1002, () => { ReLiveHighlight(); HuoGuo(); }, ("itemnumkey_1002", 15));
         var pot = Burn();
         Assert.True(WindowMgr.Instance.HasShow("ReLiveWin"));
@@ -151,7 +150,7 @@ public class FightTest
         Assert.Equal(StateType.Complate, pot.GetCurStatus().stateType);
         Assert.Empty(errors);
 
-        errors = FightWorld.Exceptions();
+        errors = TestWorld.Exceptions();
         FightWorld.EnterMission(1003, HuoGuo);
         pot = Burn();
         Assert.False(WindowMgr.Instance.HasShow("ReLiveWin"));
@@ -199,19 +198,19 @@ public class FightTest
     [Fact]
     public void PauseResumeAndQuit()
     {
-        var errors = FightWorld.Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.EnterMission(1002, ("chapterstarkey_1_1002", 1));
         int gold = ItemComponent.Instance.Gold;
         FightWorld.Serve();
         TestWorld.Tap(FightWorld.Pause);
         Assert.True(WindowMgr.Instance.HasShow("PauseWin"));
-        string left = Text(Hud + "txtLimt");
+        string left = TestWorld.Text(Hud + "txtLimt");
         TestWorld.Seconds(3);
-        Assert.Equal(left, Text(Hud + "txtLimt"));
+        Assert.Equal(left, TestWorld.Text(Hud + "txtLimt"));
         TestWorld.Tap(FightWorld.UI + "/PopPanel/PauseWin/animObj/btnGoOn");
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("PauseWin"), 1);
         TestWorld.Seconds(3);
-        Assert.True(int.Parse(Text(Hud + "txtLimt")) <= int.Parse(left) - 2);
+        Assert.True(int.Parse(TestWorld.Text(Hud + "txtLimt")) <= int.Parse(left) - 2);
         TestWorld.Tap(FightWorld.Pause);
         TestWorld.Until(() => Engine.Lookup(FightWorld.UI + "/PopPanel/PauseWin")?.activeInHierarchy == true, 1);
         TestWorld.Tap(FightWorld.UI + "/PopPanel/PauseWin/animObj/btnExit");

@@ -157,14 +157,6 @@ public static class FightWorld
         TestWorld.Seconds(0.3f);
     }
 
-    /// <summary>Collects the "EXCEPTION" log lines from now on.</summary>
-    public static List<string> Exceptions()
-    {
-        var list = new List<string>();
-        Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception) list.Add(msg + "\n" + trace); };
-        return list;
-    }
-
     // ------------------------------------------------------------------ authored content
 
     static void BuildKitchens(int chapter)

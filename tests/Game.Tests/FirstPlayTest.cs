@@ -26,10 +26,6 @@ public class FirstPlayTest
         }
     }
 
-    static string Text(string path) => Engine.Lookup(path)?.GetComponent<Text>().text ?? "";
-
-    static bool Shown(string path) => Engine.Lookup(path)?.activeInHierarchy == true;
-
     /// <summary>Boots with the save, registers the authored content (the boot clears the registry), taps Enter;
     /// returns the exceptions the game logs from then on.</summary>
     static List<string> Enter(Action author, params (string, object)[] save)
@@ -38,7 +34,7 @@ public class FirstPlayTest
         author?.Invoke();
         var list = new List<string>();
         Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception) list.Add(msg); };
-        TestWorld.Until(() => Shown(TestWorld.Enter));
+        TestWorld.Until(() => TestWorld.Shown(TestWorld.Enter));
         TestWorld.Tap(TestWorld.Enter);
         return list;
     }
@@ -51,29 +47,29 @@ public class FirstPlayTest
     public void NewPlayerSkipsTheComicAndPlaysThePlot()
     {
         var errors = Enter(() => { AuthorComic(); FightWorld.Author(); });
-        TestWorld.Until(() => Shown(Comic + "/btnNext"));
+        TestWorld.Until(() => TestWorld.Shown(Comic + "/btnNext"));
         var ani = Engine.Lookup(Comic).GetComponent<Animation>();
         TestWorld.Tap(Comic + "/btnNext");
         Assert.InRange(ani["p1_ani"].normalizedTime, 0.18f, 0.3f);
         TestWorld.Until(() => ani["p2_ani"].enabled, 1);
         TestWorld.Tap(Comic + "/btnSkip");
-        TestWorld.Until(() => Shown(Confirm));
+        TestWorld.Until(() => TestWorld.Shown(Confirm));
         TestWorld.Tap(Confirm + "/btnOk");
         Assert.Equal(1, DataUtils.GetIntData("firstplay", 0));
         Assert.False(WindowMgr.Instance.HasShow("CartoonSimpleWin"));
         TestWorld.Until(() => WindowMgr.Instance.HasShow("PlotDialogWin"));
-        TestWorld.Until(() => Text(Dialog + "/objRole/txtRole") != "", 5);
+        TestWorld.Until(() => TestWorld.Text(Dialog + "/objRole/txtRole") != "", 5);
         TestWorld.Tap(Dialog);   // the whole line at once
-        Assert.Equal("Ahoy! I heard this is the best kitchen in town.", Text(Dialog + "/objRole/txtRole"));
+        Assert.Equal("Ahoy! I heard this is the best kitchen in town.", TestWorld.Text(Dialog + "/objRole/txtRole"));
         TestWorld.Tap(Dialog);   // the next line: the player's
         TestWorld.Tap(Dialog);
-        Assert.Equal("Then let me cook something for you!", Text(Dialog + "/objPlayer/txtPlayer"));
+        Assert.Equal("Then let me cook something for you!", TestWorld.Text(Dialog + "/objPlayer/txtPlayer"));
         TestWorld.Tap(Dialog);   // a food line: the dialog waits for the dish
         Assert.Equal(1, FightWorld.Serve());   // the plot's need 1, cooked at the stations
-        TestWorld.Until(() => Text(Dialog + "/objRole/txtRole").StartsWith("D"), 5);
+        TestWorld.Until(() => TestWorld.Text(Dialog + "/objRole/txtRole").StartsWith("D"), 5);
         Assert.Equal(1, DataUtils.GetIntData("plotschedulekey_1", 0));
         TestWorld.Tap(Dialog);
-        Assert.Equal("Delicious! I will tell my crew.", Text(Dialog + "/objRole/txtRole"));
+        Assert.Equal("Delicious! I will tell my crew.", TestWorld.Text(Dialog + "/objRole/txtRole"));
         TestWorld.Tap(Dialog);   // the end: the captain leaves, the mission's target shows
         FightWorld.PastTarget();
         Assert.False(WindowMgr.Instance.HasShow("PlotDialogWin"));
@@ -101,7 +97,7 @@ public class FirstPlayTest
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", save);
         Program.Boot();
         author?.Invoke();
-        TestWorld.Until(() => Shown(TestWorld.Enter));
+        TestWorld.Until(() => TestWorld.Shown(TestWorld.Enter));
         TestWorld.Tap(TestWorld.Enter);
     }
 
@@ -116,29 +112,29 @@ public class FirstPlayTest
             ClosingWin("SignWin", "signCloseAni", "OnCloseAni");
             ClosingWin("TurnTableWin", "turnTableCloseAni", "OnCloseWin");
         }, ("chapterstarkey_1_1001", 3), ("chapterstarkey_1_1002", 3), ("firstplay", 1), ("guidekey_7", 1));
-        TestWorld.Until(() => Shown(Pop + "TipWin/Image"));
-        Assert.True(Shown(Pop + "TipWin/animObj/imgYuYueTitle"));
+        TestWorld.Until(() => TestWorld.Shown(Pop + "TipWin/Image"));
+        Assert.True(TestWorld.Shown(Pop + "TipWin/animObj/imgYuYueTitle"));
         Assert.Equal(1, DataUtils.GetIntData("yuyue", 0));
         int gold = ItemComponent.Instance.Gold;
         Assert.Equal(500, gold);   // gift 301: 500 gold, 50 diamonds, 3 of item 1
         Assert.Equal(50, ItemComponent.Instance.Got);
         Assert.False(WindowMgr.Instance.HasShow("SignWin"));
         TestWorld.Tap(Pop + "TipWin/Image");
-        TestWorld.Until(() => Shown(Pop + "SignWin/animObj/btnClose"));
+        TestWorld.Until(() => TestWorld.Shown(Pop + "SignWin/animObj/btnClose"));
         TestWorld.Tap(Pop + "SignWin/animObj/GameObject/btnSign1");
         Assert.True(SignComponent.Instance.TodayIsSign());
         Assert.Equal(gold + 100, ItemComponent.Instance.Gold);   // day 1: 100 gold, in a TipWin of its own
         TestWorld.Tap(Pop + "TipWin/Image");
         Assert.False(WindowMgr.Instance.HasShow("TurnTableWin"));
         TestWorld.Tap(Pop + "SignWin/animObj/btnClose");
-        TestWorld.Until(() => Shown(Pop + "TurnTableWin/animObj/btnClose"));
+        TestWorld.Until(() => TestWorld.Shown(Pop + "TurnTableWin/animObj/btnClose"));
         Assert.False(WindowMgr.Instance.HasShow("GiftWin"));
         TestWorld.Tap(Pop + "TurnTableWin/animObj/btnClose");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("GiftWin"), 3);
         Assert.Empty(errors);
 
         Relaunch(() => ClosingWin("TurnTableWin", "turnTableCloseAni", "OnCloseWin"));
-        TestWorld.Until(() => Shown(Pop + "TurnTableWin/animObj/btnClose"));
+        TestWorld.Until(() => TestWorld.Shown(Pop + "TurnTableWin/animObj/btnClose"));
         Assert.False(WindowMgr.Instance.HasShow("TipWin"));
         Assert.False(WindowMgr.Instance.HasShow("SignWin"));
         Assert.Equal(gold + 100, ItemComponent.Instance.Gold);
@@ -152,13 +148,13 @@ public class FirstPlayTest
     {
         var errors = Enter(() => { var talk = Engine.CreatePrefab("GuideWin").transform; talk.Find("TalkPos/talk_7/text"); talk.Find("TalkPos/talk_8/text"); },
             ("chapterstarkey_1_1001", 3), ("firstplay", 1), ("yuyue", 1));
-        TestWorld.Until(() => Shown(Guide + "/TalkPos/talk_7/text"));
-        Assert.Equal("Welcome! Tap a chapter to start cooking.", Text(Guide + "/TalkPos/talk_7/text"));
+        TestWorld.Until(() => TestWorld.Shown(Guide + "/TalkPos/talk_7/text"));
+        Assert.Equal("Welcome! Tap a chapter to start cooking.", TestWorld.Text(Guide + "/TalkPos/talk_7/text"));
         Assert.True(GamePlay.Instance.isPause);
         Assert.False(DataUtils.HasKey("guidekey_7"));
         TestWorld.Tap(Guide);
-        TestWorld.Until(() => Shown(Guide + "/TalkPos/talk_8/text"), 2);
-        Assert.Equal("Upgrade your kitchens to earn more.", Text(Guide + "/TalkPos/talk_8/text"));
+        TestWorld.Until(() => TestWorld.Shown(Guide + "/TalkPos/talk_8/text"), 2);
+        Assert.Equal("Upgrade your kitchens to earn more.", TestWorld.Text(Guide + "/TalkPos/talk_8/text"));
         Assert.True(GamePlay.Instance.isPause);
         Assert.False(DataUtils.HasKey("guidekey_7"));
         TestWorld.Tap(Guide);
@@ -179,16 +175,16 @@ public class FirstPlayTest
     public void ComicPlayedToItsEndSavesFirstPlay()
     {
         var errors = Enter(AuthorComic);
-        TestWorld.Until(() => Shown(Comic + "/btnNext"));
+        TestWorld.Until(() => TestWorld.Shown(Comic + "/btnNext"));
         var ani = Engine.Lookup(Comic).GetComponent<Animation>();
         TestWorld.Until(() => ani["p4_show_ani"].enabled, 5);
         Assert.Equal(0, DataUtils.GetIntData("firstplay", 0));
         TestWorld.Until(() => !ani["p4_show_ani"].enabled, 2);
         TestWorld.Tap(Comic + "/btnNext");
-        Assert.Equal("Welcome to the restaurant!", Text(Comic + "/objPag4/SystemDialogBox/txtSystemDes"));
-        TestWorld.Until(() => Text(Comic + "/objPag4/txtDes") == "Guests are waiting for their food.", 3);
+        Assert.Equal("Welcome to the restaurant!", TestWorld.Text(Comic + "/objPag4/SystemDialogBox/txtSystemDes"));
+        TestWorld.Until(() => TestWorld.Text(Comic + "/objPag4/txtDes") == "Guests are waiting for their food.", 3);
         TestWorld.Until(() => ani["p5_ani"].enabled, 10);
-        Assert.Equal("Let's start!", Text(Comic + "/objPag5/txtTipDes"));
+        Assert.Equal("Let's start!", TestWorld.Text(Comic + "/objPag5/txtTipDes"));
         Assert.Equal(0, DataUtils.GetIntData("firstplay", 0));
         TestWorld.Until(() => DataUtils.GetIntData("firstplay", 0) == 1, 2);
         TestWorld.Until(() => WindowMgr.Instance.HasShow("PlotDialogWin"), 10);

@@ -85,10 +85,7 @@ public class MapMissionTest : IDisposable
         TestWorld.Frames(2);
     }
 
-    static bool Active(string path) => Engine.Lookup(path)?.activeInHierarchy == true;
-    static string Text(string path) => Engine.Lookup(path).GetComponent<Text>().text;
     static bool Playing(string clip) => Engine.BootRoot.GetComponents<AudioSource>().Any(a => a.isPlaying && a.clip?.name == clip);
-    static string Alert() => Engine.Lookup(TestWorld.UI + "/TipPanel/AlertTip/txtAlertDes")?.GetComponent<Text>().text;
 
     [Fact]
     public void J4_TappingChapterNodesOpensTheListOrTheUnlockOffer()
@@ -105,7 +102,7 @@ public class MapMissionTest : IDisposable
         TestWorld.Tap("Chapter1");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionWin"));
         Assert.Equal(1, MissionComponent.Instance.SelectChapter);
-        Assert.Equal("Harbor Street", Text(Pop + "MissionWin/animObj/txtName"));
+        Assert.Equal("Harbor Street", TestWorld.Text(Pop + "MissionWin/animObj/txtName"));
         TestWorld.Tap(Pop + "MissionWin/animObj/btnClose");
         TestWorld.Frames(2);
         TestWorld.Tap("Chapter2");
@@ -114,8 +111,8 @@ public class MapMissionTest : IDisposable
         TestWorld.Tap(UnLock + "btnClose");
         TestWorld.Seconds(1.5f);   // the locked sound of the tap on chapter 2 ends
         TestWorld.Tap("Chapter3");   // past the last chapter of the table
-        TestWorld.Until(() => Alert() != null);
-        Assert.Equal(StringConfMgr.Instance.GetLanguage(10016), Alert());
+        TestWorld.Until(() => TestWorld.Alert() != null);
+        Assert.Equal(StringConfMgr.Instance.GetLanguage(10016), TestWorld.Alert());
         Assert.True(Playing("locked"));
         Assert.Equal(1, MissionComponent.Instance.CurChapter);
         Assert.Empty(errors);
@@ -125,19 +122,19 @@ public class MapMissionTest : IDisposable
     public void J5_PayingDiamondsUnlocksTheNextChapter()
     {
         EnterMap(() => AuthorMap(1, 2), ("chapterstarkey_1_1001", 1), ("itemnumkey_1002", 60));
-        Assert.True(Active("Chapter2/objlock"));
+        Assert.True(TestWorld.Shown("Chapter2/objlock"));
         TestWorld.Tap("Chapter2");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("ChapterUnLockWin"));
         Assert.True(Engine.Lookup(UnLock + "btnUnLock1").GetComponent<Button>().interactable);   // 1 star < 3
-        Assert.Equal("50", Text(UnLock + "btnUnLock1/txtDiamonds"));
+        Assert.Equal("50", TestWorld.Text(UnLock + "btnUnLock1/txtDiamonds"));
         TestWorld.Tap(UnLock + "btnUnLock1");
-        TestWorld.Until(() => Active(Ok));
+        TestWorld.Until(() => TestWorld.Shown(Ok));
         TestWorld.Tap(Ok);
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("ChapterUnLockWin"), 2);
         Assert.Equal(10, ItemComponent.Instance.Got);
         Assert.Equal(2, DataUtils.GetIntData("curchapter", 1));
         Assert.True(WindowMgr.Instance.HasShow("ChapterUnlockTipWin"));
-        Assert.False(Active("Chapter2/objlock"));
+        Assert.False(TestWorld.Shown("Chapter2/objlock"));
         Assert.Empty(errors);
     }
 
@@ -163,26 +160,26 @@ public class MapMissionTest : IDisposable
     public void J6_TheListShowsTheMissionsAndOpensTheirDetails()
     {
         OpenMissionList(0);
-        Assert.Equal("3/3", Text(Pop + "MissionWin/animObj/txtStar"));   // no gift tier left
-        Assert.True(Active(Cell + "objStar/objStar3"));   // 1001: 3 stars
+        Assert.Equal("3/3", TestWorld.Text(Pop + "MissionWin/animObj/txtStar"));   // no gift tier left
+        Assert.True(TestWorld.Shown(Cell + "objStar/objStar3"));   // 1001: 3 stars
         Scroll(1);
-        Assert.Equal("2", Text(Cell + "txtMission"));
-        Assert.False(Active(Cell + "objStar/objStar1"));
+        Assert.Equal("2", TestWorld.Text(Cell + "txtMission"));
+        Assert.False(TestWorld.Shown(Cell + "objStar/objStar1"));
         TestWorld.Tap(Cell.TrimEnd('/'));
         Assert.True(WindowMgr.Instance.HasShow("MissionDataWin"));
         Assert.Equal(1002, MissionComponent.Instance.SelectMission);
-        Assert.Equal(MissionComponent.Instance.GetMissionName(), Text(Data + "txtMission"));
-        Assert.True(Active(Data + "objGot1") && !Active(Data + "objStar1"));
+        Assert.Equal(MissionComponent.Instance.GetMissionName(), TestWorld.Text(Data + "txtMission"));
+        Assert.True(TestWorld.Shown(Data + "objGot1") && !TestWorld.Shown(Data + "objStar1"));
         // 1002: 100 gold in 60 seconds; fail types 7 = all three.
-        Assert.True(Active(Data + "objMissionTag/objTag/objGold"));
-        Assert.Equal("100", Text(Data + "objMissionTag/objTag/txtNum"));
-        Assert.Equal("60", Text(Data + "objMissionTag/objLimit/txtLimitNum"));
-        Assert.True(Active(Data + "objMissionTag/objBad") && Active(Data + "objMissionTag/objAngry") && Active(Data + "objMissionTag/objAshcan"));
+        Assert.True(TestWorld.Shown(Data + "objMissionTag/objTag/objGold"));
+        Assert.Equal("100", TestWorld.Text(Data + "objMissionTag/objTag/txtNum"));
+        Assert.Equal("60", TestWorld.Text(Data + "objMissionTag/objLimit/txtLimitNum"));
+        Assert.True(TestWorld.Shown(Data + "objMissionTag/objBad") && TestWorld.Shown(Data + "objMissionTag/objAngry") && TestWorld.Shown(Data + "objMissionTag/objAshcan"));
         TestWorld.Tap(Data + "btnClose");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionWin"), 2);
         Scroll(2);
         // 1003: the endless mission, locked while 1002 is not passed.
-        Assert.True(Active(Cell + "objEnd") && Active(Cell + "objHuiBg"));
+        Assert.True(TestWorld.Shown(Cell + "objEnd") && TestWorld.Shown(Cell + "objHuiBg"));
         TestWorld.Tap(Cell.TrimEnd('/'));
         TestWorld.Frames(2);
         Assert.True(Playing("locked"));
@@ -198,8 +195,8 @@ public class MapMissionTest : IDisposable
         Assert.True(WindowMgr.Instance.HasShow("EndLessMissionDataWin"));
         Assert.False(WindowMgr.Instance.HasShow("MissionDataWin"));
         const string win = Pop + "EndLessMissionDataWin/animObj/";
-        Assert.Equal("2", Text(win + "txtTargetNum"));
-        Assert.True(Active(win + "Target/objReward"));   // record 2 < goal 3
+        Assert.Equal("2", TestWorld.Text(win + "txtTargetNum"));
+        Assert.True(TestWorld.Shown(win + "Target/objReward"));   // record 2 < goal 3
         Assert.Empty(errors);
     }
 
@@ -211,10 +208,10 @@ public class MapMissionTest : IDisposable
         Assert.True(WindowMgr.Instance.HasShow("MissionDataWin"));
         TestWorld.Tap(Data + "MissionItem1");
         Assert.Equal(new[] { 2 }, MissionComponent.Instance.CurSelectItems);
-        Assert.True(Active(Data + "MissionItem1/objSelect"));
+        Assert.True(TestWorld.Shown(Data + "MissionItem1/objSelect"));
         TestWorld.Tap(Data + "MissionItem1");
         Assert.Empty(MissionComponent.Instance.CurSelectItems);
-        Assert.Equal("2", Text(Data + "MissionItem1/objNum/txtNum"));
+        Assert.Equal("2", TestWorld.Text(Data + "MissionItem1/objNum/txtNum"));
         TestWorld.Tap(Data + "MissionItem2");   // item 3: none owned
         Assert.True(WindowMgr.Instance.HasShow("StoreWin"));
         Assert.True(Engine.Lookup(Pop + "StoreWin/animObj/tGroup/objToggle2").GetComponent<Toggle>().isOn);
@@ -231,8 +228,8 @@ public class MapMissionTest : IDisposable
         Assert.True(WindowMgr.Instance.HasShow("PropDescriptionWin"));
         var item = ItemConfMgr.Instance.GetAllModel()[0];
         const string cell = Pop + "PropDescriptionWin/animObj/ZScrollView/m_Content/m_Content/PropDescriptionCell(Clone)/";
-        Assert.Equal(item.Name, Text(cell + "txtName"));
-        Assert.Equal(item.Des, Text(cell + "txtDes"));
+        Assert.Equal(item.Name, TestWorld.Text(cell + "txtName"));
+        Assert.Equal(item.Des, TestWorld.Text(cell + "txtDes"));
         Assert.Empty(errors);
     }
 

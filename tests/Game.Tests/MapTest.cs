@@ -33,15 +33,14 @@ public class MapTest : IDisposable
     static void Map(Action beforeEnter, params (string key, object value)[] save)
     {
         TestWorld.Boot(new[] { ("chapterstarkey_1_1001", (object)3), ("firstplay", 1), ("yuyue", 1), ("guidekey_7", 1) }.Concat(save).ToArray());
-        TestWorld.Until(() => Shown(TestWorld.Enter));
+        TestWorld.Until(() => TestWorld.Shown(TestWorld.Enter));
         beforeEnter?.Invoke();
         TestWorld.Tap(TestWorld.Enter);
-        TestWorld.Until(() => Shown(Main) && !WindowMgr.Instance.HasShow("LoadingWin"));
+        TestWorld.Until(() => TestWorld.Shown(Main) && !WindowMgr.Instance.HasShow("LoadingWin"));
     }
 
     static bool BackOnMap() => SceneMgr.Instance.GetCurScene() is MainScene map && map.isActive && !WindowMgr.Instance.HasShow("LoadingWin");
 
-    static bool Shown(string path) => Engine.Lookup(path)?.activeInHierarchy == true;
 
     static GameObject Dot(string button) => Engine.Lookup(Main + "/" + button + "/redPoint");
     static Color Bg(string button) => Engine.Lookup(Main + "/" + button + "/imgBg").GetComponent<Image>().color;
@@ -53,7 +52,7 @@ public class MapTest : IDisposable
     {
         Map(("chapterstarkey_1_1002", 1), ("dailytasknumkey_103", 0), ("dailyupdatetime", DateTime.Now.AddDays(1).ToString()),
             ("dailyreceivedpackage", "1001,100"));
-        Assert.True(Shown(Main + "/btnTurnTable"));
+        Assert.True(TestWorld.Shown(Main + "/btnTurnTable"));
         Assert.True(Dot("btnTurnTable").activeSelf);
         Assert.True(Dot("btnSign").activeSelf);
         Assert.False(Dot("GameObject/btnTask").activeSelf);
@@ -75,7 +74,7 @@ public class MapTest : IDisposable
     {
         Map(() => { var conf = FunctionOpenConfMgr.Instance.GetModel(6); conf.type = FunctionOpenCondition.PassLevel; conf.limit = 2001; },
             ("maintasknumkey_1", 1));
-        Assert.False(Shown(Main + "/btnTurnTable"));
+        Assert.False(TestWorld.Shown(Main + "/btnTurnTable"));
         Assert.True(TaskComponent.Instance.CheckHasCompleteMainTask());
         Assert.False(Dot("GameObject/btnAchievement").activeSelf);
         Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1), Bg("GameObject/btnAchievement"));
@@ -137,9 +136,9 @@ public class MapTest : IDisposable
         TestWorld.Frames(2);
         Assert.Equal(0, Ads);
         TestWorld.Tap(FightWorld.Pause);
-        TestWorld.Until(() => Shown(TestWorld.UI + "/PopPanel/PauseWin/animObj/btnExit"), 5);
+        TestWorld.Until(() => TestWorld.Shown(TestWorld.UI + "/PopPanel/PauseWin/animObj/btnExit"), 5);
         TestWorld.Tap(TestWorld.UI + "/PopPanel/PauseWin/animObj/btnExit");
-        TestWorld.Until(() => Shown(ConfirmOk), 5);
+        TestWorld.Until(() => TestWorld.Shown(ConfirmOk), 5);
         TestWorld.Tap(ConfirmOk);
         TestWorld.Until(BackOnMap);
         TestWorld.Frames(2);
@@ -160,7 +159,7 @@ public class MapTest : IDisposable
         while (!WindowMgr.Instance.HasShow("FightEndWin") && !WindowMgr.Instance.HasShow("ReLiveWin"))
             try { FightWorld.Serve(3); } catch (TimeoutException) { }   // serve until the 60 s run out
         const string next = TestWorld.UI + "/PopPanel/FightEndWin/animObj/objWin/btnNext";
-        TestWorld.Until(() => Shown(next), 5);
+        TestWorld.Until(() => TestWorld.Shown(next), 5);
         Assert.Equal(0, Ads);
         TestWorld.Tap(next);
         TestWorld.Until(BackOnMap);

@@ -21,13 +21,6 @@ public class MetaTest
         TestWorld.Until(() => WindowMgr.Instance.HasShow("MainWin") && !WindowMgr.Instance.HasShow("LoadingWin"));
     }
 
-    static List<string> Exceptions()
-    {
-        var list = new List<string>();
-        Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception) list.Add(msg); };
-        return list;
-    }
-
     // Authored list content: the window's ZScrollView lays cells out top-down in a tall viewport, from an
     // inactive template carrying the cell script; each cell is named by its place in the list.
     static ZScrollView AuthorList(GameObject win, string path, Type cell)
@@ -53,15 +46,12 @@ public class MetaTest
         }
     }
 
-    static string Text(string path) { return Engine.Lookup(path).GetComponent<Text>().text; }
-    static bool Shown(string path) { return Engine.Lookup(path)?.activeInHierarchy == true; }
-
     // Daily tasks: Receive pays a finished one; Refresh rerolls an unfinished one for global 1015's price;
     // the ad on the map feeds the ad task; once all three are received the bundle pays, once.
     [Fact]
     public void DailyTasksPayRerollAndPayTheBundle()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap(("itemnumkey_1002", 10), ("dailytasknumkey_101", 10), ("dailytasknumkey_102", 3), ("dailytaskrecevedkey_102", 1),
             ("dailytasknumkey_104", 0), ("dailyupdatetime", DateTime.Now.AddDays(1).Date.AddHours(17).ToString()),
             ("dailyreceivedpackage", "1001,100;1002,10"), ("dailyisreceivedpackage", 0));
@@ -70,22 +60,22 @@ public class MetaTest
         TestWorld.Tap(Main + "/GameObject/btnTask");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("TaskWin"));
         TestWorld.Frames(2);
-        Assert.Equal("10/10", Text(Cells + "cell0/txtProgress"));
-        Assert.Equal("0/200", Text(Cells + "cell2/txtProgress"));
+        Assert.Equal("10/10", TestWorld.Text(Cells + "cell0/txtProgress"));
+        Assert.Equal("0/200", TestWorld.Text(Cells + "cell2/txtProgress"));
 
         // Receive the finished task: 50 gold and a TipWin.
         TestWorld.Tap(Cells + "cell0/btnReceive");
         Assert.Equal(50, ItemComponent.Instance.Gold);
         Assert.True(WindowMgr.Instance.HasShow("TipWin"));
         Assert.Equal(1, DataUtils.GetIntData("dailytaskrecevedkey_101", 0));
-        Assert.True(Shown(Cells + "cell0/objReceived"));
+        Assert.True(TestWorld.Shown(Cells + "cell0/objReceived"));
 
         // Reroll the third for 5 diamonds: the only task of an unused type is the ad task.
         TestWorld.Tap(Cells + "cell2/btnRefresh");
         Assert.Equal(5, ItemComponent.Instance.Got);
         Assert.Equal(103, TaskComponent.Instance.dailyTask[2].id);
         Assert.False(DataUtils.HasKey("dailytasknumkey_104"));
-        Assert.Equal("0/1", Text(Cells + "cell2/txtProgress"));
+        Assert.Equal("0/1", TestWorld.Text(Cells + "cell2/txtProgress"));
 
         // Watching the free-diamonds ad on the map feeds it (ads are 5 s apart from launch); receive it,
         // then the bundle.
@@ -93,7 +83,7 @@ public class MetaTest
         TestWorld.Tap(Main + "/GameObject/btnReceive");
         TestWorld.Frames(3);
         Assert.Equal(1, DataUtils.GetIntData("dailytasknumkey_103", 0));
-        Assert.Equal("1/1", Text(Cells + "cell2/txtProgress"));
+        Assert.Equal("1/1", TestWorld.Text(Cells + "cell2/txtProgress"));
         Assert.False(Engine.Lookup(Win + "/objReward/btnReward").GetComponent<Button>().enabled);
         TestWorld.Tap(Cells + "cell2/btnReceive");
         Assert.Equal(5 + 20 + 5, ItemComponent.Instance.Got);
@@ -102,7 +92,7 @@ public class MetaTest
         Assert.Equal(150, ItemComponent.Instance.Gold);
         Assert.Equal(40, ItemComponent.Instance.Got);
         Assert.Equal(1, DataUtils.GetIntData("dailyisreceivedpackage", 0));
-        Assert.True(Shown(Win + "/objReward/objReceived"));
+        Assert.True(TestWorld.Shown(Win + "/objReward/objReceived"));
         Program.Tap(Win + "/objReward/btnReward");
         TestWorld.Frames(1);
         Assert.Equal(150, ItemComponent.Instance.Gold);
@@ -115,7 +105,7 @@ public class MetaTest
     [Fact]
     public void DailyTasksRenewAtTheDeadline()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         var deadline = DateTime.Now.AddSeconds(5);
         EnterMap(("dailytasknumkey_101", 10), ("dailytaskrecevedkey_101", 1), ("dailytasknumkey_102", 3), ("dailytaskrecevedkey_102", 1),
             ("dailytasknumkey_104", 200), ("dailytaskrecevedkey_104", 1), ("dailyupdatetime", deadline.ToString()),
@@ -124,14 +114,14 @@ public class MetaTest
         const string Cells = TestWorld.UI + "/PopPanel/TaskWin/animObj/ZScrollView/m_Content/m_Content/";
         TestWorld.Tap(Main + "/GameObject/btnTask");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("TaskWin"));
-        Assert.True(Shown(Cells + "cell0/objReceived"));
+        Assert.True(TestWorld.Shown(Cells + "cell0/objReceived"));
         while (DateTime.Now <= deadline.AddSeconds(1)) System.Threading.Thread.Sleep(100);
         TestWorld.Frames(2);
         Assert.Equal(new[] { 103, 101, 102 }, TaskComponent.Instance.dailyTask.ConvertAll(t => t.id));
         Assert.False(DataUtils.HasKey("dailytasknumkey_104"));
         Assert.Equal(0, DataUtils.GetIntData("dailytaskrecevedkey_101", 0));
-        Assert.Equal("0/1", Text(Cells + "cell0/txtProgress"));
-        Assert.False(Shown(Cells + "cell0/objReceived"));
+        Assert.Equal("0/1", TestWorld.Text(Cells + "cell0/txtProgress"));
+        Assert.False(TestWorld.Shown(Cells + "cell0/objReceived"));
         Assert.Equal(0, DataUtils.GetIntData("dailyisreceivedpackage", 1));
         Assert.Equal(DateTime.Now.Date.AddDays(1).AddHours(17).ToString(), DataUtils.GetStringData("dailyupdatetime"));
         TestWorld.Tap(Cells + "cell1/btnRefresh");
@@ -146,24 +136,24 @@ public class MetaTest
     [Fact]
     public void AchievementReceiveUnlocksTheNext()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap(("chapterstarkey_1_1001", 2), ("maintasknumkey_1", 1));
         AuthorList(Engine.CreatePrefab("AchievementWin"), "animObj/ZScrollView", typeof(AchievementCell));
         const string Cells = TestWorld.UI + "/PopPanel/AchievementWin/animObj/ZScrollView/m_Content/m_Content/";
         TestWorld.Tap(Main + "/GameObject/btnAchievement");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("AchievementWin"));
-        Assert.Equal("Win a mission", Text(Cells + "cell0/txtAchievementTitle"));
-        Assert.False(Shown(Cells + "cell1"));
+        Assert.Equal("Win a mission", TestWorld.Text(Cells + "cell0/txtAchievementTitle"));
+        Assert.False(TestWorld.Shown(Cells + "cell1"));
         TestWorld.Tap(Cells + "cell0/objNotReached/btnReceive");
         Assert.Equal(10, ItemComponent.Instance.Got);
         Assert.True(WindowMgr.Instance.HasShow("TipWin"));
         Assert.Equal(1, DataUtils.GetIntData("maintaskrecevedkey_1", 0));
-        Assert.Equal("Star collector", Text(Cells + "cell0/txtAchievementTitle"));
-        Assert.Equal("2/3", Text(Cells + "cell0/objNotReached/txtProgress"));
-        Assert.False(Shown(Cells + "cell0/objNotReached/btnReceive"));
-        Assert.Equal("Win a mission", Text(Cells + "cell3/txtAchievementTitle"));
-        Assert.True(Shown(Cells + "cell3/objReceived"));
-        Assert.False(Shown(Cells + "cell3/objNotReached"));
+        Assert.Equal("Star collector", TestWorld.Text(Cells + "cell0/txtAchievementTitle"));
+        Assert.Equal("2/3", TestWorld.Text(Cells + "cell0/objNotReached/txtProgress"));
+        Assert.False(TestWorld.Shown(Cells + "cell0/objNotReached/btnReceive"));
+        Assert.Equal("Win a mission", TestWorld.Text(Cells + "cell3/txtAchievementTitle"));
+        Assert.True(TestWorld.Shown(Cells + "cell3/objReceived"));
+        Assert.False(TestWorld.Shown(Cells + "cell3/objNotReached"));
         Assert.Empty(errors);
     }
 
@@ -175,15 +165,6 @@ public class MetaTest
     }
 
     const string Set = TestWorld.UI + "/PopPanel/SetWin/animObj";
-
-    // The newest alert's text (a blank AlertAni has no end event, so earlier alerts stay up).
-    static string Alert()
-    {
-        var panel = Engine.Lookup(TestWorld.UI + "/TipPanel").transform;
-        for (int i = panel.childCount - 1; i >= 0; i--)
-            if (panel.GetChild(i).name == "AlertTip") return panel.GetChild(i).Find("txtAlertDes").GetComponent<Text>().text;
-        return null;
-    }
 
     // Alerts closer than half a second of the device clock are dropped: wait before the next one.
     static void AlertGap() { System.Threading.Thread.Sleep(600); }
@@ -200,26 +181,26 @@ public class MetaTest
     [Fact]
     public void GiftCodesRedeemOnceWithinTheirKind()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap();
         TestWorld.Tap(Main + "/btnSet");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("SetWin"));
         Redeem("NOPE");
-        Assert.Equal("Unknown gift code", Alert());
+        Assert.Equal("Unknown gift code", TestWorld.Alert());
         Redeem("TEST");
         Assert.Equal((1000, 100), (ItemComponent.Instance.Gold, ItemComponent.Instance.Got));
         Assert.True(WindowMgr.Instance.HasShow("TipWin"));
         Assert.Equal(1, DataUtils.GetIntData("giftcodekey_TEST", 0));
         AlertGap();
         Redeem("TEST");
-        Assert.Equal("This gift code was already used", Alert());
+        Assert.Equal("This gift code was already used", TestWorld.Alert());
         Assert.Equal((1000, 100), (ItemComponent.Instance.Gold, ItemComponent.Instance.Got));
         Redeem("ONCE");
         Assert.Equal(3, ItemComponent.Instance.GetItemNum(2));
         Assert.Equal(1, DataUtils.GetIntData("giftcodetypetimeskey_101", 0));
         AlertGap();
         Redeem("ONCE2");
-        Assert.Equal("Gift codes of this kind are used up", Alert());
+        Assert.Equal("Gift codes of this kind are used up", TestWorld.Alert());
         Assert.Equal(100, ItemComponent.Instance.Got);
         Assert.False(DataUtils.HasKey("giftcodekey_ONCE2"));
         Assert.Empty(errors);
@@ -230,7 +211,7 @@ public class MetaTest
     [Fact]
     public void SettingsSwitchSoundAndOpenTheAgreements()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         var logs = Logs();
         EnterMap();
         // The free-diamonds ad's TipWin plays an effect (ads are 5 s apart from launch).
@@ -260,7 +241,7 @@ public class MetaTest
         Assert.Contains("[SDK] ShowPrivacy", logs);
         TestWorld.Tap(Set + "/Image/btnLanguage");
         TestWorld.Frames(2);
-        Assert.Equal("敬请期待", Alert());
+        Assert.Equal("敬请期待", TestWorld.Alert());
         TestWorld.Tap(Set + "/btnClose");
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("SetWin"));
         Assert.Empty(errors);
@@ -270,7 +251,7 @@ public class MetaTest
     [Fact]
     public void PauseWinSwitchesSound()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         FightWorld.EnterMission(1002, ("chapterstarkey_1_1002", 1));
         TestWorld.Tap(FightWorld.Pause);
         Assert.True(WindowMgr.Instance.HasShow("PauseWin"));
@@ -304,7 +285,7 @@ public class MetaTest
     [Fact]
     public void CollectionReplaysACompletedPlot()
     {
-        var errors = Exceptions();
+        var errors = TestWorld.Exceptions();
         EnterMap(("plotschedulekey_1", 1));
         AuthorIllustrated();
         const string Juan = TestWorld.UI + "/PopPanel/IllustratedWin/animObj/objJuan", List = "/ZScrollView/m_Content/m_Content/";
@@ -316,27 +297,27 @@ public class MetaTest
 
         TestWorld.Tap(Main + "/GameObject/btnIllustrated");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("IllustratedWin"));
-        Assert.False(Shown(Roles + "cell0/imgMark"));
-        Assert.True(Shown(Roles + "cell1/imgMark"));
+        Assert.False(TestWorld.Shown(Roles + "cell0/imgMark"));
+        Assert.True(TestWorld.Shown(Roles + "cell1/imgMark"));
         TestWorld.Tap(Roles + "cell1/btnRole");
-        Assert.False(Shown(Juan + "/objPlote"));
+        Assert.False(TestWorld.Shown(Juan + "/objPlote"));
         TestWorld.Tap(Roles + "cell0/btnRole");
-        Assert.True(Shown(Juan + "/objPlote"));
-        Assert.Equal("The Captain's Order", Text(Plots + "cell0/txtPloteName"));
+        Assert.True(TestWorld.Shown(Juan + "/objPlote"));
+        Assert.Equal("The Captain's Order", TestWorld.Text(Plots + "cell0/txtPloteName"));
         TestWorld.Frames(2);
         TestWorld.Tap(Plots + "cell0/btnOk");
-        Assert.True(Shown(Juan + "/objDialog"));
-        Assert.Equal("Ahoy! I heard this is the best kitchen in town.", Text(Lines + "cell0/objguest/txtGuestDes"));
-        Assert.Equal("Captain", Text(Lines + "cell0/objguest/txtGuest"));
-        Assert.False(Shown(Lines + "cell1"));
+        Assert.True(TestWorld.Shown(Juan + "/objDialog"));
+        Assert.Equal("Ahoy! I heard this is the best kitchen in town.", TestWorld.Text(Lines + "cell0/objguest/txtGuestDes"));
+        Assert.Equal("Captain", TestWorld.Text(Lines + "cell0/objguest/txtGuest"));
+        Assert.False(TestWorld.Shown(Lines + "cell1"));
         TestWorld.Tap(Juan + "/objDialog/ZScrollView");
-        Assert.Equal("Then let me cook something for you!", Text(Lines + "cell1/objOwn/txtOwnDes"));
-        Assert.False(Shown(Juan + "/btnDialogOver"));
+        Assert.Equal("Then let me cook something for you!", TestWorld.Text(Lines + "cell1/objOwn/txtOwnDes"));
+        Assert.False(TestWorld.Shown(Juan + "/btnDialogOver"));
         TestWorld.Tap(Juan + "/objDialog/ZScrollView");
-        Assert.Equal("Delicious! I will tell my crew.", Text(Lines + "cell2/objguest/txtGuestDes"));
-        Assert.True(Shown(Juan + "/btnDialogOver"));
+        Assert.Equal("Delicious! I will tell my crew.", TestWorld.Text(Lines + "cell2/objguest/txtGuestDes"));
+        Assert.True(TestWorld.Shown(Juan + "/btnDialogOver"));
         TestWorld.Tap(Juan + "/btnDialogOver");
-        Assert.True(Shown(Juan + "/objPlote"));
+        Assert.True(TestWorld.Shown(Juan + "/objPlote"));
         TestWorld.Tap(Juan + "/shangZou/btnClose");
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("IllustratedWin"), 3);
         Assert.Empty(errors);

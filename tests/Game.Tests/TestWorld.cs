@@ -52,6 +52,27 @@ public static class TestWorld
         Frames(1);
     }
 
+    public static string Text(string path) => Engine.Lookup(path)?.GetComponent<UnityEngine.UI.Text>().text ?? "";
+
+    public static bool Shown(string path) => Engine.Lookup(path)?.activeInHierarchy == true;
+
+    /// <summary>The newest alert's text (a blank alert clip has no end event, so earlier alerts stay up).</summary>
+    public static string Alert()
+    {
+        var panel = Engine.Lookup(UI + "/TipPanel").transform;
+        for (int i = panel.childCount - 1; i >= 0; i--)
+            if (panel.GetChild(i).name == "AlertTip") return panel.GetChild(i).Find("txtAlertDes").GetComponent<UnityEngine.UI.Text>().text;
+        return null;
+    }
+
+    /// <summary>Collects the "EXCEPTION" log lines from now on.</summary>
+    public static System.Collections.Generic.List<string> Exceptions()
+    {
+        var list = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception) list.Add(msg + "\n" + trace); };
+        return list;
+    }
+
     public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(1f / 30); }
 
     public static void Seconds(float s) { Program.Wait(s); }
