@@ -32,8 +32,7 @@ public class FirstPlayTest
     {
         TestWorld.Boot(save);
         author?.Invoke();
-        var list = new List<string>();
-        Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception) list.Add(msg); };
+        var list = TestWorld.Exceptions();
         TestWorld.Until(() => TestWorld.Shown(TestWorld.Enter));
         TestWorld.Tap(TestWorld.Enter);
         return list;
