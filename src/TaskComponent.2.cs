@@ -394,13 +394,13 @@ public class TaskComponent : Singleton<TaskComponent>
                 int unlockMission = taskConfList[i].unlockmission;
                 if (unlockMission == 0 || Singleton<MissionComponent>.Instance.IsUnLockMission(unlockMission))//章节是否解锁
                 {
-                    // Task2 progress is always re-synced from the chapter's current star count
-                    // before it is read back.
+                    // Task2 progress is always re-synced from the chapter's current star count,
+                    // capped at the target as MatchTask caps, before it is read back.
                     if(taskConfList[i].mathtype == TaskType.Task2)
                     {
                         var param = StringUtils.ConvertStrToIntArray(taskConfList[i].param,',');
                         var starNum = Singleton<MissionComponent>.Instance.GetChapterStarNum(param[0]);
-                        DataUtils.SaveData(string.Format(MainTaskNumKey,id), starNum);
+                        DataUtils.SaveData(string.Format(MainTaskNumKey,id), Math.Min(starNum, taskConfList[i].num));
 
                     }
                     int num1 = DataUtils.GetIntData(string.Format(MainTaskNumKey,id), 0);

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Window pop animation: scales in when the object is enabled and scales out on Close.
 /// It runs in Update rather than as a tween: entering a scene kills every tween (DTContorl.KillAll),
-/// and a killed close would leave the window shown.
+/// and a killed close would leave the window shown. A window shown again before its close has ended
+/// pops in again and its close is dropped.
 /// </summary>
 public class WinPopAni : MonoBehaviour
 {
@@ -23,6 +24,17 @@ public class WinPopAni : MonoBehaviour
     void Awake()
     {
         normalScale = transform.localScale;
+        EvtManager.Instance.AddListener(EvtName.OnWinShow, OnWinShow);
+    }
+
+    void OnDestroy()
+    {
+        EvtManager.Instance.RemoveListener(EvtName.OnWinShow, OnWinShow);
+    }
+
+    void OnWinShow(object[] data)
+    {
+        if (onClosed != null && name.Replace("(Clone)", "") == (string)data[0]) OnEnable();
     }
 
     void OnEnable()

@@ -38,8 +38,8 @@ public class FirstPlayTest
         return list;
     }
 
-    // J2: a new player's Enter opens the comic; Next jumps page 1 to its next stop, the page's end event turns
-    // to page 2; Skip asks, OK saves "firstplay". The plot of mission 1001 follows: the dialog's lines advance
+    // J2: a new player's Enter opens the comic; Next jumps page 1 to its next stop, and from the last one to its
+    // end, whose event turns to page 2; Skip asks, OK saves "firstplay". The plot of mission 1001 follows: the dialog's lines advance
     // on taps, its food line waits for the dish (cooked at the stations: FightWorld's kitchen), which saves
     // the plot; the last line ends it, the target window shows and the fight starts.
     [Fact]
@@ -50,7 +50,8 @@ public class FirstPlayTest
         var ani = Engine.Lookup(Comic).GetComponent<Animation>();
         TestWorld.Tap(Comic + "/btnNext");
         Assert.InRange(ani["p1_ani"].normalizedTime, 0.18f, 0.3f);
-        TestWorld.Until(() => ani["p2_ani"].enabled, 1);
+        for (int i = 0; i < 5; i++) TestWorld.Tap(Comic + "/btnNext");   // the last stop is the clip's end
+        TestWorld.Until(() => ani["p2_ani"].enabled, 3);
         TestWorld.Tap(Comic + "/btnSkip");
         TestWorld.Until(() => TestWorld.Shown(Confirm));
         TestWorld.Tap(Confirm + "/btnOk");
@@ -140,8 +141,8 @@ public class FirstPlayTest
     }
 
     // J14: guide group 7 (shown over MainWin, each step hidden by a tap on the screen) for a player back on the
-    // map: GuideWin shows its talk and pauses the game; a tap chains step 8, whose tap saves the group and
-    // resumes; it never shows again.
+    // map: GuideWin shows its talk and pauses the game; a tap chains step 8, which stays until its own tap saves
+    // the group and resumes; it never shows again.
     [Fact]
     public void MapGuideShowsOnceAndPausesTheGameUntilTapped()
     {
@@ -153,6 +154,8 @@ public class FirstPlayTest
         Assert.False(DataUtils.HasKey("guidekey_7"));
         TestWorld.Tap(Guide);
         TestWorld.Until(() => TestWorld.Shown(Guide + "/TalkPos/talk_8/text"), 2);
+        TestWorld.Seconds(1);   // step 8 outlives the close of step 7
+        Assert.True(TestWorld.Shown(Guide + "/TalkPos/talk_8/text"));
         Assert.Equal("Upgrade your kitchens to earn more.", TestWorld.Text(Guide + "/TalkPos/talk_8/text"));
         Assert.True(GamePlay.Instance.isPause);
         Assert.False(DataUtils.HasKey("guidekey_7"));

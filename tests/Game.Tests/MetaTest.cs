@@ -131,13 +131,13 @@ public class MetaTest
         Assert.Empty(errors);
     }
 
-    // Main tasks: the claimable one first; Receive pays it, saves it and unlocks its successor (preid),
-    // which is listed in progress, nearest done first, above the claimed one.
+    // Main tasks: the claimable one first; Receive pays it, saves it and unlocks its successor (preid), listed
+    // above the claimed one. The star task's count (4 stars in chapter 1) is capped at its target, so it pays too.
     [Fact]
     public void AchievementReceiveUnlocksTheNext()
     {
         var errors = TestWorld.Exceptions();
-        EnterMap(("chapterstarkey_1_1001", 2), ("maintasknumkey_1", 1));
+        EnterMap(("chapterstarkey_1_1001", 2), ("chapterstarkey_1_1002", 2), ("maintasknumkey_1", 1));
         AuthorList(Engine.CreatePrefab("AchievementWin"), "animObj/ZScrollView", typeof(AchievementCell));
         const string Cells = TestWorld.UI + "/PopPanel/AchievementWin/animObj/ZScrollView/m_Content/m_Content/";
         TestWorld.Tap(Main + "/GameObject/btnAchievement");
@@ -148,12 +148,16 @@ public class MetaTest
         Assert.Equal(10, ItemComponent.Instance.Got);
         Assert.True(WindowMgr.Instance.HasShow("TipWin"));
         Assert.Equal(1, DataUtils.GetIntData("maintaskrecevedkey_1", 0));
-        Assert.Equal("Star collector", TestWorld.Text(Cells + "cell0/txtAchievementTitle"));
-        Assert.Equal("2/3", TestWorld.Text(Cells + "cell0/objNotReached/txtProgress"));
-        Assert.False(TestWorld.Shown(Cells + "cell0/objNotReached/btnReceive"));
         Assert.Equal("Win a mission", TestWorld.Text(Cells + "cell3/txtAchievementTitle"));
         Assert.True(TestWorld.Shown(Cells + "cell3/objReceived"));
         Assert.False(TestWorld.Shown(Cells + "cell3/objNotReached"));
+        Assert.Equal("Star collector", TestWorld.Text(Cells + "cell0/txtAchievementTitle"));
+        Assert.Equal("3/3", TestWorld.Text(Cells + "cell0/objNotReached/txtProgress"));
+        TestWorld.Tap(TestWorld.UI + "/PopPanel/TipWin/Image");
+        int gold = ItemComponent.Instance.Gold;
+        TestWorld.Tap(Cells + "cell0/objNotReached/btnReceive");
+        Assert.Equal(gold + 200, ItemComponent.Instance.Gold);
+        Assert.Equal(1, DataUtils.GetIntData("maintaskrecevedkey_2", 0));
         Assert.Empty(errors);
     }
 

@@ -13,7 +13,9 @@ namespace UnityEngine
         public string name { get; }
         public AnimationClip clip { get; }
         public bool enabled { get; set; }
-        public float time { get; set; }
+        float t;
+        /// <summary>Setting it makes an event at the time set fire as the state moves on from there.</summary>
+        public float time { get => t; set { t = value; started = false; } }
         public float speed { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
         public float length => clip.length;
@@ -26,7 +28,7 @@ namespace UnityEngine
         {
             foreach (var e in clip.events)
             {
-                bool hit = forward ? (e.time > from || (from == 0 && e.time == 0 && !started)) && e.time <= to
+                bool hit = forward ? (e.time > from || (e.time == from && !started)) && e.time <= to
                                    : e.time < from && e.time >= to;
                 if (!hit) continue;
                 started = true;
@@ -40,24 +42,24 @@ namespace UnityEngine
 
         internal void Step(float dt)
         {
-            float len = length, prev = time;
-            time += dt * speed;
+            float len = length, prev = t;
+            t += dt * speed;
             bool forward = speed >= 0;
             if (Mode == WrapMode.Loop)
             {
-                while (forward ? time >= len : time <= 0)
+                while (forward ? t >= len : t <= 0)
                 {
                     if (!Fire(prev, forward ? len : 0, forward)) return;
-                    time += forward ? -len : len;
+                    t += forward ? -len : len;
                     prev = forward ? 0 : len;
                     started = false;
                 }
-                Fire(prev, time, forward);
+                Fire(prev, t, forward);
                 return;
             }
-            bool end = forward ? time >= len : time <= 0;
-            if (!Fire(prev, end ? (forward ? len : 0) : time, forward) || !end) return;
-            if (Mode == WrapMode.ClampForever) { time = forward ? len : 0; return; }
+            bool end = forward ? t >= len : t <= 0;
+            if (!Fire(prev, end ? (forward ? len : 0) : t, forward) || !end) return;
+            if (Mode == WrapMode.ClampForever) { t = forward ? len : 0; return; }
             enabled = false;
             time = 0;
             started = false;
