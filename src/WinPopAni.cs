@@ -34,7 +34,7 @@ public class WinPopAni : MonoBehaviour
 
     void OnWinShow(object[] data)
     {
-        if (onClosed != null && name.Replace("(Clone)", "") == (string)data[0]) OnEnable();
+        if (onClosed != null && name == (string)data[0]) OnEnable();
     }
 
     void OnEnable()

@@ -62,7 +62,6 @@ namespace UnityEngine
             if (Mode == WrapMode.ClampForever) { t = forward ? len : 0; return; }
             enabled = false;
             time = 0;
-            started = false;
         }
     }
 
@@ -129,7 +128,7 @@ namespace UnityEngine
         public bool Play(string animation)
         {
             var s = State(animation);
-            foreach (var o in states.Values) if (o != s && o.enabled) { o.enabled = false; o.time = 0; o.started = false; }
+            foreach (var o in states.Values) if (o != s && o.enabled) { o.enabled = false; o.time = 0; }
             s.enabled = true;
             Live<Animation>.Add(this);
             return true;
@@ -142,7 +141,7 @@ namespace UnityEngine
         public void Stop()
         {
             if (states == null) return;
-            foreach (var s in states.Values) { s.enabled = false; s.time = 0; s.started = false; }
+            foreach (var s in states.Values) { s.enabled = false; s.time = 0; }
         }
 
         void Advance(float dt)
