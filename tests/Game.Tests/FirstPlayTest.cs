@@ -154,7 +154,8 @@ public class FirstPlayTest
         Assert.False(DataUtils.HasKey("guidekey_7"));
         TestWorld.Tap(Guide);
         TestWorld.Until(() => TestWorld.Shown(Guide + "/TalkPos/talk_8/text"), 2);
-        TestWorld.Seconds(1);   // step 8 outlives the close of step 7
+        Assert.False(TestWorld.Shown(Guide + "/TalkPos/talk_7"));   // step 7's OnHide ran before step 8's OnShow
+        TestWorld.Seconds(1);
         Assert.True(TestWorld.Shown(Guide + "/TalkPos/talk_8/text"));
         Assert.Equal("Upgrade your kitchens to earn more.", TestWorld.Text(Guide + "/TalkPos/talk_8/text"));
         Assert.True(GamePlay.Instance.isPause);
@@ -163,6 +164,7 @@ public class FirstPlayTest
         TestWorld.Until(() => !WindowMgr.Instance.HasShow("GuideWin"), 2);
         Assert.False(GamePlay.Instance.isPause);
         Assert.Equal(1, DataUtils.GetIntData("guidekey_7", 0));
+        Assert.False(Engine.Lookup(Guide + "/TalkPos/talk_7").activeSelf || Engine.Lookup(Guide + "/TalkPos/talk_8").activeSelf);
         Assert.False(WindowMgr.Instance.HasShow("SignWin"));   // a shown guide ends the entry chain
         Assert.Empty(errors);
 
