@@ -38,12 +38,10 @@ public class WinPopAni : MonoBehaviour
     }
 
     /// <summary>
-    /// Restores the window's scale and calls onClosed.
+    /// Calls onClosed, which hides the window; OnEnable restores its scale on the next show.
     /// </summary>
     public void Close(Action onClosed)
     {
-        duration = 0;
-        transform.localScale = normalScale;
         onClosed?.Invoke();
     }
 
