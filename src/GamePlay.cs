@@ -97,13 +97,15 @@ public class GamePlay : SingletonMono<GamePlay> {
     }
 
     /// <summary>
-    /// startType is 1 after backgrounding; focus returning after config 1029's time, once config
-    /// mission ints[1] is passed, shows an ad on the map or sets 2 during a fight.
+    /// startType is 1 after backgrounding, and the first focus return clears it; focus returning
+    /// after config 1029's time, once config mission ints[1] is passed, shows an ad on the map or
+    /// sets 2 during a fight.
     /// </summary>
     void OnApplicationFocus(bool focus){       
     
         if (focus) {   
             if (startType == 1) {
+                startType = 0;
                 var ints = StringUtils.ConvertStrToIntArray(GlobalConfMgr.Instance.GetModel(1029).param, ',');
                 if (MissionComponent.Instance.HasPassSomeMission(ints[1])) {
                     var s = DataUtils.GetStringData("BackGroundTimer", "");

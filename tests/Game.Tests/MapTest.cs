@@ -107,7 +107,7 @@ public class MapTest : IDisposable
     }
 
     // J33: back from more than global 1029[0] = 60 s in the background, the map shows one interstitial;
-    // back from less, none.
+    // back from less, none; focus coming back again with no new background shows no other.
     [Fact]
     public void LongBackgroundShowsAnAdOnTheMap()
     {
@@ -119,6 +119,9 @@ public class MapTest : IDisposable
         Assert.Equal(0, Ads);
         Program.Run("pause");
         DataUtils.SaveData("BackGroundTimer", DateTime.Now.AddSeconds(-61).ToString());
+        Program.Run("resume");
+        TestWorld.Frames(2);
+        Assert.Equal(1, Ads);
         Program.Run("resume");
         TestWorld.Frames(2);
         Assert.Equal(1, Ads);
