@@ -275,6 +275,9 @@ public class SoundMgr : SingletonMono<SoundMgr>
                 if (volume <= 0f) {
                     fadeCount--;
                     fadeZero.Add(audioSource);
+                    // Faded out, it is stopped and freed as a stop without a fade does.
+                    audioSource.Stop();
+                    audioSource.clip = null;
                 }
                 audioSource.volume = volume;
             }

@@ -148,6 +148,7 @@ public class FightEndTest
         for (int dish = 0; dish < 4; dish++) FightWorld.Serve();
         int gold = MissionComponent.Instance.CurGold;
         TestWorld.Until(() => TestWorld.Shown(EndWin + "animObj/objWin/getGot/objGot3"), 20);
+        TestWorld.Until(() => !SoundMgr.Instance.BGAudioSource.isPlaying, 2);   // the fight music fades out (global[1021] = 1.5 s) and stops
         Assert.Equal(3, DataUtils.GetIntData("chapterstarkey_1_1001", 0));
         Assert.Equal(20 + 10, ItemComponent.Instance.Got);
         Assert.Equal(gold + 200, ItemComponent.Instance.Gold);
