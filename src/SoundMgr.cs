@@ -91,7 +91,8 @@ public class SoundMgr : SingletonMono<SoundMgr>
         }
         SoundConf soundConf = SoundConfMgr.Instance.GetModel(id) as SoundConf;
         if (soundConf != null) {
-            AudioSource audioSource = GetIdleSource(false);
+            // Music plays on the music source, so only an effect takes a source from the pool.
+            AudioSource audioSource = soundConf.soundType == SoundType.Music ? bgAudioSource : GetIdleSource(false);
             PlaySound(soundConf, audioSource, soundConf.soundType);
             return audioSource;
         }
@@ -210,8 +211,8 @@ public class SoundMgr : SingletonMono<SoundMgr>
         audioSource.mute = !audioSwitch;
         audioSource.Play();
         // Every play request clears these flags, so they only act when a pause, mute-all or
-        // stop-all arrives while the clip is still loading. They are cleared again for the next
-        // sound.
+        // stop-all arrives while the clip is still loading. They stay set for every clip still
+        // loading until the next play request, resume or remute clears them.
         if (pauseAllAudio)
         {
             audioSource.Pause();
@@ -224,9 +225,6 @@ public class SoundMgr : SingletonMono<SoundMgr>
         {
             audioSource.Stop();
         }
-        pauseAllAudio = false;
-        muteAllAudio = false;
-        stopAllAudio = false;
         // Returns the source to the pool so later mute, pause and stop calls reach it.
         cacheSource.Add(audioSource);
     }
@@ -250,11 +248,11 @@ public class SoundMgr : SingletonMono<SoundMgr>
             // Walks backwards so RemoveAt does not shift entries that are still to be visited.
             for (int i = weakenCount - 1; i >= 0; i--) {
                 WeakenSound sound = weakenSounds[i];
-                // updateInterval has just been set to 3, so the wait counts down three frames'
-                // worth of time per pass.
-                sound.delay -= updateInterval * Time.deltaTime;
+                // Each pass stands for the three skipped frames plus this one, so the wait counts
+                // down and the volume drops four frames' worth per pass.
+                sound.delay -= (updateInterval + 1) * Time.deltaTime;
                 if (sound.delay <= 0) {
-                    sound.source.volume -= sound.speed * updateInterval;
+                    sound.source.volume -= sound.speed * (updateInterval + 1);
                 }
                 if (sound.source.volume <= sound.minvolume) {
                     weakenSounds.RemoveAt(i);
@@ -451,14 +449,15 @@ public class SoundMgr : SingletonMono<SoundMgr>
     public AudioSource GetIdleSource(bool isplay)
     {
         // Takes a source out of the cache, and the caller owns it until PlayAudio puts it back. A
-        // source with no clip is always handed out. A looping one counts as busy, and a one-shot
-        // counts as busy while playing or paused partway. With no match, a new AudioSource is
-        // added to this object, so the pool grows with the number of concurrent sounds.
+        // source with no clip is always handed out. A playing looping one counts as busy, and any
+        // other counts as busy while playing or paused partway, so a stopped one is free. With no
+        // match, a new AudioSource is added to this object, so the pool grows with the number of
+        // concurrent sounds.
         for (int i = cacheSource.Count - 1; i >= 0; i--) {
             AudioSource audioSource = cacheSource[i];
             bool b = audioSource.isPlaying;
             if (audioSource.clip != null) {
-                if (audioSource.loop) {
+                if (audioSource.loop && audioSource.isPlaying) {
                     b = true;
                 } else {
                     b = audioSource.isPlaying || audioSource.time > 0;
@@ -514,8 +513,8 @@ public class SoundMgr : SingletonMono<SoundMgr>
         AudioClip clip = null;
         string soundName = soundConf.name;
         if (!cacheClips.TryGetValue(soundName, out clip)) {
-            // A second request for a name that is still loading is dropped, and its callback never
-            // runs.
+            // A second request for a name that is still loading loads the clip again, and its
+            // callback runs when that load finishes.
             if (audioLoadingList.IndexOf(soundName) == -1) {
                 audioLoadingList.Add(soundName);
                 ResMgr.Instance.LoadAssetAsync<AudioClip>(soundName, (value) =>
@@ -526,6 +525,8 @@ public class SoundMgr : SingletonMono<SoundMgr>
                     callBack(value);
                     audioLoadingList.Remove(soundName);
                 });
+            } else {
+                ResMgr.Instance.LoadAssetAsync<AudioClip>(soundName, callBack);
             }
         } else {
             callBack(clip);
