@@ -136,12 +136,15 @@ public class UpdateWin : MonoBehaviour
                 var updateHandle = Addressables.UpdateCatalogs(catalogs, false);
                 await updateHandle.Task;
                 var locators = updateHandle.Result;
-                // Only the last locator's keys are kept for the download.
+                // The keys of every updated locator are kept for the download.
+                var keys = new List<object>();
                 foreach (var locator in locators)
                 {
-                    this._updateKeys = locator.Keys;
+                    keys.AddRange(locator.Keys);
                 }
+                this._updateKeys = keys;
                 Debug.Log("Ctalogs下载完成 " + updateHandle.Status);
+                Addressables.Release(updateHandle);
                 this.DownLoad();
             }
             else
@@ -154,7 +157,8 @@ public class UpdateWin : MonoBehaviour
         {
             this.OnDownLoadEnd();
         }
-        // The check handle is released after the update or download has started.
+        // The check handle is released after the update or download has started; the update
+        // handle is released once its locators' keys are taken.
         Addressables.Release(handle);
     }
 
@@ -176,6 +180,7 @@ public class UpdateWin : MonoBehaviour
             downloadHandle = Addressables.DownloadDependenciesAsync(this._updateKeys, Addressables.MergeMode.Union);//下载依赖数据
             Debug.Log("下载总大小：" + downloadHandle.GetDownloadStatus().TotalBytes);
             yield return downloadHandle;
+            Addressables.Release(downloadHandle);
             OnDownLoadEnd();
         }
         else

@@ -199,6 +199,7 @@ namespace UnityEngine.AddressableAssets
         }
 
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { if (handle.m_Op != null) handle.m_Op.released = true; }
+        public static void Release(AsyncOperationHandle handle) { if (handle.m_Op != null) handle.m_Op.released = true; }
 
         /// <summary>Destroys an instance made by InstantiateAsync.</summary>
         public static bool ReleaseInstance(GameObject instance)
