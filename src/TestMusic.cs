@@ -28,8 +28,13 @@ public class TestMusic : MonoBehaviour
         dropdown.options = dropdownItems;
         dropdown.onValueChanged.AddListener(PlayMusic);
 
-        // This handler is never removed, so it keeps firing after this object is destroyed.
+        // Removed again in OnDestroy, so it stops firing once this object is destroyed.
         Application.logMessageReceived += Logs;
+    }
+
+    void OnDestroy()
+    {
+        Application.logMessageReceived -= Logs;
     }
 
     void PlayMusic(int index)
