@@ -211,8 +211,8 @@ public class SoundMgr : SingletonMono<SoundMgr>
         audioSource.mute = !audioSwitch;
         audioSource.Play();
         // Every play request clears these flags, so they only act when a pause, mute-all or
-        // stop-all arrives while the clip is still loading. They stay set for every clip still
-        // loading until the next play request, resume or remute clears them.
+        // stop-all arrives while the clip is still loading. They are cleared again for the next
+        // sound.
         if (pauseAllAudio)
         {
             audioSource.Pause();
@@ -225,6 +225,9 @@ public class SoundMgr : SingletonMono<SoundMgr>
         {
             audioSource.Stop();
         }
+        pauseAllAudio = false;
+        muteAllAudio = false;
+        stopAllAudio = false;
         // Returns the source to the pool so later mute, pause and stop calls reach it.
         cacheSource.Add(audioSource);
     }
