@@ -24,8 +24,9 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
         ChapterConf[] chapters = Singleton<ChapterConfMgr>.Instance.GetAllModel();
         chapterNum = chapters.Length;
         // Each chapter runs its own chain: mission, then kitchen, then need. chapterNum counts
-        // down as chapters finish the need step.
-        for (int i = 0; i < chapterNum; i++) 
+        // down as chapters finish the need step or drop out on a missing asset, so the loop
+        // walks the table, not the countdown.
+        for (int i = 0; i < chapters.Length; i++) 
         {
             var chapterId = chapters[i].id;
             configs.Add(chapterId, new ChapterConfigs());
@@ -107,12 +108,14 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
         string path = string.Format(TABLE_PATH, chapterId, cfgName);
         Singleton<ResMgr>.Instance.LoadAssetAsync<TextAsset>(path, value =>
         {
-            // A missing asset drops the chapter and calls loadBack right away, without touching
-            // the chapterNum countdown.
+            // A missing asset drops the chapter and counts it as finished, so loadBack still fires
+            // once, after the last chapter.
             if (value == null)
             {
                 configs.Remove(chapterId);
-                loadBack();
+                chapterNum--;
+                if (chapterNum == 0)
+                    loadBack();
                 return;
             }
             // Splitting on both '\r' and '\n' with empty entries removed handles either line
@@ -309,7 +312,7 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
 
         configs[chapterId].needs = needs;
         chapterNum--;
-        // loadBack fires once, after the last chapter's need table is read.
+        // loadBack fires once, after the last chapter's need table is read or its chain is dropped.
         if (chapterNum == 0) {
             loadBack();
         }

@@ -78,4 +78,21 @@ public class DataTablesTest
         Assert.Equal(new[] { 211, 212 }, ChapterConfigHepler.Instance.GetNeed(2, 2).foods);
         Assert.Equal("Need_3", ChapterConfigHepler.Instance.GetNeed(1, 3).control);
     }
+
+    // A chapter of the table whose CSVs are not there is dropped, and the start goes on once, after the
+    // other chapters have loaded.
+    [Fact]
+    public void AChapterWithoutItsTablesIsDroppedAfterTheOthersLoad()
+    {
+        TestWorld.Reset();
+        ConfigsMgr.Instance.InitConfigs();
+        ChapterConfMgr.Instance.GetAllModel()[1].id = 3;   // chapter 2's row as a chapter 3 with no CSVs
+        int calls = 0;
+        NeedConf need = null;
+        ChapterConfigHepler.Instance.LoadCfgs(() => { calls++; need = ChapterConfigHepler.Instance.GetNeed(1, 3); });
+        for (int i = 0; i < 10; i++) Engine.Frame(0.02f);
+        Assert.Equal(1, calls);
+        Assert.Equal("Need_3", need?.control);
+        Assert.Null(ChapterConfigHepler.Instance.GetMissions(3));
+    }
 }
