@@ -19,6 +19,7 @@ public class GetGoods : MonoBehaviour
     private float moveTime;
     private Transform start;
     private Transform target;
+    private System.Action callBack;
     private Animation ani;
     private ClipEventAttach clipEventAttach;
 
@@ -53,7 +54,7 @@ public class GetGoods : MonoBehaviour
 
     /// <summary>
     /// data holds, in order: item id (int), count (int), start Transform, target Transform, move
-    /// time (float); wrong types throw on cast.
+    /// time (float), the Action called on arrival; wrong types throw on cast.
     /// </summary>
     public void OnGetGoods(params object[] data)
     {
@@ -63,6 +64,7 @@ public class GetGoods : MonoBehaviour
         transform.position = start.position;
         target = (Transform)data[3];
         moveTime = (float)data[4];
+        callBack = (System.Action)data[5];
 
         ItemConf model = ItemConfMgr.Instance.GetModel(id);
         Animation ani = transform.GetComponent<Animation>();
@@ -131,7 +133,7 @@ public class GetGoods : MonoBehaviour
 
     /// <summary>
     /// Called by an animation event in the clip: the item shrinks to half size while it moves, then
-    /// hides and sends OnCurrencyUpdate so the counter refreshes only on arrival.
+    /// hides, sends OnCurrencyUpdate so the counter refreshes only on arrival, and calls back.
     /// </summary>
     void OnEffect(AnimationEvent evt)
     {
@@ -141,6 +143,7 @@ public class GetGoods : MonoBehaviour
         {
             this.transform.gameObject.SetActive(false);
             AddReward();
+            callBack?.Invoke();
         }, true);
     }
 

@@ -311,8 +311,8 @@ public static class UIUtils
         {
             goodsObjPool = new List<GameObject>();
         }
-        // Pooled objects are dequeued from the front; pooled reuse skips the callback, which is
-        // never passed to OnGetGoods on either path.
+        // Pooled objects are dequeued from the front. An object goes back to the pool when its
+        // flight ends, and then the callback runs.
         if (goodsObjPool.Count > 0)
         {
             GameObject go = goodsObjPool[0];
@@ -320,7 +320,7 @@ public static class UIUtils
             GetGoods getGoods = go.GetComponent<GetGoods>();
             if (getGoods != null)
             {
-                getGoods.OnGetGoods(id, num, start, target, moveTime);
+                getGoods.OnGetGoods(id, num, start, target, moveTime, (Action)(() => { goodsObjPool.Add(go); callback?.Invoke(); }));
             }
         }
         else
@@ -331,10 +331,9 @@ public static class UIUtils
                     if (getGoods != null)
                     {
                         getGoods.InitData();
-                        getGoods.OnGetGoods(id, num, start, target, moveTime);
-                        // Pooled only when a GetGoods component is found, and added while its
-                        // animation is still running.
-                        goodsObjPool.Add(obj);
+                        // Pooled only when a GetGoods component is found, and only once its flight
+                        // ends, so a grant made during the flight gets an object of its own.
+                        getGoods.OnGetGoods(id, num, start, target, moveTime, (Action)(() => { goodsObjPool.Add(obj); callback?.Invoke(); }));
                     }
                 },
                 Singleton<WindowMgr>.Instance.TipPanel);

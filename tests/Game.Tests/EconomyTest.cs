@@ -214,17 +214,20 @@ public class EconomyTest
         Assert.Equal(30, DataUtils.GetIntData("itemnumkey_1003", 0));
     }
 
+    // The store's list and its two tabs.
+    static void AuthorStore()
+    {
+        var win = AuthorList<StoreCell>("StoreWin");
+        var group = win.transform.Find("animObj/tGroup").gameObject.AddComponent<ToggleGroup>();
+        win.transform.Find("animObj/tGroup/objToggle1").gameObject.AddComponent<Toggle>().group = group;
+        win.transform.Find("animObj/tGroup/objToggle2").gameObject.AddComponent<Toggle>().group = group;
+    }
+
     [Fact]
     public void StoreSellsGoldAndUnlockedItemsForDiamondsOrAnAd()
     {
         var errors = TestWorld.Exceptions();
-        EnterMap(() =>
-        {
-            var win = AuthorList<StoreCell>("StoreWin");
-            var group = win.transform.Find("animObj/tGroup").gameObject.AddComponent<ToggleGroup>();
-            win.transform.Find("animObj/tGroup/objToggle1").gameObject.AddComponent<Toggle>().group = group;
-            win.transform.Find("animObj/tGroup/objToggle2").gameObject.AddComponent<Toggle>().group = group;
-        }, ("itemnumkey_1002", 15));
+        EnterMap(AuthorStore, ("itemnumkey_1002", 15));
         TestWorld.Tap(Main + "/GameObject/btnStore");
         TestWorld.Until(() => WindowMgr.Instance.HasShow("StoreWin"));
 
@@ -254,6 +257,36 @@ public class EconomyTest
         Assert.Equal(0, ItemComponent.Instance.GetItemNum(5));
         Assert.StartsWith("请前往", TestWorld.Alert());
         Assert.EndsWith("解锁第1关", TestWorld.Alert());
+        Assert.Empty(errors);
+    }
+
+    // Closing each purchase's TipWin flies the item to the store button (the Goods clip's event starts the
+    // move): a second flight gets its own object while the first still flies; a landed one is reused, and
+    // the caller is called back on arrival.
+    [Fact]
+    public void BoughtItemsFlyToTheStoreButtonEachOnItsOwn()
+    {
+        var errors = TestWorld.Exceptions();
+        EnterMap(() => { AuthorStore(); AddClip(Engine.CreatePrefab("Goods"), "getItem", "OnEffect"); }, ("itemnumkey_1002", 15));
+        TestWorld.Tap(Main + "/GameObject/btnStore");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("StoreWin"));
+        TestWorld.Tap(Store + "/tGroup/objToggle2");
+        var tips = Engine.Lookup(TestWorld.UI + "/TipPanel");
+        for (int i = 0; i < 2; i++)
+        {
+            TestWorld.Tap(Row(Rows, 0) + "/btnShop");                  // item 2 for 5 diamonds
+            TestWorld.Tap(Pop + "TipWin/Image");
+            TestWorld.Frames(3);
+        }
+        Assert.Equal(2, tips.GetComponentsInChildren<GetGoods>().Length);
+        TestWorld.Seconds(2);
+        Assert.Empty(tips.GetComponentsInChildren<GetGoods>());         // both landed
+        bool arrived = false;
+        UIUtils.GetGoods(2, 1, tips.transform, Engine.Lookup(Main + "/GameObject/btnStore").transform, 0.5f, () => arrived = true);
+        TestWorld.Seconds(2);
+        Assert.True(arrived);
+        Assert.Equal(2, tips.GetComponentsInChildren<GetGoods>(true).Length);
+        Assert.Equal(2, ItemComponent.Instance.GetItemNum(2));
         Assert.Empty(errors);
     }
 
