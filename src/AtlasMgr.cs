@@ -57,6 +57,7 @@ public class AtlasMgr : Singleton<AtlasMgr>
         cacheAtlas = new Dictionary<string, UnityEngine.U2D.SpriteAtlas>();
         resources = new List<SpriteResourcesData>();
         isLoading = false;
+        SpriteAtlasManager.atlasRequested -= OnAtlasLoad;
         SpriteAtlasManager.atlasRequested += OnAtlasLoad;
         ResMgr.Instance.LoadAssetAsync<TextAsset>("Assets/JsonDatas/AtlasDatas.json", LoadAtlasJson);
     }
@@ -121,8 +122,14 @@ public class AtlasMgr : Singleton<AtlasMgr>
                 // Atlas lookup uses only the last path segment. For example, "UI/Icons/coin" looks
                 // up "coin".
                 string[] names = name.Split('/');
+                // While another load runs it holds the head of the queue, so this request, the
+                // newest, leaves the queue by itself; otherwise it is the head and the chain goes on.
+                bool queued = isLoading;
+                if (queued)
+                    resources.RemoveAt(resources.Count - 1);
                 callBack.Invoke(atlas.GetSprite(names[names.Length - 1]));
-                UpdateResources();
+                if (!queued)
+                    UpdateResources();
             }
             else
             {
