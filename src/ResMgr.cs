@@ -42,11 +42,15 @@ public class ResMgr : Singleton<ResMgr>
             {
                 objPool.Remove(path);
             }
-            if (parent != null)
-            {
-                obj.transform.SetParent(parent, instantiateInWorldSpace);
-            }
-            else
+        }
+        // An object recycled under a parent stays its child, so it is destroyed with that parent;
+        // such a dead entry is dropped and a new instance is loaded instead.
+        if (obj != null)
+        {
+            // Without a parent the object leaves the one it was recycled under, as a new instance
+            // would have none.
+            obj.transform.SetParent(parent, instantiateInWorldSpace);
+            if (parent == null)
                 obj.transform.position = tempV3;
 
             obj.SetActive(active);
