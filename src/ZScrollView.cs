@@ -129,6 +129,8 @@ public class ZScrollView : MonoBehaviour
         int x = 0;
         int y = 0;
         float cellSize = horizontal ? cellWith : cellHight;
+        // An empty list keeps only its margins; otherwise the last item sets the size below.
+        totalSize = horizontal ? leftSpace + rightSpace : topSpace + bottomSpace;
         // y counts items and x counts lines along the scroll direction; each line holds lineCount
         // items across.
         while (y < totalCount)
@@ -300,14 +302,18 @@ public class ZScrollView : MonoBehaviour
     public void UpdateContentPosition(int index, bool showLast = false)
     {
         //计算目标位置行数
-        float pos = (index / lineCount) * (GetCellHight() + rowSpace) - topSpace;
+        // The offset of the line's slot along the scroll axis, margin included, as InitPosCell
+        // lays it out.
+        float pos = horizontal ? (index / lineCount) * (cellWith + columSpace) + leftSpace
+            : (index / lineCount) * (GetCellHight() + rowSpace) + topSpace;
         //判断是否可以显示最后一个
         if (showLast && pos < viewSpace)
         {
             return;
         }
-        // Only y is set, so this assumes vertical scrolling even when the list is horizontal.
-        content.localPosition = new Vector3(content.transform.localPosition.x, pos, 0);
+        // A horizontal list moves its content left (negative x), a vertical one up (positive y).
+        content.localPosition = horizontal ? new Vector3(-pos, content.transform.localPosition.y, 0)
+            : new Vector3(content.transform.localPosition.x, pos, 0);
 
 
         //移动结束后刷新页面
@@ -344,13 +350,13 @@ public class ZScrollView : MonoBehaviour
         }
         else
         {
+            // Without resetting, visibility is tested at the current scroll offset.
+            float contentPos = horizontal ? content.localPosition.x : content.localPosition.y;
             int cacheCount = cacheCells.Count;
             for (int i = 0; i < cacheCount; i++)
             {
                 ZScrollCacheCell cacheCell = cacheCells[i];
-                // Without resetting, visibility is still tested at offset 0, not at the current
-                // scroll offset.
-                if (cacheCell.InView(0, viewSpace))
+                if (cacheCell.InView(contentPos, viewSpace))
                 {
                     if (cacheCell.IsActive)
                     {
