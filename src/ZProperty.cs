@@ -38,9 +38,12 @@ public class ZProperty<T>
     {
         if (OnValueChanged != null)
         {
-            for (int i = 0; i < OnValueChanged.Count; i++)
+            // A copy is walked, so a handler that removes itself while notified does not make
+            // the loop skip the next one for this change.
+            ValueChangedHandler[] handlers = OnValueChanged.ToArray();
+            for (int i = 0; i < handlers.Length; i++)
             {
-                OnValueChanged[i].Invoke(oldValue, newValue);
+                handlers[i].Invoke(oldValue, newValue);
             }
         }
     }
