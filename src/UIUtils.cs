@@ -47,8 +47,8 @@ public static class UIUtils
             alertPool = new List<GameObject>();
         }
 
-        // Reuses a pooled alert by taking it out of the pool; AlertTipPopUp puts it back when its
-        // clip ends.
+        // Reuses a pooled alert by taking it out of the pool; nothing in this file puts it back
+        // after it is shown.
         if (alertPool.Count > 0)
         {
             GameObject go = alertPool[0];
@@ -67,6 +67,9 @@ public static class UIUtils
                         popUp.InitData();
                         popUp.ShowAlert(des);
                     }
+                    // Added to the pool straight after being shown, so the next call can pick this
+                    // same object while it is still visible.
+                    alertPool.Add(obj);
                 },
                 Singleton<WindowMgr>.Instance.TipPanel);
         }
