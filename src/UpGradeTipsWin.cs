@@ -85,12 +85,18 @@ public class UpGradeTipsWin : WindowBase
         this.kitchenConf = Singleton<ChapterConfigHepler>.Instance.GetKitchen(selectChapter,id);
 
         // The icon is instantiated only once per opening; the close paths destroy it and null this
-        // field so the next show builds it again.
+        // field so the next show builds it again. An icon that arrives after the popup closed is
+        // dropped, as the close paths found nothing to destroy.
         if (upGradeScript == null)
         {
             Singleton<ResMgr>.Instance.InstantiateAsync(this.kitchenConf.icon_prefab, (obj) => {
                 if (obj != null)
                 {
+                    if (!IsShow)
+                    {
+                        GameObject.Destroy(obj);
+                        return;
+                    }
                     // Level is read again inside the callback because the load finishes
                     // asynchronously.
                     int kitchenLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, kitchenConf.id);
@@ -217,9 +223,10 @@ public class UpGradeTipsWin : WindowBase
     private void OnClickClose()
     {
         Hide();
-        // Assumes the icon finished loading; if the async load has not returned, upGradeScript is
-        // still null.
-        GameObject.Destroy(upGradeScript.transform.gameObject);
+        // upGradeScript is still null while the async load has not returned; the load's callback
+        // then drops the icon.
+        if (upGradeScript != null)
+            GameObject.Destroy(upGradeScript.transform.gameObject);
         upGradeScript = null;
     }
 
@@ -249,7 +256,8 @@ public class UpGradeTipsWin : WindowBase
             Singleton<WindowMgr>.Instance.OpenWin("FreeGetGotWin");
             U8SDKInterface.Instance.UMCollect("LookAd", "GetCurrency", "升级钻石不足观看视屏");
             Hide();
-            GameObject.Destroy(upGradeScript.transform.gameObject);
+            if (upGradeScript != null)
+                GameObject.Destroy(upGradeScript.transform.gameObject);
             upGradeScript = null;
             return;
         }
@@ -258,7 +266,8 @@ public class UpGradeTipsWin : WindowBase
         {
             Singleton<WindowMgr>.Instance.OpenWin("StoreWin", StoreTagType.Money);
             Hide();
-            GameObject.Destroy(upGradeScript.transform.gameObject);
+            if (upGradeScript != null)
+                GameObject.Destroy(upGradeScript.transform.gameObject);
             upGradeScript = null;
             UIUtils.ShowPopAlert("铜币不足，请先兑换铜币");
             return;
@@ -266,7 +275,8 @@ public class UpGradeTipsWin : WindowBase
         SingletonMono<SoundMgr>.Instance.PlaySound((int)EnumSound.UpgradeSuccess);
         OnUpgradeSuccess();
         Hide();
-        GameObject.Destroy(upGradeScript.transform.gameObject);
+        if (upGradeScript != null)
+            GameObject.Destroy(upGradeScript.transform.gameObject);
         upGradeScript = null;
     }
 

@@ -154,6 +154,30 @@ public class EconomyTest
         Assert.Empty(errors);
     }
 
+    // The upgrade popup closed, or confirmed short of gold or with it, before its icon has loaded (the
+    // first opening loads the popup, and its icon a frame later): nothing throws and no late icon stays.
+    [Fact]
+    public void KitchenUpgradeTipsCloseOrConfirmBeforeTheIconLoads()
+    {
+        var errors = TestWorld.Exceptions();
+        EnterMap(AuthorUpgradeRoute, ("alreadyenterlevel_1001", 1), ("itemnumkey_1001", 50));
+        OpenKitchens();
+        Row(Kitchens, 0); Row(Kitchens, 1);
+        TestWorld.Tap(Kitchens + "/row0/imgIcon");
+        TestWorld.Tap(Tips + "/btnClose");
+        TestWorld.Frames(2);
+        Assert.Equal(0, Engine.Lookup(Tips + "/Image/imgIcon").transform.childCount);
+        Program.Tap(Kitchens + "/row1/imgIcon");                        // 112: 2 diamonds
+        TestWorld.Tap(Tips + "/btnOk");
+        Assert.True(WindowMgr.Instance.HasShow("FreeGetGotWin"));
+        Program.Tap(Kitchens + "/row0/imgIcon");                        // 111: 50 gold
+        TestWorld.Tap(Tips + "/btnOk");
+        Assert.Equal((0, 2), (ItemComponent.Instance.Gold, DataUtils.GetIntData("kitchen_1_111", 1)));
+        TestWorld.Frames(2);
+        Assert.Equal(0, Engine.Lookup(Tips + "/Image/imgIcon").transform.childCount);
+        Assert.Empty(errors);
+    }
+
     [Fact]
     public void EnergyRegeneratesAndIsBoughtOrWatchedFor()
     {
