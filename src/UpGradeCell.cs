@@ -136,19 +136,27 @@ public class UpGradeCell : ZScrollCell
         // 根据厨具id获取对应展示预制件
         if (!iconPrefabsDictionary.TryGetValue(kitchenConf.icon_prefab, out GameObject iconPrefab))
         {
-            // The load is asynchronous. level and kitchenConf are read when the callback runs, and
-            // kitchenConf can already belong to another index if the cell was reused in the
-            // meantime.
-            Singleton<ResMgr>.Instance.InstantiateAsync(kitchenConf.icon_prefab,
+            // The load is asynchronous, and the cell can be reused for another index in the
+            // meantime, so the callback caches the model under the appliance it was loaded for
+            // (level and conf are fixed when the load starts); kitchenConf is then the current one.
+            KitchenConf conf = kitchenConf;
+            Singleton<ResMgr>.Instance.InstantiateAsync(conf.icon_prefab,
                 obj =>
                 {
                     if (obj != null)
                     {
+                        // A second load of the same model, started before the first one finished,
+                        // is not kept.
+                        if (iconPrefabsDictionary.ContainsKey(conf.icon_prefab))
+                        {
+                            GameObject.Destroy(obj);
+                            return;
+                        }
                         upGradeScript = obj.GetComponent<UpGradeScript>();
                         upGradeScript.SetLevel(level);
                         // Added only after a successful load. A null result leaves no entry, so
                         // the next show tries the load again.
-                        iconPrefabsDictionary.Add(kitchenConf.icon_prefab, obj);
+                        iconPrefabsDictionary.Add(conf.icon_prefab, obj);
                         // Only the prefab for the current appliance stays active. The others
                         // remain cached under imgIcon but hidden.
                         foreach (string key in iconPrefabsDictionary.Keys)
@@ -226,11 +234,13 @@ public class UpGradeCell : ZScrollCell
     void OnRecommend()
     {
         var idx = -1;
-        var afterSortKitchenConf = Singleton<KitchenComponent>.Instance.GetSortKitchenConfData(Singleton<MissionComponent>.Instance.SelectChapter);
-        // The loop stops one short of the end because it compares each item with i+1. idx is only
-        // set once item i is unlocked, so a chapter with no unlocked item, or only one item,
-        // leaves idx at -1 and line 559 then indexes out of range.
-        for (int i = 0; i < afterSortKitchenConf.Count - 1; i++)
+        // The cell's own chapter: a pooled cell left from another chapter's list still gets the
+        // upgrade event, and its unlock checks below use selectChapter.
+        var afterSortKitchenConf = Singleton<KitchenComponent>.Instance.GetSortKitchenConfData(selectChapter);
+        // Each unlocked item i is compared with item i+1. idx is set once item i is unlocked, and
+        // the loop runs to the last item too, so a chapter with only one item, or only its last
+        // item unlocked, still gets one; the last item has no i+1 to compare.
+        for (int i = 0; i < afterSortKitchenConf.Count; i++)
         {
             if (Singleton<KitchenComponent>.Instance.checkeIsUnLock(selectChapter, afterSortKitchenConf[i].id))
             {
@@ -238,7 +248,7 @@ public class UpGradeCell : ZScrollCell
                 {
                     idx = i;
                 }
-                if (Singleton<KitchenComponent>.Instance.checkeIsUnLock(selectChapter, afterSortKitchenConf[i + 1].id))
+                if (i + 1 < afterSortKitchenConf.Count && Singleton<KitchenComponent>.Instance.checkeIsUnLock(selectChapter, afterSortKitchenConf[i + 1].id))
                 {
                     var curKitchenConf = afterSortKitchenConf[idx];
                     var nextKitchenConf = afterSortKitchenConf[i + 1];
@@ -308,4 +318,8 @@ public class UpGradeCell : ZScrollCell
         }
     }
 
+    void OnDestroy()
+    {
+        Singleton<EvtManager>.Instance.RemoveListener(EvtName.OnUpGradeUpdate, UpGradeUpdate);
+    }
 }

@@ -61,19 +61,23 @@ public class EconomyTest
         return content + "/row" + i;
     }
 
-    // The way to a mission: chapter 1's node on the map and the mission list.
-    static void AuthorMissions()
+    // The way to a mission: the chapters' nodes on the map (5 units apart going up) and the mission list.
+    static void AuthorMissions(int chapters = 1)
     {
         Engine.SceneBuilders["Main"] = () =>
         {
             new GameObject("MapBounds").AddComponent<BoxCollider2D>().size = new Vector2(10.8f, 60f);
-            var node = new GameObject("Chapter1") { tag = "Chapter" };
-            node.SetActive(false);
-            new GameObject("objlock").transform.SetParent(node.transform, false);
-            node.AddComponent<Animation>();
-            node.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
-            node.AddComponent<ChapterControl>().chapterId = 1;
-            node.SetActive(true);
+            for (int id = 1; id <= chapters; id++)
+            {
+                var node = new GameObject("Chapter" + id) { tag = "Chapter" };
+                node.SetActive(false);
+                node.transform.position = new Vector3(0, (id - 1) * 5f, 0);
+                new GameObject("objlock").transform.SetParent(node.transform, false);
+                node.AddComponent<Animation>();
+                node.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+                node.AddComponent<ChapterControl>().chapterId = id;
+                node.SetActive(true);
+            }
         };
         AuthorList<MissionCell>("MissionWin");
     }
@@ -175,6 +179,60 @@ public class EconomyTest
         Assert.Equal((0, 2), (ItemComponent.Instance.Gold, DataUtils.GetIntData("kitchen_1_111", 1)));
         TestWorld.Frames(2);
         Assert.Equal(0, Engine.Lookup(Tips + "/Image/imgIcon").transform.childCount);
+        Assert.Empty(errors);
+    }
+
+    // A list one row high, scrolled at once from 111 to 112 while 111's model is loading: each model is
+    // kept under its own kitchen, and the shown one is active.
+    [Fact]
+    public void KitchenCellReusedBeforeItsModelLoadsKeepsEachModel()
+    {
+        var errors = TestWorld.Exceptions();
+        EnterMap(() =>
+        {
+            AuthorUpgradeRoute();
+            Engine.Prefabs["UpGradeWin"].transform.Find("animObj/ZScrollView/viewport").GetComponent<RectTransform>().sizeDelta = new Vector2(1000, 100);
+        }, ("alreadyenterlevel_1001", 1));
+        OpenMission();
+        TestWorld.Tap(Pop + "MissionDataWin/animObj/btnUp");            // the list shows; its models come a frame later
+        var scroll = Engine.Lookup(Pop + "UpGradeWin/animObj/ZScrollView").GetComponent<ScrollRect>();
+        scroll.content.localPosition = new Vector3(0, 100, 0);
+        scroll.onValueChanged.Invoke(Vector2.zero);
+        TestWorld.Frames(2);
+        var models = Engine.Lookup(Kitchens).GetComponentsInChildren<UpGradeCell>()[0].transform.Find("imgIcon");
+        Assert.Equal(2, models.childCount);
+        Assert.False(models.Find("Up_111").gameObject.activeSelf);
+        Assert.True(models.Find("Up_112").gameObject.activeSelf);
+        Assert.Empty(errors);
+    }
+
+    // Chapter 1's list (three kitchens), then chapter 2's (two): the third cell, left over from chapter 1,
+    // still hears chapter 2's upgrade and must not break it.
+    [Fact]
+    public void KitchenUpgradeInChapter2AfterChapter1sList()
+    {
+        var errors = TestWorld.Exceptions();
+        EnterMap(() => { AuthorMissions(2); AuthorList<UpGradeCell>("UpGradeWin"); }, ("alreadyenterlevel_1001", 1), ("alreadyenterlevel_2001", 1),
+            ("curchapter", 2), ("itemnumkey_1001", 100), ("itemnumkey_1002", 2));
+        OpenKitchens();
+        TestWorld.Tap(Pop + "UpGradeWin/animObj/btnClose");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionDataWin"));
+        TestWorld.Tap(Pop + "MissionDataWin/animObj/btnClose");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionWin"));
+        TestWorld.Tap(Pop + "MissionWin/animObj/btnClose");
+        TestWorld.Seconds(1);
+        TestWorld.Tap("Chapter2");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionWin"));
+        TestWorld.Tap(Row(Pop + "MissionWin/animObj/ZScrollView/viewport/content", 0) + "/button");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("MissionDataWin"));
+        TestWorld.Tap(Pop + "MissionDataWin/animObj/btnUp");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("UpGradeWin"));
+        TestWorld.Frames(2);
+        TestWorld.Tap(Row(Kitchens, 0) + "/imgIcon");                  // 211: 80 gold, 2 diamonds
+        TestWorld.Frames(2);
+        TestWorld.Tap(Tips + "/btnOk");
+        Assert.Equal(2, DataUtils.GetIntData("kitchen_2_211", 1));
+        Assert.False(WindowMgr.Instance.HasShow("UpGradeTipsWin"));
         Assert.Empty(errors);
     }
 
