@@ -98,7 +98,12 @@ public class StoreCell : ZScrollCell
             }
             else
             {
+                // The diamond icon is set again, as a reused cell may still show the ad icon.
                 imgCurrencyIcon.transform.localScale = gotScaleValue;
+                UIExp.setSprite(imgCurrencyIcon, "icon_diamonds", () =>
+                {
+                    imgCurrencyIcon.SetNativeSize();
+                });
                 txtPrice.text = (storeConfig.price.ToString());
             }
             var itemCf = Singleton<ItemConfMgr>.Instance.GetModel(storeConfig.itemId);

@@ -372,6 +372,22 @@ public class EconomyTest
         Assert.Empty(errors);
     }
 
+    // A store list one row high, scrolled from the ad entry to the priced one: the reused row's price
+    // button shows the diamond icon, not the ad icon.
+    [Fact]
+    public void StoreRowReusedForAPricedEntryShowsTheDiamondIcon()
+    {
+        EnterMap(() => AuthorList<StoreCell>("StoreWin").transform.Find("animObj/ZScrollView/viewport").GetComponent<RectTransform>().sizeDelta = new Vector2(1000, 100));
+        TestWorld.Tap(Main + "/GameObject/btnStore");
+        TestWorld.Until(() => WindowMgr.Instance.HasShow("StoreWin"));
+        TestWorld.Frames(2);
+        Assert.Equal("icon_ad", Engine.Lookup(Row(Rows, 0) + "/btnShop/imgCurrencyIcon").GetComponent<Image>().sprite.name);
+        Engine.Lookup(Rows).transform.localPosition = new Vector3(0, 100, 0);
+        TestWorld.Frames(2);
+        Assert.Equal("x500", TestWorld.Text(Row(Rows, 0) + "/objGold/txtGoldNum"));
+        Assert.Equal("icon_diamonds", Engine.Lookup(Rows + "/row0/btnShop/imgCurrencyIcon").GetComponent<Image>().sprite.name);
+    }
+
     [Fact]
     public void FreeDiamondsForAWatchedAd()
     {
