@@ -17,7 +17,7 @@ public class ChapterControl:MonoBehaviour
     {
         this.animation = this.GetComponent<Animation>();
         this.objLock = this.transform.Find("objlock").gameObject;
-        // The listener is added here, and this class never removes it.
+        // The listener is added here and removed in OnDestroy.
         Singleton<EvtManager>.Instance.AddListener(EvtName.OnUnLockChapter, OnUnLockChapter);
     }
 
@@ -92,5 +92,10 @@ public class ChapterControl:MonoBehaviour
     private void OnUnLockChapter(params object[] data)
     {
         RefreshWin();
+    }
+
+    void OnDestroy()
+    {
+        Singleton<EvtManager>.Instance.RemoveListener(EvtName.OnUnLockChapter, OnUnLockChapter);
     }
 }

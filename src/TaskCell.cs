@@ -46,7 +46,7 @@ public class TaskCell : ZScrollCell
 
 
         // Refreshes on any task completion and when all daily tasks update, so progress shows
-        // without scrolling.
+        // without scrolling; OnDestroy removes both.
         Singleton<EvtManager>.Instance.AddListener(EvtName.OnCompleteTask, OnCompleteTask);
         Singleton<EvtManager>.Instance.AddListener(EvtName.OnUpdateAllDailyTask, OnCompleteTask);
     }
@@ -207,5 +207,11 @@ public class TaskCell : ZScrollCell
         Singleton<TaskComponent>.Instance.UpdateDailyTask(taskIndex);
         initData();
         U8SDKInterface.Instance.UMCollect("GoldBill", "GoldBill", "日常任务消耗次数");
+    }
+
+    void OnDestroy()
+    {
+        Singleton<EvtManager>.Instance.RemoveListener(EvtName.OnCompleteTask, OnCompleteTask);
+        Singleton<EvtManager>.Instance.RemoveListener(EvtName.OnUpdateAllDailyTask, OnCompleteTask);
     }
 }
