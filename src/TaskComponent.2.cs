@@ -31,8 +31,8 @@ public class TaskComponent : Singleton<TaskComponent>
     List<Task> receiveMainTask = new List<Task>();
 
     /// <summary>
-    /// Sum of every daily config weight, built once in Init and used as the upper bound of the
-    /// random draw in UpdateDailyTask.
+    /// Sum of every daily config weight, built once in Init. The random draw in UpdateDailyTask
+    /// uses the total of its candidates' weights instead.
     /// </summary>
     float weight = 0;
     List<TipWinData> tipItems;
@@ -423,6 +423,7 @@ public class TaskComponent : Singleton<TaskComponent>
     public void UpdateDailyTask(int index)
     {
         dailyRandomIndex.Clear();
+        float candidateWeight = 0;
 
         var taskConfList = Singleton<TaskConfMgr>.Instance.DailyConfs;
         int num = taskConfList.Count;
@@ -444,14 +445,15 @@ public class TaskComponent : Singleton<TaskComponent>
             if (findIndex == -1 && Singleton<MissionComponent>.Instance.IsUnLockMission(unlockMission) && state == false)//章节是否解锁
             {
                 dailyRandomIndex.Add(id);
+                candidateWeight += taskConfList[i].weight;
             }
 
         }
 
         int tempIndex = 0;
-        // The draw covers the full total weight, but only candidates are walked. If the draw runs
-        // past every candidate, tempIndex stays 0 and the first candidate is chosen.
-        float radom = UnityEngine.Random.Range(0, weight);
+        // The draw covers the candidates' total weight, so each candidate is picked in proportion
+        // to its weight.
+        float radom = UnityEngine.Random.Range(0, candidateWeight);
 
         for (int i = 0; i < dailyRandomIndex.Count; i++)
         {
