@@ -63,7 +63,9 @@ public class CameraController : MonoBehaviour
             first = second;
             IsNeedMove = true;
         }
-        else
+        // Layout and Repaint come after the drag in the same frame and leave the pending pan to
+        // Update.
+        else if (Event.current.type != EventType.Layout && Event.current.type != EventType.Repaint)
         {
             IsNeedMove = false;
         }
@@ -75,6 +77,8 @@ public class CameraController : MonoBehaviour
         {
             return;
         }
+        // Each drag step pans once; a finger held still sends no more drags.
+        IsNeedMove = false;
         if (MapBounds != null)
         {
             float x = transform.position.x; ;

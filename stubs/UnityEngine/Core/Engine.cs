@@ -83,8 +83,13 @@ namespace UnityEngine
             foreach (var c in s_Live.ToArray())
                 if (c.m_Started && !c.m_Destroyed && c is Behaviour b && b.isActiveAndEnabled) Send(c, "Update", null, false);
             Coroutine.StepAll();
-            foreach (var c in s_Live.ToArray())   // the GUI phase: once a frame, for the current input event
-                if (c.m_Started && !c.m_Destroyed && c is Behaviour b && b.isActiveAndEnabled) Send(c, "OnGUI", null, false);
+            foreach (var type in Event.FrameEvents())   // the GUI phase: OnGUI once for each of the frame's events
+            {
+                Event.sending = type;
+                foreach (var c in s_Live.ToArray())
+                    if (c.m_Started && !c.m_Destroyed && c is Behaviour b && b.isActiveAndEnabled) Send(c, "OnGUI", null, false);
+            }
+            Event.sending = null;
             RaiseTick(Time.deltaTime);
             ProcessDestroys();
         }

@@ -91,24 +91,32 @@ namespace UnityEngine
         }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, Layout = 8 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, Repaint = 7, Layout = 8 }
 
-    /// <summary>The IMGUI event: MouseDown in a touch's first frame, MouseDrag while it moves, MouseUp when it
-    /// ends, else Layout; mousePosition has y growing downward.</summary>
+    /// <summary>The IMGUI event: the frame's input event is MouseDown in a touch's first frame, MouseDrag while it
+    /// moves, MouseUp when it ends; as in Unity, the GUI phase sends a Layout before it, then a Layout and a
+    /// Repaint (FrameEvents). mousePosition has y growing downward.</summary>
     public sealed class Event
     {
+        internal static EventType? sending;   // the event the GUI phase is sending
         public EventType type { get; set; }
         public Vector2 mousePosition { get; set; }
-        public static Event current
+        public static Event current => new Event { type = sending ?? InputType(), mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) };
+
+        static EventType InputType()
         {
-            get
-            {
-                var e = new Event { type = EventType.Layout, mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) };
-                if (Input.GetMouseButtonDown(0)) e.type = EventType.MouseDown;
-                else if (Input.GetMouseButtonUp(0)) e.type = EventType.MouseUp;
-                else if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Moved) e.type = EventType.MouseDrag;
-                return e;
-            }
+            if (Input.GetMouseButtonDown(0)) return EventType.MouseDown;
+            if (Input.GetMouseButtonUp(0)) return EventType.MouseUp;
+            if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Moved) return EventType.MouseDrag;
+            return EventType.Layout;
+        }
+
+        /// <summary>The events OnGUI gets this frame, in order.</summary>
+        internal static EventType[] FrameEvents()
+        {
+            var input = InputType();
+            return input == EventType.Layout ? new[] { EventType.Layout, EventType.Repaint }
+                : new[] { EventType.Layout, input, EventType.Layout, EventType.Repaint };
         }
     }
 
