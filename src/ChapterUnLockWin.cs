@@ -130,8 +130,8 @@ public class ChapterUnLockWin : WindowBase
         UIUtils.SetGray(btnUnLock3.transform, lastStarNum < star3Num);
 
         // Once the free threshold is met, the gold option is hidden and the free button moves to
-        // the centre. Otherwise its original position is restored, because the window may have
-        // been shown centred before.
+        // the centre. Otherwise the gold option is shown and the free button's original position
+        // restored, because the window may have been shown centred before.
         if (lastStarNum >= star3Num)
         {
             btnUnLock2.gameObject.SetActive(false);
@@ -139,6 +139,7 @@ public class ChapterUnLockWin : WindowBase
         }
         else
         {
+            btnUnLock2.gameObject.SetActive(true);
             // The gold-and-diamond option opens at star2Num and stays open until star3Num is
             // reached.
             btnUnLock2.interactable = lastStarNum >= star2Num;
