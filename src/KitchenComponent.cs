@@ -66,10 +66,14 @@ public class KitchenComponent : Singleton<KitchenComponent>
 
     public void UpKitchenLevel(int chapterId,int kitchenId)
     {
+        // Variant kitchens raise the level of the kitchen they point to, read into the cache first.
+        KitchenConf conf = Singleton<ChapterConfigHepler>.Instance.GetKitchen(chapterId, kitchenId);
+        if (conf.variant > 0)
+        {
+            kitchenId = conf.variant;
+        }
         string key = string.Format(KitchenDataKey, chapterId, kitchenId);
-        // Throws unless this key was read by GetKitchenLevel first; the id is not mapped through
-        // variant.
-        kitchenData[key]++;
+        kitchenData[key] = GetKitchenLevel(chapterId, kitchenId) + 1;
         DataUtils.SaveData(key, kitchenData[key]);
     }
 

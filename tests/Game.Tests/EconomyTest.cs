@@ -236,6 +236,20 @@ public class EconomyTest
         Assert.Empty(errors);
     }
 
+    // An upgrade of a kitchen whose level was not read this session, and of a variant, which raises the
+    // level of the kitchen it points to.
+    [Fact]
+    public void KitchenUpgradeOfAnUnreadOrVariantKitchenRaisesItsSavedLevel()
+    {
+        EnterMap(null, ("kitchen_1_111", 2));
+        KitchenComponent.Instance.UpKitchenLevel(1, 112);
+        Assert.Equal(2, DataUtils.GetIntData("kitchen_1_112", 1));
+        ChapterConfigHepler.Instance.GetKitchen(1, 113).variant = 111;
+        KitchenComponent.Instance.UpKitchenLevel(1, 113);
+        Assert.Equal((3, 3), (DataUtils.GetIntData("kitchen_1_111", 1), KitchenComponent.Instance.GetKitchenLevel(1, 113)));
+        Assert.False(DataUtils.HasKey("kitchen_1_113"));
+    }
+
     [Fact]
     public void EnergyRegeneratesAndIsBoughtOrWatchedFor()
     {
