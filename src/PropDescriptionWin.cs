@@ -28,8 +28,8 @@ public class PropDescriptionWin : WindowBase
 	protected override void OnShow()
 	{
 		base.OnShow();
-		// The cell count is fixed at 5, so items past index 4 are never listed.
-		zScroll.Init(5, true);
+		// One cell for each row of the item table.
+		zScroll.Init(Singleton<ItemConfMgr>.Instance.GetAllModel().Length, true);
 	}
 
 	private void OnClickClose()

@@ -79,9 +79,9 @@ public class MapMissionTest : IDisposable
     }
 
     // Moves the list's content as a drag would, so that the given slot is the one in view.
-    static void Scroll(int slot)
+    static void Scroll(int slot, string list = List)
     {
-        Engine.Lookup(List).GetComponent<ScrollRect>().content.localPosition = new Vector3(0, slot * 100f, 0);
+        Engine.Lookup(list).GetComponent<ScrollRect>().content.localPosition = new Vector3(0, slot * 100f, 0);
         TestWorld.Frames(2);
     }
 
@@ -230,6 +230,9 @@ public class MapMissionTest : IDisposable
         const string cell = Pop + "PropDescriptionWin/animObj/ZScrollView/m_Content/m_Content/PropDescriptionCell(Clone)/";
         Assert.Equal(item.Name, TestWorld.Text(cell + "txtName"));
         Assert.Equal(item.Des, TestWorld.Text(cell + "txtDes"));
+        var items = ItemConfMgr.Instance.GetAllModel();   // every row is listed, the sixth and on too
+        Scroll(items.Length - 1, Pop + "PropDescriptionWin/animObj/ZScrollView");
+        Assert.Equal(items[items.Length - 1].Name, TestWorld.Text(cell + "txtName"));
         Assert.Empty(errors);
     }
 
