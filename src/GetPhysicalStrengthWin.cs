@@ -69,7 +69,7 @@ public class GetPhysicalStrengthWin : WindowBase
         txtCost.text = energyConfig[2] + "";
         //display
         imgLight.color = new Color(imgLight.color.r, imgLight.color.g, imgLight.color.b, 1);
-        // Loops the light's alpha between 1 and 0 every half second without end; Hide pauses it.
+        // Loops the light's alpha between 1 and 0 every half second without end; Hide kills it.
         tweer = DOTween.ToAlpha(() =>
         {
             return imgLight.color;
@@ -196,13 +196,13 @@ public class GetPhysicalStrengthWin : WindowBase
     }
 
     /// <summary>
-    /// The looping alpha tween is paused and marked to be killed, so it stops updating the light
-    /// once the window is hidden.
+    /// The looping alpha tween is paused and killed, so it stops updating the light once the
+    /// window is hidden; OnShow starts a new one.
     /// </summary>
     public override void Hide()
     {
         tweer.Pause();
-        tweer.SetAutoKill(true);
+        tweer.Kill();
         base.Hide();
     }
 

@@ -95,8 +95,8 @@ public class IllustratedWin : WindowBase
         // Range with int bounds excludes the upper bound, so the index is always valid when the
         // list is not empty.
         int index = Mathf.FloorToInt(UnityEngine.Random.Range(0, AniName.animations.Length));
-        // aniControl exists only after a model has loaded; tapping earlier would hit null.
-        aniControl.Play(AniName.animations[index]);
+        // aniControl exists only after a model has loaded; a tap earlier plays nothing.
+        aniControl?.Play(AniName.animations[index]);
     }
 
     private void OnClickPloteBack()
@@ -117,7 +117,7 @@ public class IllustratedWin : WindowBase
         // tweer is only set by OnSelectPlot, so reaching here before a plot was chosen would hit
         // null.
         tweer.Pause();
-        tweer.SetAutoKill(true);
+        tweer.Kill();
     }
 
     private void OnClickBtnGo()
@@ -141,7 +141,7 @@ public class IllustratedWin : WindowBase
 
         if (dialogInfo.talker == (int)DialogueType.npc)
         {
-            aniControl.Play(dialogInfo.ani);
+            aniControl?.Play(dialogInfo.ani);
         }
         zScrollDialog.UpdateContentPosition(index,true);
 
@@ -160,7 +160,7 @@ public class IllustratedWin : WindowBase
     {
         Hide();
         tweer.Pause();
-        tweer.SetAutoKill(true);
+        tweer.Kill();
     }
 
     private void OnClickClose()
@@ -218,7 +218,7 @@ public class IllustratedWin : WindowBase
         btnDialogOver.gameObject.SetActive(false);
         // Resets alpha to 1 so each new plot's blink starts visible.
         imgGo.color = new Color(imgGo.color.r, imgGo.color.g, imgGo.color.b, 1);
-        // Fades to 0 over 2 s and back forever, until paused on leaving the dialog or closing.
+        // Fades to 0 over 2 s and back forever, until killed on leaving the dialog or closing.
         tweer = DOTween.ToAlpha(() => imgGo.color,
             x => imgGo.color = x, 0, 2).SetLoops(-1, LoopType.Yoyo);
         // Starts at the first line of the chosen plot.

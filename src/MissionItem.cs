@@ -146,7 +146,7 @@ public class MissionItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the count text is updated here; curNum keeps its value until SetData runs again.
+    /// Updates curNum and, unless the slot is selected (which hides the count), the count text.
     /// </summary>
     void OnItemChanged(params object[] data)
     {
@@ -155,8 +155,9 @@ public class MissionItem : MonoBehaviour
 
         if(itemId ==this.itemId)
         {
-            int itemNum = Singleton<ItemComponent>.Instance.GetItemNum(itemId);
-            UIExp.setText(txtNum, itemNum);
+            curNum = Singleton<ItemComponent>.Instance.GetItemNum(itemId);
+            if (!selected)
+                UIExp.setText(txtNum, curNum);
         }
         
     }

@@ -143,6 +143,7 @@ public class MissionWin : WindowBase
 			{
 				minnum = missionStar;
 				minN = i;
+				break;
 			}
 		}
 		// Scrolls so the first unfinished mission sits about three cells from the top, e.g.

@@ -47,7 +47,7 @@ public class SignComponent : Singleton<SignComponent>
     public SignState CheckSignState(int day)
     {
         //今天是否已签到
-        if(todayIsSign)
+        if(TodayIsSign())
         {
             if (day <= lastSignDay)
                 return SignState.Signed;
@@ -69,6 +69,9 @@ public class SignComponent : Singleton<SignComponent>
 
     public bool TodayIsSign()
     {
+        // A sign made on an earlier day stops counting once the date changes while the game runs.
+        if (todayIsSign && Singleton<TimeUtils>.Instance.GetCurrentTime().Date != Convert.ToDateTime(lastSignTime).Date)
+            todayIsSign = false;
         return todayIsSign;
     }
 
