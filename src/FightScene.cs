@@ -226,6 +226,8 @@ public class FightScene : SceneBase
 
     private void OnPlotRoleStand(params object[] data)
     {
+        // The first dialog is timed from here, as a repeated one is from OnPlotDialogAgin.
+        plotStartTime = Singleton<TimeUtils>.Instance.GetCurrentTime();
         PlotDialogWin dialogWin = Singleton<WindowMgr>.Instance.OpenWin("PlotDialogWin", Singleton<MissionComponent>.Instance.PlotConf) as PlotDialogWin;
         CamerAni(true, delegate ()
         {

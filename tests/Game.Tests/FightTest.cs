@@ -41,18 +41,22 @@ public class FightTest
         Assert.Empty(errors);
     }
 
-    // J13: mission 1001 with its plot (1: role 2, dish need 1) not done: the role walks in and talks; at the
-    // line that asks for food its dish is cooked and served (gold kept apart as plot gold), which saves the
-    // plot and unlocks the role; after the last line the role leaves and normal service starts.
+    // J13: mission 1001 with its plot (1: role 2, dish need 1) not done: the role walks in and talks (the talk's
+    // time is reported in 20 s steps); at the line that asks for food its dish is cooked and served (gold kept
+    // apart as plot gold), which saves the plot and unlocks the role; after the last line the role leaves and
+    // normal service starts.
     [Fact]
     public void StorySegmentPlaysBeforeService()
     {
         var errors = TestWorld.Exceptions();
+        var talks = new List<string>();
+        Application.logMessageReceived += (msg, trace, type) => { if (msg.Contains("UMCollect PlotAnimation ")) talks.Add(msg); };
         FightWorld.Enter(("firstplay", 1));
         TestWorld.Until(() => Engine.Lookup(Dialog)?.activeInHierarchy == true);
         Assert.False(WindowMgr.Instance.HasShow("FightWin"));
         for (int i = 0; i < 10 && FightWorld.Orders().Count == 0; i++) { TestWorld.Tap(Dialog); TestWorld.Seconds(1); }
         Assert.Equal(1, FightWorld.Serve());
+        Assert.Equal("[SDK] UMCollect PlotAnimation PlotAnimation_20=true", Assert.Single(talks));
         TestWorld.Seconds(2);
         Assert.Equal(1, DataUtils.GetIntData("plotschedulekey_1", 0));
         Assert.True(PlotComponent.Instance.RoleUnLock(2));
