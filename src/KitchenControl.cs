@@ -430,9 +430,9 @@ public class KitchenControl : MonoBehaviour
                 int level = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, levelFromOther.kitchenId);
                 for (int j = 0; j < levelFromOther.targets.Count; j++)
                 {
-                    if (levelFromOther.level == level && levelFromOther.targets[j] == tg)
+                    if (levelFromOther.level != level && levelFromOther.targets[j] == tg)
                     {
-                        return true;
+                        return false;
                     }
                 }
             }
@@ -579,8 +579,8 @@ public class KitchenControl : MonoBehaviour
     private void ThrowAway()
     {
         SingletonMono<SoundMgr>.Instance.PlaySound(11);
-        // The flying copy hides itself when it reaches the bin.
-        MoveControl(fightScene.ThrowAway(), () => moveObj.SetActive(false));
+        // The flying copy hides itself when it reaches the bin and goes back to the pool.
+        MoveControl(fightScene.ThrowAway(), () => { moveObj.SetActive(false); moveObjPool.Add(moveObj.name, moveObj); });
         Singleton<GuideComponent>.Instance.OnThrowAway(kitchenId);
         curIds.Clear();
         ChangeNextStatus();
@@ -839,10 +839,11 @@ public class KitchenControl : MonoBehaviour
             return true;
         }
         // While making, taps are only ignored when there is no other station to sell to. Otherwise
-        // a tap can serve from otherSell.
+        // a tap can serve from otherSell. The release of the tap that started the making still
+        // counts, so the station is lifted and takes its next tap.
         if (curStatus != null && curStatus.stateType == StateType.Make)
         {
-            if (otherSell == null || otherSell.Count == 0)
+            if ((otherSell == null || otherSell.Count == 0) && !hasDown)
             {
                 return true;
             }
@@ -1240,8 +1241,8 @@ public class KitchenControl : MonoBehaviour
     void MoveControl(Transform target, Action callback = null)
     {
         // Flying copies are pooled by the stateId of the current status. A copy is taken out of
-        // the pool while it is in flight and put back in OnFoodSell. Because Dictionary.Add throws
-        // on a duplicate key, a key must be absent when the copy returns.
+        // the pool while it is in flight and put back in OnFoodSell or at the bin. Because
+        // Dictionary.Add throws on a duplicate key, a key must be absent when the copy returns.
         string key = curStatus.stateId.ToString();
         if (moveObjPool.TryGetValue(key, out moveObj))
         {
@@ -1256,6 +1257,8 @@ public class KitchenControl : MonoBehaviour
             // only the food appears to move.
             moveObj = Instantiate(gameObject, transform.parent);
             moveObj.name = key;
+            // The copy is no station: its uninitialised control must not take touches.
+            moveObj.GetComponent<KitchenControl>().enabled = false;
             var sortGroup = moveObj.GetComponent<SortingGroup>();
             if (sortGroup != null)
             {

@@ -188,9 +188,11 @@ public class MakeProgress : MonoBehaviour {
         if (actions == null) {
             actions = new List<TimeAction>();
         }
-        actions.Add (taa);
+        // The first action becomes the pending one; only later ones queue behind it.
         if (ta == null) {
             ta = taa;
+        }else{
+            actions.Add (taa);
         }
     }
 }

@@ -134,7 +134,8 @@ public class FightTest
     // types include Bad, the burnt pot opens ReLiveWin for the Bad cause and the fight pauses; paying the revive
     // (10 diamonds) applies the Bad revive (KitchenControl.ReLiveBad): the burnt dish is done again, so on a Bad
     // mission a burnt pot never stays to be thrown away. On endless mission 1003, which lists no fail type, the pot
-    // stays burnt and a double tap sends it to the trash can: the pot is empty again.
+    // stays burnt and a double tap sends it to the trash can: the pot is empty again; a touch on the flying copy
+    // does nothing, and the next throw flies the same copy.
     [Fact]
     public void BurntPotGoesToTheTrashAndABadMissionOffersARevive()
     {
@@ -159,13 +160,70 @@ public class FightTest
         pot = Burn();
         Assert.False(WindowMgr.Instance.HasShow("ReLiveWin"));
         FightWorld.DoubleTap("HuoGuo");
+        TestWorld.Tap("3");   // a touch on the flying copy, named by the burnt state, does nothing
         TestWorld.Seconds(0.5f);   // the burnt dish flies to the trash can
-        var thrown = Engine.Roots().Single(r => r.name == "3");   // the flying copy, named by the burnt state
+        var thrown = Engine.Roots().Single(r => r.name == "3");
         Assert.Equal(Engine.Lookup("Lajitong").transform.position, thrown.transform.position);
         Assert.False(thrown.activeSelf);
         Assert.Equal(StateType.FirstStatus, pot.GetCurStatus().stateType);
         Assert.False(WindowMgr.Instance.HasShow("ReLiveWin"));
+        Burn();
+        FightWorld.DoubleTap("HuoGuo");
+        TestWorld.Seconds(0.5f);
+        Assert.Same(thrown, Engine.Roots().Single(r => r.name == "3"));   // the next throw flies the same copy
         Assert.Empty(errors);
+    }
+
+    // J11: a machine (kitchen 111, 3 s) that sells to no other station: a tap starts it making while the finger is
+    // down; the release still lifts it back to its size, and a tap once it is done starts it again.
+    [Fact]
+    public void AMachineTakesTheNextTapAfterStartingToMake()
+    {
+        var errors = TestWorld.Exceptions();
+        FightWorld.EnterMission(1001, () =>
+        {
+            var m = FightWorld.FirePot("Machine", 111, new Vector3(3.5f, -0.5f, 0));
+            m.controlType = ControlType.Machine;
+            m.status[0].nextStatus = m.status[2].nextStatus = 1;   // empty or done -> making
+            m.targetControl.Add(Engine.Lookup("Bowl1").GetComponent<KitchenControl>());
+        });
+        var machine = Engine.Lookup("Machine").GetComponent<KitchenControl>();
+        FightWorld.TapWorld("Machine");
+        Assert.Equal(StateType.Make, machine.GetCurStatus().stateType);
+        Assert.True(machine.transform.localScale == Vector3.one);
+        TestWorld.Until(() => machine.GetCurStatus().stateType == StateType.Complate, 5);
+        FightWorld.TapWorld("Machine");
+        Assert.Equal(StateType.Make, machine.GetCurStatus().stateType);
+        Assert.Empty(errors);
+    }
+
+    // J11: a fire pot whose cooking restarts its steam (off, then on) half way: the steam restarts once a cook.
+    [Fact]
+    public void AFirePotsTimedEffectPlaysOnceACook()
+    {
+        var errors = TestWorld.Exceptions();
+        Restarts steam = null;
+        FightWorld.EnterMission(1003, () =>
+        {
+            HuoGuo();
+            var pot = Engine.Lookup("HuoGuo").GetComponent<KitchenControl>();
+            steam = new GameObject("Steam").AddComponent<Restarts>();
+            steam.transform.SetParent(pot.transform, false);
+            var cells = new List<StatusCell> { new StatusCell { target = steam.gameObject }, new StatusCell { target = steam.gameObject, active = true } };
+            pot.status[1].childStatus = new List<ChildStatus> { new ChildStatus { atchTime = 0.5f, cells = cells } };
+        });
+        var huoGuo = Engine.Lookup("HuoGuo").GetComponent<KitchenControl>();
+        int before = steam.count;
+        FightWorld.TapWorld("HuoGuoFood");
+        TestWorld.Until(() => huoGuo.GetCurStatus().stateType == StateType.Complate, 6);
+        Assert.Equal(before + 1, steam.count);
+        Assert.Empty(errors);
+    }
+
+    sealed class Restarts : MonoBehaviour
+    {
+        public int count;
+        void OnEnable() => count++;
     }
 
     static void HuoGuo() => FightWorld.FirePot("HuoGuo", 113, new Vector3(3.5f, -0.5f, 0));
