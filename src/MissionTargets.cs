@@ -85,27 +85,28 @@ public class MissionTargets : MonoBehaviour
 
         int missionTarget = 0;
         // Only one goal is shown, checked in the order food, gold, then good; the first positive
-        // one wins.
+        // one wins. Its goal-not-met failure is counted only on the end screen, the one caller
+        // shown for a failure.
         if (conf.tFood > 0)
         {
             objFood.SetActive(true);
             missionTarget = conf.tFood;
             //关卡目标达标失败次数UV统计
-            U8SDKInterface.Instance.UMCollect("FunctionalPractice", "Complete", "食物未达标失败");
+            if (winName == "FightEndWin") U8SDKInterface.Instance.UMCollect("FunctionalPractice", "Complete", "食物未达标失败");
         }
         else if (conf.tGold > 0)
         {
             objGold.SetActive(true);
             missionTarget = conf.tGold;
             //关卡目标达标失败次数UV统计
-            U8SDKInterface.Instance.UMCollect("FunctionalPractice", "Complete", "金币未达标失败");
+            if (winName == "FightEndWin") U8SDKInterface.Instance.UMCollect("FunctionalPractice", "Complete", "金币未达标失败");
         }
         else if (conf.tGood > 0)
         {
             objGood.SetActive(true);
             missionTarget = conf.tGood;
             //关卡目标达标失败次数UV统计
-            U8SDKInterface.Instance.UMCollect("FunctionalPractice", "Complete", "点赞未达标失败");
+            if (winName == "FightEndWin") U8SDKInterface.Instance.UMCollect("FunctionalPractice", "Complete", "点赞未达标失败");
         }
         else
         {

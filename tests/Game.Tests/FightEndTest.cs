@@ -107,12 +107,16 @@ public class FightEndTest
     // J16 on mission 1001 (3 guests, no fail types): nobody is served, so when the last guest has left with 0
     // stars ReLiveWin offers a revive for global[1007] = 10 diamonds; paying gives a new budget of
     // global[1006] = 5 guests and the fight goes on; when those run out too, closing gives up: the loss
-    // screen shows and the (zero) gold collected is paid.
+    // screen shows, counts the food goal not met once (not the target window before the fight) and the
+    // (zero) gold collected is paid.
     [Fact]
     public void RunningOutOfGuestsOffersARevive()
     {
         var errors = TestWorld.Exceptions();
+        var goalFails = new List<string>();
+        Application.logMessageReceived += (msg, trace, type) => { if (msg.Contains("食物未达标失败")) goalFails.Add(msg); };
         FightWorld.EnterFight(("itemnumkey_1002", 15));
+        Assert.Empty(goalFails);
         TestWorld.Until(() => TestWorld.Shown(ReLive + "btnClose"), 200);
         Assert.Equal("15", TestWorld.Text(ReLive + "txtGot"));
         Assert.False(TestWorld.Shown(ReLive + "objLayut/btnAd"));
@@ -126,6 +130,7 @@ public class FightEndTest
         TestWorld.Until(() => TestWorld.Shown(EndWin + "animObj"));
         Assert.True(TestWorld.Shown(EndWin + "animObj/objFail"));
         Assert.False(TestWorld.Shown(EndWin + "animObj/objWin"));
+        Assert.Single(goalFails);
         Assert.Equal(0, ItemComponent.Instance.Gold);
         Assert.False(DataUtils.HasKey("chapterstarkey_1_1001"));
         Assert.Empty(errors);
