@@ -280,9 +280,9 @@ public class FightEndWin : WindowBase
 
     void OnBatterAni()
     {
-        // Any running gold count tween is stopped first so two tweens never write the gold label
-        // at once.
-        if (tweener != null)
+        // A running gold count tween is stopped when the combo count-up follows, so two tweens
+        // never write the gold label at once; with no combo gold it runs on to its end.
+        if (tweener != null && Singleton<MissionComponent>.Instance.BatterGold > 0)
         {
             tweener.Kill(false);
         }

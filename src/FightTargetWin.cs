@@ -94,6 +94,13 @@ public class FightTargetWin : WindowBase
                     this.Hide();
                 };
             }
+            else
+            {
+                // With no FightWin to fly to, the copy goes and the window hides as it does
+                // without a marker.
+                GameObject.Destroy(tmpFail);
+                TimerMgr.Instance.AddTimer(animation.clip.length, Hide);
+            }
         }
         else
         {

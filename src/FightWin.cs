@@ -519,8 +519,8 @@ public class FightWin : WindowBase
 
     void SetItemIcon(string name)
     {
-        // Names containing "_Prefab" load as a child object. Old children are recycled first so
-        // icons do not stack.
+        // Names containing "_Prefab" load as a child object in place of the sprite, which is
+        // hidden. Old children are recycled first so icons do not stack.
         if(name.Contains("_Prefab"))
         {
             int count = imgItem.transform.childCount;
@@ -533,7 +533,7 @@ public class FightWin : WindowBase
                 obj.transform.localPosition = Vector3.zero;
                 obj.transform.localScale = itemIconScale;
             }, imgItem.transform, false, true);
-            imgItem.enabled = true;
+            imgItem.enabled = false;
         }
         else
         {
