@@ -73,7 +73,7 @@ public class GuideComponent:Singleton<GuideComponent>
         }
 
         // No group running: this conf starts one, and its own id becomes the group id saved on
-        // completion.
+        // completion. An empty group list runs no group, as a missing one.
         if (this.curGroupIds == null)
         {
             this.curGroupIds = conf.group;
@@ -87,6 +87,7 @@ public class GuideComponent:Singleton<GuideComponent>
             else
             {
                 nextIndex = -1;
+                this.curGroupIds = null;
             }
         }
         else
@@ -238,11 +239,12 @@ public class GuideComponent:Singleton<GuideComponent>
         string winName = data[0].ToString();
 
         // WinHide-closing guides close when their own window hides; unlike OnWinShow this runs
-        // even when Switch is off.
+        // even when Switch is off, but a new guide shows only while it is on.
         if (this.curGuide != null && this.curGuide.hidec == GuideHideC.WinHide && winName == this.curGuide.showwin)
         {
             Hide();
         }
+        if (Switch == false) return;
         var curMission = Singleton<MissionComponent>.Instance.SelectMission.ToString();
         this.ForBack(delegate (GuideConf conf)
         {

@@ -173,6 +173,41 @@ public class FirstPlayTest
         Assert.False(WindowMgr.Instance.HasShow("GuideWin"));
     }
 
+    // J14, guide 7 with an empty group (what a group cell of "," reads as): its tap ends it and leaves no group
+    // running, so a lone type-2 step asked for later (guide 26, as the guide mission's orders ask) is refused.
+    [Fact]
+    public void GuideWithAnEmptyGroupLeavesNoGroupRunning()
+    {
+        var errors = Enter(() => GuideConfMgr.Instance.GetModel(7).group = new List<int>(),
+            ("chapterstarkey_1_1001", 3), ("firstplay", 1), ("yuyue", 1));
+        TestWorld.Until(() => TestWorld.Shown(Guide));
+        TestWorld.Tap(Guide);
+        TestWorld.Until(() => !WindowMgr.Instance.HasShow("GuideWin"), 2);
+        GuideComponent.Instance.Show(26);
+        TestWorld.Frames(2);
+        Assert.False(WindowMgr.Instance.HasShow("GuideWin"));
+        Assert.Empty(errors);
+    }
+
+    // J14 with guides switched off (global 1022 not "1"): a guide set to show when the entry gift's TipWin
+    // hides stays away when the player closes it.
+    [Fact]
+    public void SwitchedOffGuideDoesNotShowWhenItsWindowHides()
+    {
+        var errors = Enter(() =>
+        {
+            GlobalConfMgr.Instance.GetModel(1022).param = "0";
+            var guide = GuideConfMgr.Instance.GetModel(7);
+            (guide.showc, guide.showwin) = (GuideShowC.WinHide, "TipWin");
+        }, ("chapterstarkey_1_1001", 3), ("firstplay", 1));
+        TestWorld.Until(() => TestWorld.Shown(Pop + "TipWin/Image"));
+        TestWorld.Tap(Pop + "TipWin/Image");
+        TestWorld.Seconds(1);
+        Assert.False(WindowMgr.Instance.HasShow("TipWin"));
+        Assert.False(WindowMgr.Instance.HasShow("GuideWin"));
+        Assert.Empty(errors);
+    }
+
     // J2, the comic left to play: the pages turn on their clips' end events; on the system dialog page Next
     // shows the next line at once, and the lines then follow by themselves until the last closes the comic.
     [Fact]
