@@ -140,6 +140,9 @@ public class GuideWin : WindowBase
         var rateH = rect.height / (camera.orthographicSize * 2);
         var pos = camera.transform.position;
         float curY = rateH * pos.y;
+        // The notch inset is screen height minus safe-area height, in pixels, turned into UI units
+        // (the window spans the canvas); 0 on screens without a notch.
+        float hairHight = (height - safeheight) * rect.height / height;
         image.color = new Color(0, 0, 0, 0.35f);
         if(holePosMap.TryGetValue(guideConf.id,out curHole))
         {
@@ -165,9 +168,7 @@ public class GuideWin : WindowBase
                 line.sizeDelta = curHole.sizeDelta * holeImage.ScaleRange;
             }
 
-            // The notch inset is screen height minus safe-area height; 0 on screens without a
-            // notch.
-            FitPos(curHole,guideConf, curY, height - safeheight);
+            FitPos(curHole,guideConf, curY, hairHight);
             holeImage.SetSingleTargetHole(curHole, holeType);
 
             hand.position = curHole.position;
@@ -195,7 +196,7 @@ public class GuideWin : WindowBase
         }
         if (talkMap.TryGetValue(guideConf.id, out curTalk))
         {
-            FitPos(curTalk.GetComponent<RectTransform>(), guideConf, curY, height - safeheight);
+            FitPos(curTalk.GetComponent<RectTransform>(), guideConf, curY, hairHight);
             curTalk.gameObject.SetActive(true);
             UIExp.setText(curTalk.transform.Find("text").GetComponent<Text>(), guideConf.Talk);
         }
