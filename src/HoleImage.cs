@@ -71,13 +71,12 @@ public class HoleImage : MonoBehaviour, IPointerClickHandler
         if (isScaling)
         {
             // Timer runs 0 to 1 over `time` seconds. For example, with time 0.1 it finishes after
-            // about 0.1 s. At 1 it stops and leaves the last value it set.
+            // about 0.1 s. At 1 it sets the true size and stops.
             timer += Time.deltaTime * (1f / time);
             if (timer >= 1)
             {
-                timer = 0;
+                timer = 1;
                 isScaling = false;
-                return;
             }
             if(curHoleType == HoleType.Circel)
             {
@@ -258,16 +257,15 @@ public class HoleImage : MonoBehaviour, IPointerClickHandler
     //初始化双圆洞版引导的参数
     private void InitPosDBCircle(Vector3 c1, float r1, Vector3 c2, float r2)
     {
-        // A nonzero Radius set in the inspector overrides the radius passed in. The first call
-        // also stores the passed value, and it keeps overriding later calls.
-        Radius1 = Radius1 != 0 ? Radius1 : r1;
-        dbCircleMT.SetFloat("_TransitionRange1", Radius1 * TransitionRange);
+        // A nonzero Radius set in the inspector overrides the radius passed in.
+        r1 = Radius1 != 0 ? Radius1 : r1;
+        dbCircleMT.SetFloat("_TransitionRange1", r1 * TransitionRange);
         dbCircleMT.SetVector("_Center1", c1);
-        dbCircleMT.SetFloat("_Slider1", Radius1);
-        Radius2 = Radius2 != 0 ? Radius2 : r2;
-        dbCircleMT.SetFloat("_TransitionRange2", Radius2 * TransitionRange);
+        dbCircleMT.SetFloat("_Slider1", r1);
+        r2 = Radius2 != 0 ? Radius2 : r2;
+        dbCircleMT.SetFloat("_TransitionRange2", r2 * TransitionRange);
         dbCircleMT.SetVector("_Center2", c2);
-        dbCircleMT.SetFloat("_Slider2", Radius2);
+        dbCircleMT.SetFloat("_Slider2", r2);
         mask.material = dbCircleMT;
     }
 
