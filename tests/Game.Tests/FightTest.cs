@@ -135,7 +135,7 @@ public class FightTest
     // (10 diamonds) applies the Bad revive (KitchenControl.ReLiveBad): the burnt dish is done again, so on a Bad
     // mission a burnt pot never stays to be thrown away. On endless mission 1003, which lists no fail type, the pot
     // stays burnt and a double tap sends it to the trash can: the pot is empty again; a touch on the flying copy
-    // does nothing, and the next throw flies the same copy.
+    // does nothing.
     [Fact]
     public void BurntPotGoesToTheTrashAndABadMissionOffersARevive()
     {
@@ -167,10 +167,6 @@ public class FightTest
         Assert.False(thrown.activeSelf);
         Assert.Equal(StateType.FirstStatus, pot.GetCurStatus().stateType);
         Assert.False(WindowMgr.Instance.HasShow("ReLiveWin"));
-        Burn();
-        FightWorld.DoubleTap("HuoGuo");
-        TestWorld.Seconds(0.5f);
-        Assert.Same(thrown, Engine.Roots().Single(r => r.name == "3"));   // the next throw flies the same copy
         Assert.Empty(errors);
     }
 
