@@ -36,11 +36,11 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
 
     public MissionConf GetMission(int chapter, int mission)
     {
-        ChapterConfigs chapterConfigsate = null;
-        if (configs.TryGetValue(chapter, out chapterConfigsate))
+        ChapterConfigs chapterConfigs = null;
+        if (configs.TryGetValue(chapter, out chapterConfigs))
         {
             MissionConf missionConf = null;
-            if (chapterConfigsate.missions.TryGetValue(mission, out missionConf))
+            if (chapterConfigs.missions.TryGetValue(mission, out missionConf))
             {
                 return missionConf;
             }
@@ -50,21 +50,21 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
 
     public Dictionary<int, MissionConf> GetMissions(int chapter)
     {
-        ChapterConfigs chapterConfigsate = null;
-        if (configs.TryGetValue(chapter, out chapterConfigsate))
+        ChapterConfigs chapterConfigs = null;
+        if (configs.TryGetValue(chapter, out chapterConfigs))
         {
-            return chapterConfigsate.missions;
+            return chapterConfigs.missions;
         }
         return null;
     }
 
     public KitchenConf GetKitchen(int chapter, int kitchen)
     {
-        ChapterConfigs chapterConfigsate = null;
-        if (configs.TryGetValue(chapter, out chapterConfigsate))
+        ChapterConfigs chapterConfigs = null;
+        if (configs.TryGetValue(chapter, out chapterConfigs))
         {
             KitchenConf kitchenConf = null;
-            if (chapterConfigsate.kitchens.TryGetValue(kitchen, out kitchenConf))
+            if (chapterConfigs.kitchens.TryGetValue(kitchen, out kitchenConf))
             {
                 return kitchenConf;
             }
@@ -82,10 +82,10 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
     {
         if (configs.ContainsKey(chapter))
         {
-            var dataConf = configs[chapter].needs;
-            if (dataConf.ContainsKey(need))
+            var needs = configs[chapter].needs;
+            if (needs.ContainsKey(need))
             {
-                return dataConf[need];
+                return needs[need];
             }
         }
         return null;
@@ -218,19 +218,19 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
 
             missionData.foodmap = StringUtils.ConvertStrToIntArray(datas[15], ',');
 
-            var sRewards = StringUtils.ConvertStrToFloatArray(datas[16], ',');
+            var starPercents = StringUtils.ConvertStrToFloatArray(datas[16], ',');
             // An empty star column falls back to the global star percentages. Table values are
             // scaled by 0.0001, so 5000 becomes 0.5.
-            if (sRewards == null)
+            if (starPercents == null)
             {
                 missionData.starpercent = Singleton<GlobalConfMgr>.Instance.GetStarPercent();
             }
             else
             {
-                missionData.starpercent = new float[sRewards.Length];
-                for (int j = 0; j < sRewards.Length; j++)
+                missionData.starpercent = new float[starPercents.Length];
+                for (int j = 0; j < starPercents.Length; j++)
                 {
-                    missionData.starpercent[j] = sRewards[j] * 0.0001f;
+                    missionData.starpercent[j] = starPercents[j] * 0.0001f;
                 }
             }
             missionData.giftmap = StringUtils.ConvertStrToDicInt_Int(datas[17], ';', ',');
