@@ -35,13 +35,12 @@ public class ChapterConf : ITableModel
     /// example, keys {3,6,9} with curNum 6 give 9.
     /// </summary>
     public int GetGiftStar(int curNum) {
-        int num = 999;
-        var keys = gifts.Keys;
-        foreach (var item in keys) {
-            if (item > curNum && item <= num) {
-                num = item;
+        int giftStar = 999;
+        foreach (var star in gifts.Keys) {
+            if (star > curNum && star <= giftStar) {
+                giftStar = star;
             }
         }
-        return num;
+        return giftStar;
     }
 }

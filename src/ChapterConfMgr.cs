@@ -27,9 +27,9 @@ public class ChapterConfMgr : TableManager<ChapterConf, ChapterConfMgr>
                 for (int i = 0; i < condiNum; i++)
                 {
                     var datas = conArr[i].Split(',');
-                    int num = datas.Length;
-                    int[] data = new int[num];
-                    for(int j = 0; j < num; j++) 
+                    int count = datas.Length;
+                    int[] data = new int[count];
+                    for(int j = 0; j < count; j++) 
                     {
                         data[j] = int.Parse(datas[j]);
                     }
