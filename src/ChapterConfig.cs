@@ -46,8 +46,7 @@ public class MissionConf
     {
         if (fail == null)
             return false;
-        var type = fail.Contains(failType);
-        return type;
+        return fail.Contains(failType);
     }
 }
 
