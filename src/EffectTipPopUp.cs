@@ -46,9 +46,9 @@ public class EffectTipPopUp : MonoBehaviour {
         transform.position = position;
         // Width allows one font size per character, and the background is one character wider.
         // With fontSize 20 and 4 characters, the background is 100 and the text 80.
-        int width = (int)txtEffectDes.fontSize * (des.Length + 1);
+        int width = txtEffectDes.fontSize * (des.Length + 1);
         imgBg.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
-        width = ((int)txtEffectDes.fontSize * (des.Length ));
+        width = txtEffectDes.fontSize * des.Length;
         txtEffectDes.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
 
         // To the right of x 0 the popup is flipped 180° around Y. The text gets the same turn,
