@@ -245,8 +245,7 @@ public class GlobalConfMgr : TableManager<GlobalConf, GlobalConfMgr>
     {
         if (_refreshTaskCost == null)
         {
-            var param = GetModel(1015).param;
-            _refreshTaskCost = StringUtils.ConvertStrToIntArray(param);
+            _refreshTaskCost = StringUtils.ConvertStrToIntArray(GetModel(1015).param);
         }
 
         return _refreshTaskCost;
@@ -258,8 +257,7 @@ public class GlobalConfMgr : TableManager<GlobalConf, GlobalConfMgr>
         {
             if (_waitTimeGear == null)
             {
-                var param = GetModel(1010).param;
-                _waitTimeGear = StringUtils.ConvertStrToFloatArray(param);
+                _waitTimeGear = StringUtils.ConvertStrToFloatArray(GetModel(1010).param);
             }
 
             return _waitTimeGear;
@@ -272,8 +270,7 @@ public class GlobalConfMgr : TableManager<GlobalConf, GlobalConfMgr>
         {
             if (_waitTimePrice == null)
             {
-                var param = GetModel(1011).param;
-                _waitTimePrice = StringUtils.ConvertStrToFloatArray(param);
+                _waitTimePrice = StringUtils.ConvertStrToFloatArray(GetModel(1011).param);
             }
 
             return _waitTimePrice;
@@ -286,8 +283,7 @@ public class GlobalConfMgr : TableManager<GlobalConf, GlobalConfMgr>
         {
             if (_batterPrice == null)
             {
-                var param = GetModel(1012).param;
-                _batterPrice = StringUtils.ConvertStrToIntArray(param);
+                _batterPrice = StringUtils.ConvertStrToIntArray(GetModel(1012).param);
             }
 
             return _batterPrice;
@@ -411,11 +407,11 @@ public class GlobalConfMgr : TableManager<GlobalConf, GlobalConfMgr>
                 return "";
             }
 
-            string[] strs = conf.param.Split(',');
-            _loadingTip = new string[strs.Length];
-            for (int i = 0; i < strs.Length; i++)
+            string[] tipIds = conf.param.Split(',');
+            _loadingTip = new string[tipIds.Length];
+            for (int i = 0; i < tipIds.Length; i++)
             {
-                _loadingTip[i] = Singleton<StringConfMgr>.Instance.GetLanguage(int.Parse(strs[i]));
+                _loadingTip[i] = Singleton<StringConfMgr>.Instance.GetLanguage(int.Parse(tipIds[i]));
             }
         }
 
