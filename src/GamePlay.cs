@@ -39,11 +39,11 @@ public class GamePlay : SingletonMono<GamePlay> {
     }
 
     void FitCamer(){
-        Camera c = Camera.main;
+        Camera mainCamera = Camera.main;
         // The height is scaled as if the screen were 1080 wide: on 1080x1920 the size is
         // 1920*0.005-0.001 = 9.599.
         float ortho = 1080f / Screen.width * Screen.height;
-        c.orthographicSize = ortho * 0.005f - 0.001f;
+        mainCamera.orthographicSize = ortho * 0.005f - 0.001f;
     }
 
 
@@ -98,7 +98,7 @@ public class GamePlay : SingletonMono<GamePlay> {
 
     /// <summary>
     /// startType is 1 after backgrounding, and the first focus return clears it; focus returning
-    /// after config 1029's time, once config mission ints[1] is passed, shows an ad on the map or
+    /// after config 1029's time, once that config's mission is passed, shows an ad on the map or
     /// sets 2 during a fight.
     /// </summary>
     void OnApplicationFocus(bool focus){       
@@ -106,16 +106,16 @@ public class GamePlay : SingletonMono<GamePlay> {
         if (focus) {   
             if (startType == 1) {
                 startType = 0;
-                var ints = StringUtils.ConvertStrToIntArray(GlobalConfMgr.Instance.GetModel(1029).param, ',');
-                if (MissionComponent.Instance.HasPassSomeMission(ints[1])) {
-                    var s = DataUtils.GetStringData("BackGroundTimer", "");
-                    if (!string.IsNullOrEmpty(s)) {
-                        if ((TimeUtils.Instance.GetCurrentTime() - Convert.ToDateTime(s)).TotalSeconds > ints[0]) {
-                            var c = SceneMgr.Instance.GetCurScene();
-                            if (c != null) {
-                                if (c.name == "MainScene") {
+                var refocusAdConf = StringUtils.ConvertStrToIntArray(GlobalConfMgr.Instance.GetModel(1029).param, ',');
+                if (MissionComponent.Instance.HasPassSomeMission(refocusAdConf[1])) {
+                    var backgroundTime = DataUtils.GetStringData("BackGroundTimer", "");
+                    if (!string.IsNullOrEmpty(backgroundTime)) {
+                        if ((TimeUtils.Instance.GetCurrentTime() - Convert.ToDateTime(backgroundTime)).TotalSeconds > refocusAdConf[0]) {
+                            var curScene = SceneMgr.Instance.GetCurScene();
+                            if (curScene != null) {
+                                if (curScene.name == "MainScene") {
                                     AdManager.Instance.ShowPopAd();
-                                }else if(c.name == "FightScene"){
+                                }else if(curScene.name == "FightScene"){
                                     startType = 2;
                                 }
                             }
