@@ -71,21 +71,21 @@ public class LoadingWin : WindowBase
         UIExp.setText(txtDian, "");
 
         UIExp.setText(txtTip, Singleton<GlobalConfMgr>.Instance.GetLoadingTip());
-        var tempScene = Singleton<SceneMgr>.Instance.GetCurScene();
-        if (tempScene.name.Equals("MainScene"))
+        var curScene = Singleton<SceneMgr>.Instance.GetCurScene();
+        if (curScene.name.Equals("MainScene"))
         {
             SingletonMono<SoundMgr>.Instance.PlaySound(97);
         }
-        else if (tempScene.name.Equals("FightScene"))
+        else if (curScene.name.Equals("FightScene"))
         {
             SingletonMono<SoundMgr>.Instance.PlaySound(96);
         }
         
         chapterIcon.gameObject.SetActive(true);
          // SelectChapter 0 falls back to chapter 1, so the icon always has a config entry to load.
-         int id = Singleton<MissionComponent>.Instance.SelectChapter == 0 ? 1 : Singleton<MissionComponent>.Instance.SelectChapter;
-        var cc = Singleton<ChapterConfMgr>.Instance.GetModel(id);
-        chapterIcon.SetSprite(cc.icon);
+         int chapter = Singleton<MissionComponent>.Instance.SelectChapter == 0 ? 1 : Singleton<MissionComponent>.Instance.SelectChapter;
+        var chapterConf = Singleton<ChapterConfMgr>.Instance.GetModel(chapter);
+        chapterIcon.SetSprite(chapterConf.icon);
     }
 
     protected override void OnHide()
