@@ -5,9 +5,9 @@ public class FireworksParticle : MonoBehaviour
 	private System.Action callBack;
 	
 	void Start () {
-		var pa = GetComponent<ParticleSystem>().main;
+		var main = GetComponent<ParticleSystem>().main;
 		// Needed so that Unity calls OnParticleSystemStopped.
-		pa.stopAction = ParticleSystemStopAction.Callback;
+		main.stopAction = ParticleSystemStopAction.Callback;
 	}
 
 	public void SetCallBack(System.Action cb)

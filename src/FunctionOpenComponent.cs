@@ -7,10 +7,10 @@ public class FunctionOpenComponent : Singleton<FunctionOpenComponent>
     {
         base.Init();
         functionCf = new Dictionary<int, FunctionOpenConf>();
-        FunctionOpenConf[] arrs = Singleton<FunctionOpenConfMgr>.Instance.GetAllModel();
-        for (int i = 0; i < arrs.Length; i++)
+        FunctionOpenConf[] confs = Singleton<FunctionOpenConfMgr>.Instance.GetAllModel();
+        for (int i = 0; i < confs.Length; i++)
         {
-            functionCf.Add(arrs[i].id, arrs[i]);
+            functionCf.Add(confs[i].id, confs[i]);
         }
     }
 
