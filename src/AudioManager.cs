@@ -119,13 +119,13 @@ public class AudioManager : MonoBehaviour
     {
         if (string.IsNullOrEmpty(clipName))
         {
-            List<AudioSource> source;
-            if (!Instance.audioSourceDict.TryGetValue(type, out source))
+            List<AudioSource> sources;
+            if (!Instance.audioSourceDict.TryGetValue(type, out sources))
             {
-                source = new List<AudioSource>();
-                Instance.audioSourceDict.Add(type, source);
+                sources = new List<AudioSource>();
+                Instance.audioSourceDict.Add(type, sources);
             }
-            foreach (var audioSource in source)
+            foreach (var audioSource in sources)
             {
                 if (audioSource.isPlaying)
                 {
@@ -135,13 +135,13 @@ public class AudioManager : MonoBehaviour
         }
         else
         {
-            List<AudioSource> source;
-            if (!Instance.audioSourceDict.TryGetValue(type, out source))
+            List<AudioSource> sources;
+            if (!Instance.audioSourceDict.TryGetValue(type, out sources))
             {
-                source = new List<AudioSource>();
-                Instance.audioSourceDict.Add(type, source);
+                sources = new List<AudioSource>();
+                Instance.audioSourceDict.Add(type, sources);
             }
-            foreach (var audioSource in source)
+            foreach (var audioSource in sources)
             {
                 if (audioSource.isPlaying && audioSource.clip.name == clipName)
                     audioSource.Stop();
@@ -151,13 +151,13 @@ public class AudioManager : MonoBehaviour
 
     public static void StopAll()
     {
-        foreach (KeyValuePair<Type, List<AudioSource>> item in Instance.audioSourceDict)
+        foreach (KeyValuePair<Type, List<AudioSource>> pair in Instance.audioSourceDict)
         {
-            for (int i = 0; i < item.Value.Count; i++)
+            for (int i = 0; i < pair.Value.Count; i++)
             {
-                if (item.Value[i].isPlaying)
+                if (pair.Value[i].isPlaying)
                 {
-                    item.Value[i].Stop();
+                    pair.Value[i].Stop();
                 }
             }
         }
@@ -171,13 +171,13 @@ public class AudioManager : MonoBehaviour
     {
         if (string.IsNullOrEmpty(clipName))
         {
-            List<AudioSource> source;
-            if (!audioSourceDict.TryGetValue(type, out source))
+            List<AudioSource> sources;
+            if (!audioSourceDict.TryGetValue(type, out sources))
             {
-                source = new List<AudioSource>();
-                audioSourceDict.Add(type, source);
+                sources = new List<AudioSource>();
+                audioSourceDict.Add(type, sources);
             }
-            foreach (var audioSource in source)
+            foreach (var audioSource in sources)
             {
                 if (audioSource.isPlaying)
                 {
@@ -187,13 +187,13 @@ public class AudioManager : MonoBehaviour
         }
         else
         {
-            List<AudioSource> source;
-            if (!audioSourceDict.TryGetValue(type, out source))
+            List<AudioSource> sources;
+            if (!audioSourceDict.TryGetValue(type, out sources))
             {
-                source = new List<AudioSource>();
-                audioSourceDict.Add(type, source);
+                sources = new List<AudioSource>();
+                audioSourceDict.Add(type, sources);
             }
-            foreach (var audioSource in source)
+            foreach (var audioSource in sources)
             {
                 if (audioSource.isPlaying && audioSource.clip.name == clipName)
                     audioSource.mute = mute;
@@ -203,13 +203,13 @@ public class AudioManager : MonoBehaviour
 
     private void MuteAll(bool mute)
     {
-        foreach (KeyValuePair<Type, List<AudioSource>> item in audioSourceDict)
+        foreach (KeyValuePair<Type, List<AudioSource>> pair in audioSourceDict)
         {
-            for (int i = 0; i < item.Value.Count; i++)
+            for (int i = 0; i < pair.Value.Count; i++)
             {
-                if (item.Value[i].isPlaying)
+                if (pair.Value[i].isPlaying)
                 {
-                    item.Value[i].mute = mute;
+                    pair.Value[i].mute = mute;
                 }
             }
         }
