@@ -15,7 +15,7 @@ public class GetGoods : MonoBehaviour
     private Image img5;
 
     private int id;
-    private int num;
+    private int count;
     private float moveTime;
     private Transform start;
     private Transform target;
@@ -59,7 +59,7 @@ public class GetGoods : MonoBehaviour
     public void OnGetGoods(params object[] data)
     {
         id = (int)data[0];
-        num = (int)data[1];
+        count = (int)data[1];
         start = (Transform)data[2];
         transform.position = start.position;
         target = (Transform)data[3];
@@ -101,9 +101,9 @@ public class GetGoods : MonoBehaviour
             // image itself stays off; the count of old children is taken before recycling them.
             if (model.icon.Contains("_Prefab"))
             {
-                for (int i = img1.transform.childCount, m = 0; m < i; m++)
+                for (int childCount = img1.transform.childCount, i = 0; i < childCount; i++)
                 {
-                    ResMgr.Instance.RecycleObj(img1.transform.GetChild(m).gameObject);
+                    ResMgr.Instance.RecycleObj(img1.transform.GetChild(i).gameObject);
                 }
                 ResMgr.Instance.InstantiateAsync(model.icon, (obj) =>
                 {
@@ -117,9 +117,9 @@ public class GetGoods : MonoBehaviour
                 // Here the sprite is loaded before old prefab children are recycled; the clip
                 // plays only once the sprite is in place.
                 UIExp.setSprite(img1, model.icon, () => { img1.enabled = true; img1.SetNativeSize(); ani.Play("getItem"); });
-                for (int i = img1.transform.childCount, m = 0; m < i; m++)
+                for (int childCount = img1.transform.childCount, i = 0; i < childCount; i++)
                 {
-                    ResMgr.Instance.RecycleObj(img1.transform.GetChild(m).gameObject);
+                    ResMgr.Instance.RecycleObj(img1.transform.GetChild(i).gameObject);
                 }
             }
         }
