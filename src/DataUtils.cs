@@ -35,7 +35,7 @@ public static class DataUtils
     /// <summary>
     /// 删除key
     /// </summary>
-    public static void DelayKey(string key)
+    public static void DeleteKey(string key)
     {
         PlayerPrefs.DeleteKey(key);
     }

@@ -482,8 +482,8 @@ public class TaskComponent : Singleton<TaskComponent>
         }
         else 
         {
-            DataUtils.DelayKey(string.Format(DailyTaskReceovedKey, dailyTask[index].id));
-            DataUtils.DelayKey(string.Format(DailyTaskNumKey, dailyTask[index].id));
+            DataUtils.DeleteKey(string.Format(DailyTaskReceovedKey, dailyTask[index].id));
+            DataUtils.DeleteKey(string.Format(DailyTaskNumKey, dailyTask[index].id));
             dailyTask[index] = task;
         }
         DataUtils.SaveData(string.Format(DailyTaskNumKey, task.id), task.num);
