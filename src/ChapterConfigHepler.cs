@@ -106,11 +106,11 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
     void LoadConfig(int chapterId, string cfgName, System.Action<string[], int> callBack)
     {
         string path = string.Format(TABLE_PATH, chapterId, cfgName);
-        Singleton<ResMgr>.Instance.LoadAssetAsync<TextAsset>(path, value =>
+        Singleton<ResMgr>.Instance.LoadAssetAsync<TextAsset>(path, asset =>
         {
             // A missing asset drops the chapter and counts it as finished, so loadBack still fires
             // once, after the last chapter.
-            if (value == null)
+            if (asset == null)
             {
                 configs.Remove(chapterId);
                 chapterNum--;
@@ -120,11 +120,11 @@ public class ChapterConfigHepler : Singleton<ChapterConfigHepler>
             }
             // Splitting on both '\r' and '\n' with empty entries removed handles either line
             // ending.
-            var lines = value.text.Split("\r\n".ToCharArray(),
+            var lines = asset.text.Split("\r\n".ToCharArray(),
                     System.StringSplitOptions.RemoveEmptyEntries);
 
             callBack(lines, chapterId);
-            Singleton<ResMgr>.Instance.UnLoadAsset(value);
+            Singleton<ResMgr>.Instance.UnLoadAsset(asset);
         });
     }
 
