@@ -50,8 +50,7 @@ public abstract class U8SDKInterface
 
     public static U8SDKInterface Instance
     {
-        // Created on first access and reused afterwards. The shown code always builds the Android
-        // implementation.
+        // Created on first access and reused afterwards. It is always the Android implementation.
         get
         {
             if (_instance == null)
