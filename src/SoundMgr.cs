@@ -89,7 +89,7 @@ public class SoundMgr : SingletonMono<SoundMgr>
         {
             return null;
         }
-        SoundConf soundConf = SoundConfMgr.Instance.GetModel(id) as SoundConf;
+        SoundConf soundConf = SoundConfMgr.Instance.GetModel(id);
         if (soundConf != null) {
             // Music plays on the music source, so only an effect takes a source from the pool.
             AudioSource audioSource = soundConf.soundType == SoundType.Music ? bgAudioSource : GetIdleSource(false);
@@ -299,7 +299,7 @@ public class SoundMgr : SingletonMono<SoundMgr>
     /// <param name="id"></param>
     public void StopSoundById(int id)
     {
-        SoundConf soundConf = SoundConfMgr.Instance.GetModel(id) as SoundConf;
+        SoundConf soundConf = SoundConfMgr.Instance.GetModel(id);
         if (soundConf != null) {
             foreach (var soundsouce in cacheSource) {
                 // Matches by clip name against the config name and stops every cached source
@@ -496,7 +496,7 @@ public class SoundMgr : SingletonMono<SoundMgr>
         if (id == 0) {
             return null;
         }
-        SoundConf soundConf = SoundConfMgr.Instance.GetModel(id) as SoundConf;
+        SoundConf soundConf = SoundConfMgr.Instance.GetModel(id);
         if (soundType == SoundType.Music) {
             if (bgAudioSource.clip != null && bgAudioSource.clip.name == soundConf.name && bgAudioSource.isPlaying) {
                 return bgAudioSource;

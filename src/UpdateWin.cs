@@ -84,7 +84,7 @@ public class UpdateWin : MonoBehaviour
             var size = downloadStatus.TotalBytes;
             var dSize = downloadStatus.DownloadedBytes;
             UIExp.setText(this.txtLoading, dSize + "/" + size);
-            loadingGress.fillAmount = (float)dSize / (float)size;
+            loadingGress.fillAmount = (float)dSize / size;
             Debug.Log("UpdateSize:" + dSize + ":" + (dSize / size));
         }
 
