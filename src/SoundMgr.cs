@@ -458,18 +458,18 @@ public class SoundMgr : SingletonMono<SoundMgr>
         // concurrent sounds.
         for (int i = cacheSource.Count - 1; i >= 0; i--) {
             AudioSource audioSource = cacheSource[i];
-            bool b = audioSource.isPlaying;
+            bool busy = audioSource.isPlaying;
             if (audioSource.clip != null) {
                 if (audioSource.loop && audioSource.isPlaying) {
-                    b = true;
+                    busy = true;
                 } else {
-                    b = audioSource.isPlaying || audioSource.time > 0;
+                    busy = audioSource.isPlaying || audioSource.time > 0;
                 }
             } else {
                 cacheSource.RemoveAt(i);
                 return audioSource;
             }
-            if (b == isplay) {
+            if (busy == isplay) {
                 cacheSource.RemoveAt(i);
                 return audioSource;
             }

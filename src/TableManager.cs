@@ -37,11 +37,11 @@ public abstract class TableManager<T,S> : Singleton<S>, TableManager where T:ITa
 
     public T GetModel(object key)
     {
-        int num = 0;
+        int index = 0;
 
-        if (mKeyModelDict.TryGetValue(key,out num))
+        if (mKeyModelDict.TryGetValue(key,out index))
         {
-            return mModelArray[num];
+            return mModelArray[index];
         }
         // A missing key logs a warning and returns default(T), which is null for reference rows,
         // so callers must check.
