@@ -15,7 +15,7 @@ public class ResMgr : Singleton<ResMgr>
     /// <summary>
     /// Pooled and unparented objects are parked at x = 1000.
     /// </summary>
-    private Vector3 tempV3 = new Vector3(1000, 0, 0);
+    private Vector3 parkPosition = new Vector3(1000, 0, 0);
 
     protected override void Init()
     {
@@ -31,13 +31,13 @@ public class ResMgr : Singleton<ResMgr>
     public void InstantiateAsync(string path, Action<GameObject> callBack, Transform parent = null, bool instantiateInWorldSpace = false,
          bool active = true)
     {
-        GameObject obj = null;
+        GameObject instance = null;
         Queue<GameObject> pool = null;
         // A path key exists only while its queue is non-empty, because it is removed at zero, so
         // Dequeue here cannot find an empty queue.
         if (objPool.TryGetValue(path, out pool))
         {
-            obj = pool.Dequeue();
+            instance = pool.Dequeue();
             if (pool.Count == 0)
             {
                 objPool.Remove(path);
@@ -45,16 +45,16 @@ public class ResMgr : Singleton<ResMgr>
         }
         // An object recycled under a parent stays its child, so it is destroyed with that parent;
         // such a dead entry is dropped and a new instance is loaded instead.
-        if (obj != null)
+        if (instance != null)
         {
             // Without a parent the object leaves the one it was recycled under, as a new instance
             // would have none.
-            obj.transform.SetParent(parent, instantiateInWorldSpace);
+            instance.transform.SetParent(parent, instantiateInWorldSpace);
             if (parent == null)
-                obj.transform.position = tempV3;
+                instance.transform.position = parkPosition;
 
-            obj.SetActive(active);
-            callBack?.Invoke(obj);
+            instance.SetActive(active);
+            callBack?.Invoke(instance);
         }
         else
         {
@@ -67,14 +67,14 @@ public class ResMgr : Singleton<ResMgr>
                 {
                     if (value.IsValid() && value.Status == AsyncOperationStatus.Succeeded)
                     {
-                        obj = value.Result;
+                        instance = value.Result;
                         // Naming the instance after its path is what lets RecycleObj return it to
                         // the matching pool. Renaming a spawned object breaks that link.
-                        obj.name = path;
+                        instance.name = path;
                         if (parent == null)
-                            obj.transform.position = tempV3;
-                        obj.SetActive(active);
-                        callBack?.Invoke(obj);
+                            instance.transform.position = parkPosition;
+                        instance.SetActive(active);
+                        callBack?.Invoke(instance);
                     }
                     else
                     {
@@ -101,7 +101,7 @@ public class ResMgr : Singleton<ResMgr>
     public void RecycleObj(GameObject obj)
     {
         obj.SetActive(false);
-        obj.transform.position = tempV3;
+        obj.transform.position = parkPosition;
         Queue<GameObject> pool = null;
         if (objPool.TryGetValue(obj.name, out pool))
         {
@@ -193,9 +193,9 @@ public class ResMgr : Singleton<ResMgr>
     /// </summary>
     public void ReleaseAllCache()
     {
-        foreach (var item in objPool)
+        foreach (var entry in objPool)
         {
-            Queue<GameObject> q = item.Value;
+            Queue<GameObject> q = entry.Value;
             while (q.Count>0)
             {
                 Addressables.ReleaseInstance(q.Dequeue());
