@@ -50,7 +50,7 @@ public class ResUpdate : SingletonMono<ResUpdate>
         ResMgr.Instance.LoadAssetAsync<object>("LoadingWin", OnPreloaded);
     }
 
-    private void OnPreloaded(object obj)
+    private void OnPreloaded(object asset)
     {
         loadCount--;
         // The update window is told once, when every pending preload has finished.

@@ -174,7 +174,7 @@ public class SceneMgr : Singleton<SceneMgr>
         Resources.UnloadUnusedAssets();
     }
 
-    private void OnSceneChanged(Scene scene, Scene scene1)
+    private void OnSceneChanged(Scene oldScene, Scene newScene)
     {
         WindowMgr.Instance.SetClickStatus(true);
 

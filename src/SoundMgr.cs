@@ -612,10 +612,10 @@ public abstract class WindowBase
     /// Runs once the asynchronous instantiate finishes. The window is then shown straight away,
     /// whether or not Show was called.
     /// </summary>
-    void OnWinLoaded(GameObject obj)
+    void OnWinLoaded(GameObject winObject)
     {
         isLoaded = true;
-        transform = obj.transform;
+        transform = winObject.transform;
         CacheComponent();
         OnWinInit();
     }

@@ -18,13 +18,13 @@ public class SpineStateMachine : StateMachineBehaviour
 
     //进入
     public override void OnStateEnter(
-        Animator mator, AnimatorStateInfo stateInfo, int layerIndex)
+        Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         // The handle and animator are cached on the first enter, so this behaviour instance is
         // tied to a single Animator.
         if (!initialized)
         {
-            this.animator = mator;
+            this.animator = animator;
             handle = animator.GetComponent<SpineAniHandle>();
             initialized = true;
         }
