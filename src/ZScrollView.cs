@@ -70,22 +70,22 @@ public class ZScrollView : MonoBehaviour
     /// <summary>
     /// 初始化接口
     /// </summary>
-    /// <param name="tc"></param>
-    public void Init(int tc, bool rest = true, WindowBase dp = null)
+    /// <param name="count"></param>
+    public void Init(int count, bool rest = true, WindowBase win = null)
     {
         // totalCount changes on every call, but layout settings and dependWin are read only on the
         // first call.
-        totalCount = tc;
+        totalCount = count;
         if (!inited)
         {
-            dependWin = dp;
+            dependWin = win;
             scrollRect = GetComponent<ScrollRect>();
             horizontal = scrollRect.horizontal;
             content = scrollRect.content;
             viewport = scrollRect.viewport;
-            RectTransform ct = templeCell.GetComponent<RectTransform>();
-            cellWith = ct.rect.width;
-            cellHight = ct.rect.height;
+            RectTransform cellRect = templeCell.GetComponent<RectTransform>();
+            cellWith = cellRect.rect.width;
+            cellHight = cellRect.rect.height;
 
             //计算自身大小
             totalSize = topSpace + bottomSpace;
@@ -94,7 +94,7 @@ public class ZScrollView : MonoBehaviour
             Vector2 pivot = new Vector2(0, 1);
             // Cells and content both use a top-left pivot, which the negative-y slot positions and
             // InView depend on.
-            ct.pivot = pivot;
+            cellRect.pivot = pivot;
             content.pivot = pivot;
             content.localPosition = Vector3.zero;
             // The template stays hidden; cells are cloned from it.
