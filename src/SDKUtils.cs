@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class SDKUtils : Singleton<SDKUtils> {
 
     Dictionary<string, string> plusGameData;//SDK埋点
-    public void UMCollectItemUse(int id, int num, int levelId = 0)//物品消耗埋点
+    public void UMCollectItemUse(int id, int amount, int levelId = 0)//物品消耗埋点
     {
         if (plusGameData == null)
             plusGameData = new Dictionary<string, string>();
@@ -15,15 +15,15 @@ public class SDKUtils : Singleton<SDKUtils> {
             plusGameData.Clear();
 
         plusGameData.Add("game_item", id.ToString());//物品名称	Int	是
-        plusGameData.Add("game_amount", num.ToString());//物品数量	Int	是
-        plusGameData.Add("game_coin", num.ToString());//所消耗星薪类型	String	是
+        plusGameData.Add("game_amount", amount.ToString());//物品数量	Int	是
+        plusGameData.Add("game_coin", amount.ToString());//所消耗星薪类型	String	是
         plusGameData.Add("game_level", levelId.ToString());//关卡id	String	是
         plusGameData.Add("game_user_level", "1");//	关卡版本	String	是
         // Every value reaches the SDK as a string made with ToString.
         U8SDKInterface.Instance.UMPlusGame("um_plus_game_use", plusGameData);
     }
 
-    public void UMCollectItemBuy(int id, int num, int price = 0)//物品购买和埋点
+    public void UMCollectItemBuy(int id, int amount, int price = 0)//物品购买和埋点
     {
         if (plusGameData == null)
             plusGameData = new Dictionary<string, string>();
@@ -31,7 +31,7 @@ public class SDKUtils : Singleton<SDKUtils> {
             plusGameData.Clear();
 
         plusGameData.Add("game_item", id.ToString());//物品名称	Int	是
-        plusGameData.Add("game_amount", num.ToString());//物品数量	Int	是
+        plusGameData.Add("game_amount", amount.ToString());//物品数量	Int	是
         plusGameData.Add("game_coin", price.ToString());//所消耗星薪类型	String	是
         plusGameData.Add("game_level", "1001");//关卡id	String	是
         plusGameData.Add("game_user_level", "1");//	关卡版本	String	是

@@ -23,7 +23,7 @@ public class UpdateWin : MonoBehaviour
     public Button btnEnter;
     Image btnBg;
     Transform jin, ru, you, xi;
-    float btnbgt;
+    float btnBgTimeLeft;
     public float moveTime = 0.1f;
     public float btnBgTime = 0.7f;
     void Awake()
@@ -42,7 +42,7 @@ public class UpdateWin : MonoBehaviour
 
         this.OnLogoEnd();
 
-        btnbgt = 0;
+        btnBgTimeLeft = 0;
         btnBg = btnEnter.GetComponent<Image>();
         jin = btnEnter.transform.Find("jin");
         ru = btnEnter.transform.Find("ru");
@@ -53,18 +53,18 @@ public class UpdateWin : MonoBehaviour
 
     void Update()
     {
-        // btnbgt counts down from btnBgTime; fill is 1 minus the remaining share, so 0.35 s left
+        // btnBgTimeLeft counts down from btnBgTime; fill is 1 minus the remaining share, so 0.35 s left
         // of 0.7 gives 0.5.
-        if (btnbgt > 0)
+        if (btnBgTimeLeft > 0)
         {
-            btnbgt -= Time.deltaTime;
-            if (btnbgt < 0)
+            btnBgTimeLeft -= Time.deltaTime;
+            if (btnBgTimeLeft < 0)
             {
-                btnbgt = 0;
+                btnBgTimeLeft = 0;
             }
-            var bgValue = 1 - btnbgt / btnBgTime;
+            var bgValue = 1 - btnBgTimeLeft / btnBgTime;
             btnBg.fillAmount = bgValue;
-            // Clamping btnbgt to 0 makes the fill reach exactly 1, so the letter tweens start
+            // Clamping btnBgTimeLeft to 0 makes the fill reach exactly 1, so the letter tweens start
             // once, on the frame the countdown ends.
             if (bgValue >= 1)
             {
@@ -82,10 +82,10 @@ public class UpdateWin : MonoBehaviour
         {
             var downloadStatus = downloadHandle.GetDownloadStatus();
             var size = downloadStatus.TotalBytes;
-            var dSize = downloadStatus.DownloadedBytes;
-            UIExp.setText(this.txtLoading, dSize + "/" + size);
-            loadingGress.fillAmount = (float)dSize / size;
-            Debug.Log("UpdateSize:" + dSize + ":" + (dSize / size));
+            var downloadedSize = downloadStatus.DownloadedBytes;
+            UIExp.setText(this.txtLoading, downloadedSize + "/" + size);
+            loadingGress.fillAmount = (float)downloadedSize / size;
+            Debug.Log("UpdateSize:" + downloadedSize + ":" + (downloadedSize / size));
         }
 
     }
@@ -104,7 +104,7 @@ public class UpdateWin : MonoBehaviour
         if (result.isSuc)
         {
             // Starting the countdown reveals the enter button with its fill animation.
-            btnbgt = btnBgTime;
+            btnBgTimeLeft = btnBgTime;
             btnEnter.gameObject.SetActive(true);
             SingletonMono<SoundMgr>.Instance.PlaySound((int)EnumSound.BTN_CLICK);
         }
