@@ -124,9 +124,7 @@ public class ResMgr : Singleton<ResMgr>
     {
         try
         {
-            AsyncOperationHandle<T> hd = Addressables.LoadAssetAsync<T>(path);
-
-            return hd.WaitForCompletion();
+            return Addressables.LoadAssetAsync<T>(path).WaitForCompletion();
 
         }
         catch (Exception e)

@@ -860,8 +860,7 @@ public abstract class WindowBase
         {
             return;
         }
-        var eNames = eventMap.Keys;
-        foreach (EvtName eName in eNames)
+        foreach (EvtName eName in eventMap.Keys)
         {
             List<Action<object[]>> list = null;
             if (eventMap.TryGetValue(eName, out list))
