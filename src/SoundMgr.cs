@@ -865,11 +865,11 @@ public abstract class WindowBase
             List<Action<object[]>> list = null;
             if (eventMap.TryGetValue(eName, out list))
             {
-                foreach (var v in list)
+                foreach (var action in list)
                 {
                     // Passing find as false avoids changing the lists while they are being
                     // enumerated, and the map is cleared once afterwards.
-                    RemoveListen(eName, v, false);
+                    RemoveListen(eName, action, false);
                 }
             }
         }

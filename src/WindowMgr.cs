@@ -148,12 +148,12 @@ public class WindowMgr : Singleton<WindowMgr>
 
     public override void Update()
     {
-        foreach (var value in cacheWins)
+        foreach (var entry in cacheWins)
         {
             // Only shown and loaded windows get a per-frame update; hidden windows stay cached but
             // idle.
-            if (value.Value.IsShow && value.Value.IsLoaded)
-                value.Value.Update();
+            if (entry.Value.IsShow && entry.Value.IsLoaded)
+                entry.Value.Update();
         }
     }
 
