@@ -49,15 +49,15 @@ public class ZProperty<T>
     }
 
     /// <summary>
-    /// With tach true, the new handler is called at once with the current value as both old and
+    /// With callNow true, the new handler is called at once with the current value as both old and
     /// new. Adding a duplicate handler is ignored and does not trigger that call.
     /// </summary>
-    public void AddChange(ValueChangedHandler handler, bool tach=true)
+    public void AddChange(ValueChangedHandler handler, bool callNow=true)
     {
         if (!OnValueChanged.Contains(handler))
         {
             OnValueChanged.Add(handler);
-            if(tach)
+            if(callNow)
             handler(_value, _value);
         }
     }
