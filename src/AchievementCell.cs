@@ -86,7 +86,7 @@ public class AchievementCell : ZScrollCell
         UIExp.setSprite(imgRewardIcon, rewardConfig.icon);
         txtProgress.text = string.Format("{0}/{1}", taskInfo.num, config.num);
         // Fill is progress over target, so 3 of 10 gives 0.3.
-        imgProgress.fillAmount = (float)taskInfo.num / (float)config.num;
+        imgProgress.fillAmount = (float)taskInfo.num / config.num;
 
         // A claimed row hides the whole unclaimed block and shows only the received mark.
         if (taskInfo.received)

@@ -52,7 +52,7 @@ public class GetPhysicalStrengthWin : WindowBase
 
         // This listener is added when components are cached, not per show, so it is called even
         // while the window is hidden.
-        EvtManager.Instance.AddListener(EvtName.OnCurrencyUpdate, new Action<object[]>(UpdateCurrencyNum));
+        EvtManager.Instance.AddListener(EvtName.OnCurrencyUpdate, UpdateCurrencyNum);
     }
 
     protected override void AddListener()

@@ -615,7 +615,7 @@ public class MissionComponent : Singleton<MissionComponent>
     {
         // With target 40 and 30 done the ratio is 0.75; stars come from starpercent thresholds,
         // and the returned bar value is capped at 1 while the star check uses the uncapped ratio.
-        var curNum = (float)CurTargetNum.Value / (float)MaxTargetNum; // 目标完成后的进度
+        var curNum = (float)CurTargetNum.Value / MaxTargetNum; // 目标完成后的进度
         var percents = curMissionConf.starpercent;
         if (curNum >= percents[2])
             CurStarNum = 3;
