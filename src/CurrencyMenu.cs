@@ -53,7 +53,7 @@ public class CurrencyMenu : MonoBehaviour
 
     private void OnEnable()
     {
-        sign = false;
+        unlimitedIconShown = false;
         EvtManager.Instance.AddListener(EvtName.OnCurrencyUpdate, UpdateCurrencyNum);
         EvtManager.Instance.AddListener(EvtName.OnGetGoods, OnGetGoods);
 
@@ -137,18 +137,18 @@ public class CurrencyMenu : MonoBehaviour
         float waitTime = (float)data[2];
         for (int i = 0; i < reward.Count; i++)
         {
-            Transform endtgans = null;
+            Transform endTrans = null;
             if (reward[i].itemId == ItemComponent.Instance.GoldId)
             {
-                endtgans = imgGold.transform;
+                endTrans = imgGold.transform;
             }
             else if (reward[i].itemId == ItemComponent.Instance.GotId)
             {
-                endtgans = imgYB.transform;
+                endTrans = imgYB.transform;
             }
             else if (reward[i].itemId == ItemComponent.Instance.EnergyId)
             {
-                endtgans = imgEnergy.transform;
+                endTrans = imgEnergy.transform;
             }
             else
             {
@@ -156,7 +156,7 @@ public class CurrencyMenu : MonoBehaviour
                 // skipped.
                 continue;
             }
-            UIUtils.GetGoods(reward[i].itemId, reward[i].num, trans, endtgans, waitTime,null);
+            UIUtils.GetGoods(reward[i].itemId, reward[i].num, trans, endTrans, waitTime,null);
         }
     }
 
@@ -188,7 +188,7 @@ public class CurrencyMenu : MonoBehaviour
     /// True while the unlimited-stamina sprite is shown, so the sprite is swapped only once per
     /// period. It is reset in OnEnable.
     /// </summary>
-    bool sign = false;
+    bool unlimitedIconShown = false;
     void Update()
     {
         // energyConfig is filled by UpdateCountTime in OnEnable. Until then nothing here runs.
@@ -203,18 +203,18 @@ public class CurrencyMenu : MonoBehaviour
                 {
                     ItemComponent.Instance.unlimitedEnergyMode = false;
                     strengthNum.gameObject.SetActive(true);
-                    sign = false;
+                    unlimitedIconShown = false;
 
                     UIExp.setSprite(imgEnergy, "bg_energy_progress", delegate () { imgEnergy.SetNativeSize(); });
                     countDown.text = "满";
                 }
                 else
                 {
-                    if (!sign)
+                    if (!unlimitedIconShown)
                     {
                         UIExp.setSprite(imgEnergy, "unlimitedEnergy", delegate () { imgEnergy.SetNativeSize(); });
                         strengthNum.gameObject.SetActive(false);
-                        sign = true;
+                        unlimitedIconShown = true;
                     }
 
                     int minutes = (int)s / 60;
@@ -242,12 +242,12 @@ public class CurrencyMenu : MonoBehaviour
 
 
                     System.DateTime lastUpdateDataTime = System.Convert.ToDateTime(lastUpdateTime);
-                    System.DateTime dataTime2 = lastUpdateDataTime.AddSeconds(60 * energyConfig[1]);
+                    System.DateTime nextRecoverTime = lastUpdateDataTime.AddSeconds(60 * energyConfig[1]);
                     // One point is granted once a full interval has passed since the saved time,
                     // and the saved time moves on by that interval.
-                    if ((TimeUtils.Instance.GetCurrentTime() - dataTime2).TotalSeconds >= 0)
+                    if ((TimeUtils.Instance.GetCurrentTime() - nextRecoverTime).TotalSeconds >= 0)
                     {
-                        lastUpdateTime = dataTime2.ToString();
+                        lastUpdateTime = nextRecoverTime.ToString();
                         DataUtils.SaveData(EnergyUpdateKey, lastUpdateTime);
                         ItemComponent.Instance.AddMoney(ItemComponent.Instance.EnergyId, 1);
                     }

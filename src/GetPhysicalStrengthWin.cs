@@ -182,12 +182,12 @@ public class GetPhysicalStrengthWin : WindowBase
         {
             // The saved time of the last recovery is stored as a string under EnergyUpdateKey and
             // parsed on each frame.
-            string time = DataUtils.GetStringData(EnergyUpdateKey);
-            DateTime time1 = Convert.ToDateTime(time);
+            string savedTime = DataUtils.GetStringData(EnergyUpdateKey);
+            DateTime lastRecoverTime = Convert.ToDateTime(savedTime);
             //计算两个时间的差
-            double t = energyConfig[1] * 60 - (TimeUtils.Instance.GetCurrentTime() - time1).TotalSeconds;
-            int m = (int)t / 60;
-            int s = (int)t % 60; //余数是秒
+            double residueSeconds = energyConfig[1] * 60 - (TimeUtils.Instance.GetCurrentTime() - lastRecoverTime).TotalSeconds;
+            int m = (int)residueSeconds / 60;
+            int s = (int)residueSeconds % 60; //余数是秒
             string mStr = m >= 10 ? m.ToString() : "0" + m.ToString();
             string sStr = s >= 10 ? s.ToString() : "0" + s.ToString();
             txtCountDown.text = "恢复下一点体力 " + mStr + ":" + sStr;
