@@ -74,7 +74,7 @@ public class GiftWin : WindowBase
     private Animator animator;
     private ZHorizontalLayoutGroup zHorizontal;
 
-    private bool first;
+    private bool needAd;
 
     private GiftPackConf curConf;
     private GiftItems giftItems;
@@ -135,11 +135,11 @@ public class GiftWin : WindowBase
 
         // The ad is required only when the "firstgift" key already exists, that is after a gift
         // was claimed once; a mission marked end never needs it.
-        first = DataUtils.HasKey("firstgift");
+        needAd = DataUtils.HasKey("firstgift");
         mconf = winDatas[1] as MissionConf;
         if (mconf.end)
-            first = false;
-        objAd.SetActive(first);
+            needAd = false;
+        objAd.SetActive(needAd);
 
         animator.Play("giftluck");
 
@@ -150,7 +150,7 @@ public class GiftWin : WindowBase
 
     void OnClickOpen()
     {
-        if (first)
+        if (needAd)
         {
             AdManager.Instance.ShowRewardAd(OnGetGift);
         }
@@ -225,18 +225,18 @@ public class ItemBase
     public void SetData(int id, int num)
     {
         root.gameObject.SetActive(true);
-        ItemConf it = ItemConfMgr.Instance.GetModel(id);
-        if (it != null)
+        ItemConf itemConf = ItemConfMgr.Instance.GetModel(id);
+        if (itemConf != null)
         {
             // Prefab icons are spawned under the image at 1.2 scale with the image hidden; old
             // children are recycled first.
-            if (it.icon.Contains("_Prefab")){
+            if (itemConf.icon.Contains("_Prefab")){
                 imgIcon.enabled = false;
                 for (int i = imgIcon.transform.childCount, m = 0; m < i; m++)
                 {
                     ResMgr.Instance.RecycleObj(imgIcon.transform.GetChild(m).gameObject);
                 }
-                ResMgr.Instance.InstantiateAsync(it.icon, (obj) =>
+                ResMgr.Instance.InstantiateAsync(itemConf.icon, (obj) =>
                 {
                     obj.transform.localScale = new Vector3(1.2f,1.2f,1.2f);
                     obj.transform.localPosition = Vector3.zero;
@@ -246,7 +246,7 @@ public class ItemBase
             else
             {
                 imgIcon.enabled = true;
-                SetData(it, num);
+                SetData(itemConf, num);
                 for (int i = imgIcon.transform.childCount, m = 0; m < i; m++)
                 {
                     ResMgr.Instance.RecycleObj(imgIcon.transform.GetChild(m).gameObject);
