@@ -47,25 +47,25 @@ public class IllustratedDialogCell : ZScrollCell
             objOwn.gameObject.SetActive(true);
             objguest.gameObject.SetActive(false);
             txtOwnDes.text = lanstr;
-            string[] strs = lanstr.Split('\n');
+            string[] lines = lanstr.Split('\n');
             // Width comes from the longest line's character count.
-            int count = strs[0].Length;
-            for (int i = 1; i < strs.Length; ++i)
+            int longest = lines[0].Length;
+            for (int i = 1; i < lines.Length; ++i)
             {
-                if (count < strs[i].Length)
+                if (longest < lines[i].Length)
                 {
-                    count = strs[i].Length;
+                    longest = lines[i].Length;
                 }
             }
             // Width is fontSize × (longest + 1), capped at cell width − 50 and at least 300. For
             // example, size 30 with 12 chars gives 390, and the bubble is 50 wider than the text.
-            int y = txtOwnDes.fontSize * (count + 1);
-            int sizeY = Mathf.FloorToInt(y <= rt.rect.width - 50 ? y : (rt.rect.width - 50));
-            if (sizeY < 300) sizeY = 300;
+            int textWidth = txtOwnDes.fontSize * (longest + 1);
+            int width = Mathf.FloorToInt(textWidth <= rt.rect.width - 50 ? textWidth : (rt.rect.width - 50));
+            if (width < 300) width = 300;
 
-            imgOwn.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, sizeY + 50);
+            imgOwn.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width + 50);
 
-            txtOwnDes.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, sizeY);
+            txtOwnDes.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
         }
         else
         {
@@ -73,20 +73,20 @@ public class IllustratedDialogCell : ZScrollCell
             objOwn.gameObject.SetActive(false);
             objguest.gameObject.SetActive(true);
             txtGuestDes.text = lanstr;
-            string[] strs = lanstr.Split('\n');
-            int count = strs[0].Length;
-            for (int i = 1; i < strs.Length; ++i)
+            string[] lines = lanstr.Split('\n');
+            int longest = lines[0].Length;
+            for (int i = 1; i < lines.Length; ++i)
             {
-                if (count < strs[i].Length)
+                if (longest < lines[i].Length)
                 {
-                    count = strs[i].Length;
+                    longest = lines[i].Length;
                 }
             }
-            int y = txtGuestDes.fontSize * (count + 1);
-            int sizeY = Mathf.FloorToInt(y <= rt.rect.width - 50 ? y : (rt.rect.width - 50));
-            if (sizeY < 300) sizeY = 300;
-            imgGuest.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, sizeY + 50);
-            txtGuestDes.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, sizeY);
+            int textWidth = txtGuestDes.fontSize * (longest + 1);
+            int width = Mathf.FloorToInt(textWidth <= rt.rect.width - 50 ? textWidth : (rt.rect.width - 50));
+            if (width < 300) width = 300;
+            imgGuest.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width + 50);
+            txtGuestDes.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
         }
     }
 }

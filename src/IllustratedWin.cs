@@ -94,9 +94,9 @@ public class IllustratedWin : WindowBase
     {
         // Range with int bounds excludes the upper bound, so the index is always valid when the
         // list is not empty.
-        int index = Mathf.FloorToInt(UnityEngine.Random.Range(0, AniName.animations.Length));
+        int aniIndex = Mathf.FloorToInt(UnityEngine.Random.Range(0, AniName.animations.Length));
         // aniControl exists only after a model has loaded; a tap earlier plays nothing.
-        aniControl?.Play(AniName.animations[index]);
+        aniControl?.Play(AniName.animations[aniIndex]);
     }
 
     private void OnClickPloteBack()
