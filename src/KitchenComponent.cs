@@ -26,14 +26,14 @@ public class KitchenComponent : Singleton<KitchenComponent>
             kitchenId = conf.variant;
         }
         string key = string.Format(KitchenDataKey,chapterId, kitchenId);
-        int num = 1;
+        int level = 1;
         // Levels default to 1 and are cached after the first read.
-        if(!this.kitchenData.TryGetValue(key, out num))
+        if(!this.kitchenData.TryGetValue(key, out level))
         {
-            num = DataUtils.GetIntData(key, 1);
-            this.kitchenData.Add(key, num);
+            level = DataUtils.GetIntData(key, 1);
+            this.kitchenData.Add(key, level);
         }
-        return num;
+        return level;
     }
 
     public int GetKitchenGold(int foodid)
@@ -45,8 +45,7 @@ public class KitchenComponent : Singleton<KitchenComponent>
         {
             conf = Singleton<ChapterConfigHepler>.Instance.GetKitchen(curChapterId, conf.initial);
         }
-        int id = conf.id;
-        int level = GetKitchenLevel(curChapterId, id);
+        int level = GetKitchenLevel(curChapterId, conf.id);
         int requireGold = 0;
         // Levels outside 1 to 3 cost 0.
         switch (level)
@@ -89,7 +88,7 @@ public class KitchenComponent : Singleton<KitchenComponent>
         var chapters = Singleton<ChapterConfMgr>.Instance.GetAllModel();
         for(int i = 0; i < chapters.Length; i++)
         {
-            List<KitchenConf> conf = new List<KitchenConf>();
+            List<KitchenConf> kitchens = new List<KitchenConf>();
             int chapterId = chapters[i].id;
             var confDic = Singleton<ChapterConfigHepler>.Instance.GetAllKitchen(chapterId);
             for (int k = 0; k < confDic.Count; k++)
@@ -97,40 +96,40 @@ public class KitchenComponent : Singleton<KitchenComponent>
                 var current = confDic.ElementAt(k).Value;
                 if (Singleton<MissionComponent>.Instance.CheckIsAlreadyEnterLevel(current.unLook))
                 {
-                    conf.Insert(0, current);
+                    kitchens.Insert(0, current);
                 }
                 else
                 {
-                    conf.Add(current);
+                    kitchens.Add(current);
                 }
             }
 
             int minIdex = 0;
             // Selection sort by sort over the leading entered block only; the inner scan stops at
             // the first locked kitchen, leaving locked ones in their order.
-            for (int j = 0; j < conf.Count - 1; j++)
+            for (int j = 0; j < kitchens.Count - 1; j++)
             {
                 minIdex = j;
-                for (int p = j + 1; p < conf.Count; p++)
+                for (int p = j + 1; p < kitchens.Count; p++)
                 {
-                    if (!Singleton<MissionComponent>.Instance.CheckIsAlreadyEnterLevel(conf[p].unLook))
+                    if (!Singleton<MissionComponent>.Instance.CheckIsAlreadyEnterLevel(kitchens[p].unLook))
                         break;
-                    if (conf[p].sort < conf[minIdex].sort)
+                    if (kitchens[p].sort < kitchens[minIdex].sort)
                     {
                         minIdex = p;
                     }
                 }
 
-                if (conf[minIdex] != conf[j])
+                if (kitchens[minIdex] != kitchens[j])
                 {
-                    KitchenConf temp = conf[j];
-                    conf[j] = conf[minIdex];
-                    conf[minIdex] = temp;
+                    KitchenConf temp = kitchens[j];
+                    kitchens[j] = kitchens[minIdex];
+                    kitchens[minIdex] = temp;
                 }
             }
 
             // Built once in Init; call again after mission progress changes to refresh.
-            chapterAfterSortConf.Add(chapterId,conf);
+            chapterAfterSortConf.Add(chapterId,kitchens);
         }
     }
 
@@ -144,10 +143,10 @@ public class KitchenComponent : Singleton<KitchenComponent>
 
             // True if any entered kitchen is below level 3, the maximum; throws for a chapter not
             // sorted.
-            foreach (KitchenConf item in chapterAfterSortConf[chapterId])
+            foreach (KitchenConf kitchen in chapterAfterSortConf[chapterId])
             {
-                if (checkeIsUnLock(chapterId,item.id))
-                    if (GetKitchenLevel(chapterId, item.id) < 3)
+                if (checkeIsUnLock(chapterId,kitchen.id))
+                    if (GetKitchenLevel(chapterId, kitchen.id) < 3)
                     {
                         return true;
                     }
