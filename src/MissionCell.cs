@@ -50,11 +50,11 @@ public class MissionCell : ZScrollCell
     public override void OnShow(int idx)
     {
         base.OnShow(idx);
-        int chapterIdx = Singleton<MissionComponent>.Instance.SelectChapter;
+        int chapterId = Singleton<MissionComponent>.Instance.SelectChapter;
         // Level ids are the chapter times 1000 plus the one-based slot. For example, chapter 2 and
         // slot index 4 give id 2005.
-        int mId = idx + 1 + chapterIdx * 1000;
-        this.conf = Singleton<ChapterConfigHepler>.Instance.GetMission(chapterIdx, mId);
+        int missionId = idx + 1 + chapterId * 1000;
+        this.conf = Singleton<ChapterConfigHepler>.Instance.GetMission(chapterId, missionId);
         // End tiles show the end image instead of stars and a number, whether locked or not.
         imgEnd.gameObject.SetActive(conf.end);
 
@@ -106,9 +106,9 @@ public class MissionCell : ZScrollCell
             PlotConf plot = Singleton<PlotComponent>.Instance.GetPlot(conf.id, 1);
             if (plot != null)
             {
-                GuestConf g = Singleton<GuestConfMgr>.Instance.GetModel(plot.role);
+                GuestConf guest = Singleton<GuestConfMgr>.Instance.GetModel(plot.role);
                 // The native size is applied in the callback, after the sprite has loaded.
-                UIExp.setSprite(imgGuest, g.icon, () =>
+                UIExp.setSprite(imgGuest, guest.icon, () =>
                 {
                     imgGuest.SetNativeSize();
                 });
