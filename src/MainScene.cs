@@ -274,7 +274,7 @@ public class MainScene : SceneBase
             GiftPackConf conf = Singleton<GiftPackConfMgr>.Instance.GetModel(giftId);
             if (conf != null)
             {
-                List<TipWinData> ls = new List<TipWinData>();
+                List<TipWinData> tipItems = new List<TipWinData>();
                 // conf.num must be at least as long as conf.itemid.
                 for (int i = 0; i < conf.itemid.Length; i++)
                 {
@@ -282,10 +282,10 @@ public class MainScene : SceneBase
                     data.itemId = conf.itemid[i];
                     data.quality = 0;
                     data.num = conf.num[i];
-                    ls.Add(data);
+                    tipItems.Add(data);
                     Singleton<ItemComponent>.Instance.AddItemNum(conf.itemid[i], conf.num[i]);
                 }
-                Singleton<WindowMgr>.Instance.OpenWin("TipWin", ls, "YuYue");
+                Singleton<WindowMgr>.Instance.OpenWin("TipWin", tipItems, "YuYue");
                 DataUtils.SaveData("yuyue", 1);
                 return true;
             }
@@ -328,26 +328,26 @@ public class MainScene : SceneBase
         ChapterConf[] chapters = Singleton<ChapterConfMgr>.Instance.GetAllModel();
         for (int k = 0; k < chapters.Length; k++)
         {
-            foreach (var item in Singleton<ChapterConfigHepler>.Instance.GetMissions(chapters[k].id).Values)
+            foreach (var mission in Singleton<ChapterConfigHepler>.Instance.GetMissions(chapters[k].id).Values)
             {
-                if (item.end || Singleton<MissionComponent>.Instance.HasPassSomeMission(item.id))
+                if (mission.end || Singleton<MissionComponent>.Instance.HasPassSomeMission(mission.id))
                 {
-                    if (item.end)
+                    if (mission.end)
                     {
                         // An endless stage qualifies only once its record reaches the largest of
                         // the three targets. For example, tFood 3, tGold 5 and tGood 0 need a
                         // record of 5.
-                        int nruns = Mathf.Max(item.tFood, item.tGold);
-                        nruns = Mathf.Max(nruns, item.tGood);
-                        if (Singleton<MissionComponent>.Instance.GetEndLessTargetRecord(item.id) < nruns)//无尽地图没有吃满次数没领取
+                        int maxTarget = Mathf.Max(mission.tFood, mission.tGold);
+                        maxTarget = Mathf.Max(maxTarget, mission.tGood);
+                        if (Singleton<MissionComponent>.Instance.GetEndLessTargetRecord(mission.id) < maxTarget)//无尽地图没有吃满次数没领取
                         {
                             continue;
                         }
                     }
-                    GiftPackConf giftPack = Singleton<MissionComponent>.Instance.GetGiftPack(item.giftmap);
-                    if (giftPack != null && !DataUtils.HasKey(string.Format("missiongif_{0}", item.id)))
+                    GiftPackConf giftPack = Singleton<MissionComponent>.Instance.GetGiftPack(mission.giftmap);
+                    if (giftPack != null && !DataUtils.HasKey(string.Format("missiongif_{0}", mission.id)))
                     {
-                        Singleton<WindowMgr>.Instance.OpenWin("GiftWin", giftPack, item);
+                        Singleton<WindowMgr>.Instance.OpenWin("GiftWin", giftPack, mission);
                         return true;
                     }
                 }
