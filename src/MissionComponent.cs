@@ -267,16 +267,16 @@ public class MissionComponent : Singleton<MissionComponent>
 
     public int GetChapterStarNum(int id)
     {
-        int num = 0;
+        int starNum = 0;
         Dictionary<int, int> missions = null;
         if (missionDatas.TryGetValue(id, out missions))
         {
-            foreach (var val in missions.Values)
+            foreach (var stars in missions.Values)
             {
-                num += val;
+                starNum += stars;
             }
         }
-        return num;
+        return starNum;
     }
 
     /// <summary>
@@ -284,13 +284,13 @@ public class MissionComponent : Singleton<MissionComponent>
     /// </summary>
     public int GetMissionStarNum(int missionId)
     {
-        int num = 0;
+        int starNum = 0;
         Dictionary<int, int> missions = null;
         if (missionDatas.TryGetValue(SelectChapter, out missions))
         {
-            missions.TryGetValue(missionId, out num);
+            missions.TryGetValue(missionId, out starNum);
         }
-        return num;
+        return starNum;
     }
 
     /// <summary>
@@ -716,11 +716,11 @@ public class MissionComponent : Singleton<MissionComponent>
         Singleton<TaskComponent>.Instance.TaskComplate(TaskType.Task11, 1, 1);
         int starGot = 0;
         int first = 0;
-        int cNum = 0;
+        int savedStarNum = 0;
         if (!curMissionConf.end)
         {
-            cNum = GetMissionStarNum(curMissionConf.id);//r当前保存的星级
-            if (cNum == 0)
+            savedStarNum = GetMissionStarNum(curMissionConf.id);//r当前保存的星级
+            if (savedStarNum == 0)
             {
                 first = 1;
                 Singleton<TaskComponent>.Instance.TaskComplate(TaskType.Task2, SelectChapter, CurStarNum);
@@ -732,14 +732,13 @@ public class MissionComponent : Singleton<MissionComponent>
             }
             else
             {
-                if (cNum < CurStarNum)
+                if (savedStarNum < CurStarNum)
                 {
-                    int first1 = cNum;
-                    for (int i = first1; i < CurStarNum; i++)
+                    for (int i = savedStarNum; i < CurStarNum; i++)
                     {
                         starGot += curMissionConf.starreward[i];
                     }
-                    Singleton<TaskComponent>.Instance.TaskComplate(TaskType.Task2, SelectChapter, CurStarNum - first1);
+                    Singleton<TaskComponent>.Instance.TaskComplate(TaskType.Task2, SelectChapter, CurStarNum - savedStarNum);
                     Singleton<TaskComponent>.Instance.UpdateMainTask();
                     SetMissionStar(curMissionConf.id, CurStarNum);
                 }
@@ -750,15 +749,15 @@ public class MissionComponent : Singleton<MissionComponent>
         Singleton<ItemComponent>.Instance.AddMoney(Singleton<ItemComponent>.Instance.GoldId, CurGold + PlotGold, true);
         Singleton<ItemComponent>.Instance.AddMoney(Singleton<ItemComponent>.Instance.GotId, starGot, true);
         // Endless missions save no stars, so they cross no chapter gift threshold.
-        if (!curMissionConf.end && cNum < CurStarNum)
+        if (!curMissionConf.end && savedStarNum < CurStarNum)
         {
             var starNum = GetChapterStarNum(SelectChapter); // 所有关卡星星数
             var conf = GetCurChapterConf();
-            // min is the chapter star total before this win; a gift is granted only when this win
-            // crosses the gift threshold, so each gift is given once.
-            int min = starNum - CurStarNum + cNum;
-            var giftStar = conf.GetGiftStar(min); // r该多少星领取
-            if (starNum >= giftStar && min < giftStar)
+            // prevStarNum is the chapter star total before this win; a gift is granted only when this
+            // win crosses the gift threshold, so each gift is given once.
+            int prevStarNum = starNum - CurStarNum + savedStarNum;
+            var giftStar = conf.GetGiftStar(prevStarNum); // r该多少星领取
+            if (starNum >= giftStar && prevStarNum < giftStar)
             {
                 var giftPackConf = Singleton<GiftPackConfMgr>.Instance.GetModel(conf.gifts[giftStar]);
                 for(int i =0;i< giftPackConf.itemid.Length;i++)
@@ -773,10 +772,10 @@ public class MissionComponent : Singleton<MissionComponent>
         // The end window opens after the same delay used to fade the background music.
         SingletonMono<TimerMgr>.Instance.AddTimer(
             Singleton<GlobalConfMgr>.Instance.GetWinFightShowDelay(), 
-            () => ShowEndWin(starGot,cNum));
+            () => ShowEndWin(starGot,savedStarNum));
     }
 
-    private void ShowEndWin(int starGot,int cNum)
+    private void ShowEndWin(int starGot,int savedStarNum)
     {
         SingletonMono<SoundMgr>.Instance.PlaySound(8);
         if (curMissionConf.end)
@@ -785,7 +784,7 @@ public class MissionComponent : Singleton<MissionComponent>
         }
         else
         {
-            Singleton<WindowMgr>.Instance.OpenWin("FightEndWin",true,starGot, cNum);
+            Singleton<WindowMgr>.Instance.OpenWin("FightEndWin",true,starGot, savedStarNum);
         }
     }
 
