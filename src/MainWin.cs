@@ -106,7 +106,7 @@ public class MainWin : WindowBase
         int id = GetFunId(btn);
         if (Singleton<FunctionOpenComponent>.Instance.CheckFunctionUnLockState(id))
         {
-            if (id == 1 || id == 2)
+            if (id == FunctionId.QINAIDAO || id == FunctionId.TURNTABLE)
             {
                 btn.gameObject.SetActive(true);
             }
@@ -127,7 +127,7 @@ public class MainWin : WindowBase
         }
         else
         {
-            if (id == 1 || id == 2)
+            if (id == FunctionId.QINAIDAO || id == FunctionId.TURNTABLE)
             {
                 btn.gameObject.SetActive(false);
             }
@@ -170,10 +170,10 @@ public class MainWin : WindowBase
         switch (btnName)
         {
             case "btnSign":
-                id = 1;
+                id = FunctionId.QINAIDAO;
                 break;
             case "btnTurnTable":
-                id = 2;
+                id = FunctionId.TURNTABLE;
                 break;
             case "btnIllustrated":
                 id = 3;
@@ -356,10 +356,10 @@ public class MainWin : WindowBase
 
             switch (id)
             {
-                case 1:
+                case FunctionId.QINAIDAO:
                     hasRed = !Singleton<SignComponent>.Instance.TodayIsSign();
                     break;
-                case 2:
+                case FunctionId.TURNTABLE:
                     hasRed = Singleton<TurnTableComponent>.Instance.CheckTodayIsFreeGet();
                     break;
                 case 5:
