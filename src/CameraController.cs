@@ -81,8 +81,8 @@ public class CameraController : MonoBehaviour
         IsNeedMove = false;
         if (MapBounds != null)
         {
-            float x = transform.position.x; ;
-            float y = transform.position.y; ;
+            float x = transform.position.x;
+            float y = transform.position.y;
             // The x change is subtracted but the y change is added, because OnGUI mouse y grows
             // downward while world y grows upward.
             x -= vecPos.x;
