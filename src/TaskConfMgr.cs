@@ -68,7 +68,7 @@ public class TaskConfMgr : TableManager<TaskConf, TaskConfMgr>
         {
             var temp = all[i];
             // Only type 1 is main; every other value is put in DailyConfs.
-            if (all[i].type == 1)
+            if (all[i].type == TaskCategory.Main)
             {
                 MainConfs.Add(temp);
             }
