@@ -133,10 +133,10 @@ public class TaskComponent : Singleton<TaskComponent>
             var temp = i;
             for (int j = i + 1; j < inProgressMainTask.Count; ++j) {
                 var taskConf = Singleton<TaskConfMgr>.Instance.GetModel(inProgressMainTask[temp].id);
-                float radio = (float)inProgressMainTask[temp].num / (float)taskConf.num;
+                float radio = (float)inProgressMainTask[temp].num / taskConf.num;
 
                 var taskConf2 = Singleton<TaskConfMgr>.Instance.GetModel(inProgressMainTask[j].id);
-                float radio2 = (float)inProgressMainTask[j].num / (float)taskConf2.num;
+                float radio2 = (float)inProgressMainTask[j].num / taskConf2.num;
                 if (radio2 > radio) {
                     temp = j;
                 }
@@ -295,7 +295,7 @@ public class TaskComponent : Singleton<TaskComponent>
             TipWinData tipItem = new TipWinData();
             tipItem.itemId = taskConf.reward;
             tipItem.quality = 0;
-            tipItem.num = (int)taskConf.rewardnum;
+            tipItem.num = taskConf.rewardnum;
             tipItems.Add(tipItem);
             Singleton<WindowMgr>.Instance.OpenWin("TipWin", tipItems);
 
@@ -311,7 +311,7 @@ public class TaskComponent : Singleton<TaskComponent>
             // claims are excluded so a claim cannot feed itself.
             if(taskConf.mathtype != TaskType.Task9)
             {
-                MatchTask(dailyTask, TaskType.Task9, (int)TaskCategory.Daily, 1);
+                MatchTask(dailyTask, TaskType.Task9, TaskCategory.Daily, 1);
             }
             Singleton<EvtManager>.Instance.DispatchEvent(EvtName.OnReceivedDailyTaskReward);
 
@@ -328,7 +328,7 @@ public class TaskComponent : Singleton<TaskComponent>
                 TipWinData tipItem = new TipWinData();
                 tipItem.itemId = taskConf.reward;
                 tipItem.quality = 0;
-                tipItem.num = (int)taskConf.rewardnum;
+                tipItem.num = taskConf.rewardnum;
                 tipItems.Add(tipItem);
                 Singleton<WindowMgr>.Instance.OpenWin("TipWin", tipItems);
 
@@ -336,7 +336,7 @@ public class TaskComponent : Singleton<TaskComponent>
                 task.received = true;
                 if (taskConf.mathtype != TaskType.Task9)
                 {
-                    MatchTask(mainTask, TaskType.Task9, (int)TaskCategory.Main, 1);
+                    MatchTask(mainTask, TaskType.Task9, TaskCategory.Main, 1);
                 }
 
                 // Rebuilding here brings in any tasks whose preid is the task just claimed.
