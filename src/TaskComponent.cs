@@ -47,20 +47,20 @@ public class TaskComponent : Singleton<TaskComponent>
         dailyRandomIndex = new List<int>();
         dailyTask = new List<Task>();
         var dailyTaskConf = Singleton<TaskConfMgr>.Instance.DailyConfs;
-        int num = dailyTaskConf.Count;
-        for (int i = 0; i < num; i++) 
+        int count = dailyTaskConf.Count;
+        for (int i = 0; i < count; i++) 
         {
             int id = dailyTaskConf[i].id;
 
-            int num1 = 0;
+            int savedNum = 0;
             int received = 0;
             if (DataUtils.HasKey(string.Format(DailyTaskNumKey, id)))
             {
-                num1 = DataUtils.GetIntData(string.Format(DailyTaskNumKey, id), 0);
+                savedNum = DataUtils.GetIntData(string.Format(DailyTaskNumKey, id), 0);
                 received = DataUtils.GetIntData(string.Format(DailyTaskReceovedKey, id), 0);
                 Task task = new Task();
                 task.id = id;
-                task.num = num1;
+                task.num = savedNum;
                 task.received = received == 1;
                 dailyTask.Add(task);
             }
@@ -92,10 +92,10 @@ public class TaskComponent : Singleton<TaskComponent>
         var size = splitDatas.Length;
         for (int i = 0; i < size; i++)
         {
-            var satas = splitDatas[i].Split(',');
+            var pair = splitDatas[i].Split(',');
             var package = new DailyRewardPackage();
-            package.id = int.Parse(satas[0]);
-            package.num = int.Parse(satas[1]);
+            package.id = int.Parse(pair[0]);
+            package.num = int.Parse(pair[1]);
             dailyRewardPackage.Add(package);
         }
     }
@@ -109,7 +109,6 @@ public class TaskComponent : Singleton<TaskComponent>
         notReceiveMainTask.Clear();
         inProgressMainTask.Clear();
         receiveMainTask.Clear();
-        var mainTaskConfig = Singleton<TaskConfMgr>.Instance.MainConfs;
         for (int i = 0; i < data.Count; i++)
         {
             var taskConf = Singleton<TaskConfMgr>.Instance.GetModel(data[i].id);
@@ -130,21 +129,21 @@ public class TaskComponent : Singleton<TaskComponent>
         // Selection sort on num / target. For example 3/4 = 0.75 comes before 1/2 = 0.5.
         for (int i = 0; i < inProgressMainTask.Count - 1; ++i)
         {
-            var temp = i;
+            var maxIndex = i;
             for (int j = i + 1; j < inProgressMainTask.Count; ++j) {
-                var taskConf = Singleton<TaskConfMgr>.Instance.GetModel(inProgressMainTask[temp].id);
-                float radio = (float)inProgressMainTask[temp].num / taskConf.num;
+                var taskConf = Singleton<TaskConfMgr>.Instance.GetModel(inProgressMainTask[maxIndex].id);
+                float ratio = (float)inProgressMainTask[maxIndex].num / taskConf.num;
 
                 var taskConf2 = Singleton<TaskConfMgr>.Instance.GetModel(inProgressMainTask[j].id);
-                float radio2 = (float)inProgressMainTask[j].num / taskConf2.num;
-                if (radio2 > radio) {
-                    temp = j;
+                float ratio2 = (float)inProgressMainTask[j].num / taskConf2.num;
+                if (ratio2 > ratio) {
+                    maxIndex = j;
                 }
             }
-            if (temp != i) {
+            if (maxIndex != i) {
                 Task minTask = inProgressMainTask[i];
-                inProgressMainTask[i] = inProgressMainTask[temp];
-                inProgressMainTask[temp] = minTask;
+                inProgressMainTask[i] = inProgressMainTask[maxIndex];
+                inProgressMainTask[maxIndex] = minTask;
             }
         }
 
@@ -168,13 +167,13 @@ public class TaskComponent : Singleton<TaskComponent>
     /// </summary>
     public void TaskComplate(TaskType taskType, int data = 1, int num = 1)
     {
-        bool state = false;
+        bool dailyMatched = false;
         if (Singleton<FunctionOpenComponent>.Instance.CheckFunctionUnLockState(FunctionType.DailyTask)) {
 
-            state = MatchTask(dailyTask, taskType, data, num);
+            dailyMatched = MatchTask(dailyTask, taskType, data, num);
         }
 
-        if (MatchTask(mainTask, taskType, data, num) || state) {
+        if (MatchTask(mainTask, taskType, data, num) || dailyMatched) {
             Sort(mainTask);
             Singleton<EvtManager>.Instance.DispatchEvent(EvtName.OnTriggleRedPoint);
             Singleton<EvtManager>.Instance.DispatchEvent(EvtName.OnCompleteTask);
@@ -187,7 +186,7 @@ public class TaskComponent : Singleton<TaskComponent>
     /// </summary>
     private bool MatchTask(List<Task> tasks, TaskType taskType,int data, int num)
     {
-        bool state = false;
+        bool matched = false;
         int count = tasks.Count;
         for (int i = 0; i < count; i++)
         {
@@ -211,11 +210,11 @@ public class TaskComponent : Singleton<TaskComponent>
                     {
                         DataUtils.SaveData(string.Format(MainTaskNumKey, task.id), task.num);
                     }
-                    state = true;
+                    matched = true;
                 }
             }
         }
-        return state;
+        return matched;
     }
 
     /// <summary>
@@ -225,7 +224,7 @@ public class TaskComponent : Singleton<TaskComponent>
     /// </summary>
     private bool MatchTask(TaskConf taskConf, int data)
     {
-        bool state = false;
+        bool matched = false;
         var chapterId = Singleton<MissionComponent>.Instance.SelectChapter;
         var param = StringUtils.ConvertStrToIntArray(taskConf.param, ',');
         switch (taskConf.mathtype)
@@ -233,37 +232,37 @@ public class TaskComponent : Singleton<TaskComponent>
             case TaskType.Task1:
                 if (param!= null && param[0] == data)
                 {
-                    state = true;
+                    matched = true;
                 }
                 break;
             case TaskType.Task2:
                 if(param != null && chapterId == param[0])
                 {
-                    state = true;
+                    matched = true;
                 }
                 break;
             case TaskType.Task5:
                 if (param != null && data == param[0])
                 {
-                    state = true;
+                    matched = true;
                 }
                 break;
             case TaskType.Task6:
                 if (param != null && data == param[0])
                 {
-                    state = true;
+                    matched = true;
                 }
                 break;
             case TaskType.Task12:
                 if (param != null && data == param[0])
                 {
-                    state = true;
+                    matched = true;
                 }
                 break;
             case TaskType.Task9:
                 if (param != null && data == param[0])
                 {
-                    state = true;
+                    matched = true;
                 }
                 break;
             case TaskType.Task3:
@@ -274,10 +273,10 @@ public class TaskComponent : Singleton<TaskComponent>
             case TaskType.Task11:
             case TaskType.Task13:
             case TaskType.Task14:
-                state = true;
+                matched = true;
                 break;
         }
-        return state;
+        return matched;
     }
 
     /// <summary>
@@ -384,9 +383,9 @@ public class TaskComponent : Singleton<TaskComponent>
     public void UpdateMainTask()
     {
         var taskConfList = Singleton<TaskConfMgr>.Instance.MainConfs;
-        int num = taskConfList.Count;
+        int count = taskConfList.Count;
         mainTask.Clear();
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < count; i++)
         {
             int id = taskConfList[i].id;
             if (taskConfList[i].preid == 0 || DataUtils.GetIntData(string.Format(MainTaskReceovedKey, taskConfList[i].preid),0) == 1)//上一任务已完成
@@ -403,11 +402,11 @@ public class TaskComponent : Singleton<TaskComponent>
                         DataUtils.SaveData(string.Format(MainTaskNumKey,id), Math.Min(starNum, taskConfList[i].num));
 
                     }
-                    int num1 = DataUtils.GetIntData(string.Format(MainTaskNumKey,id), 0);
+                    int savedNum = DataUtils.GetIntData(string.Format(MainTaskNumKey,id), 0);
                     int received = DataUtils.GetIntData(string.Format(MainTaskReceovedKey,id), 0);
                     Task task = new Task();
                     task.id = id;
-                    task.num = num1;
+                    task.num = savedNum;
                     task.received = received == 1;
                     mainTask.Add(task);
                 }
@@ -426,23 +425,23 @@ public class TaskComponent : Singleton<TaskComponent>
         float candidateWeight = 0;
 
         var taskConfList = Singleton<TaskConfMgr>.Instance.DailyConfs;
-        int num = taskConfList.Count;
+        int count = taskConfList.Count;
 
-        for (int i = 0; i < num; i++) {
+        for (int i = 0; i < count; i++) {
             int id = taskConfList[i].id;
             int unlockMission = taskConfList[i].unlockmission;
 
             int findIndex = dailyTask.FindIndex(value => value.id == id);
 
-            bool state = false;
+            bool typeInUse = false;
             for (int j = 0; j < dailyTask.Count; j++) {
                 if (taskConfList[i].mathtype == Singleton<TaskConfMgr>.Instance.GetModel(dailyTask[j].id).mathtype) {
-                    state = true;
+                    typeInUse = true;
                     break;
                 }
             }
 
-            if (findIndex == -1 && Singleton<MissionComponent>.Instance.IsUnLockMission(unlockMission) && state == false)//章节是否解锁
+            if (findIndex == -1 && Singleton<MissionComponent>.Instance.IsUnLockMission(unlockMission) && typeInUse == false)//章节是否解锁
             {
                 dailyRandomIndex.Add(id);
                 candidateWeight += taskConfList[i].weight;
@@ -450,27 +449,27 @@ public class TaskComponent : Singleton<TaskComponent>
 
         }
 
-        int tempIndex = 0;
+        int pickIndex = 0;
         // The draw covers the candidates' total weight, so each candidate is picked in proportion
         // to its weight.
-        float radom = UnityEngine.Random.Range(0, candidateWeight);
+        float roll = UnityEngine.Random.Range(0, candidateWeight);
 
         for (int i = 0; i < dailyRandomIndex.Count; i++)
         {
             TaskConf taskConf = Singleton<TaskConfMgr>.Instance.GetModel(dailyRandomIndex[i]);
-            if (radom < taskConf.weight)
+            if (roll < taskConf.weight)
             {
-                tempIndex = i;
+                pickIndex = i;
                 break;
             }
             else 
             {
-                radom -= taskConf.weight;
+                roll -= taskConf.weight;
             }
         }
 
         Task task = new Task();
-        task.id = dailyRandomIndex[tempIndex];
+        task.id = dailyRandomIndex[pickIndex];
         task.num = 0;
         task.received = false;
 
@@ -519,11 +518,11 @@ public class TaskComponent : Singleton<TaskComponent>
     }
 
     public bool CheckReceivedPackageState() {
-        bool state = true;
+        bool received = true;
         if (DataUtils.GetIntData(DailyIsReceivedPackage, 0) != 1) {
-            state = false;
+            received = false;
         }
-        return state;
+        return received;
     }
 
     /// <summary>
