@@ -72,14 +72,14 @@ public class StoreConfMgr : TableManager<StoreConf, StoreConfMgr>
         var all = GetAllModel();
         for (int i = 0, len = all.Length; i < len; i++)
         {
-            var temp = all[i];
+            var conf = all[i];
             if (all[i].tag == GoldTag)
             {
-                GoldConfs.Add(temp);
+                GoldConfs.Add(conf);
             }
             else
             {
-                ItemConfs.Add(temp);
+                ItemConfs.Add(conf);
             }
         }
     }

@@ -66,15 +66,15 @@ public class TaskConfMgr : TableManager<TaskConf, TaskConfMgr>
         var all = GetAllModel();
         for (int i = 0, len = all.Length; i < len; i++)
         {
-            var temp = all[i];
+            var conf = all[i];
             // Only type 1 is main; every other value is put in DailyConfs.
             if (all[i].type == TaskCategory.Main)
             {
-                MainConfs.Add(temp);
+                MainConfs.Add(conf);
             }
             else
             {
-                DailyConfs.Add(temp);
+                DailyConfs.Add(conf);
             }
         }
     }

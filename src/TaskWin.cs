@@ -134,25 +134,25 @@ public class TaskWin : WindowBase
                 Singleton<TaskComponent>.Instance.UpdateAllDailyTask();
             }
         }
-        var text = "";
+        var timeText = "";
         // The three checks below pick a format: H:MM:SS above an hour, MM:SS above a minute,
         // otherwise 00:SS. After the deadline the negative parts match none of them except the
-        // last, so text can read "00:-5".
+        // last, so timeText can read "00:-5".
         if (span.Hours > 0)
         {
-            text = span.Hours.ToString("00") + ":" + span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
+            timeText = span.Hours.ToString("00") + ":" + span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
         }
         if (span.Hours == 0 && span.Minutes > 0)
         {
-            text = span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
+            timeText = span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
         }
         if (span.Hours == 0 && span.Minutes == 0)
         {
-            text = "00:" + span.Seconds.ToString("00");
+            timeText = "00:" + span.Seconds.ToString("00");
         }
         if (txtTime != null)
         {
-            txtTime.text = text;
+            txtTime.text = timeText;
         }
     }
     void OnReceivedDailyTaskReward(params object[] data)
@@ -174,17 +174,17 @@ public class TaskWin : WindowBase
             imgRedPoint.gameObject.SetActive(false);
             return;
         }
-        var flag = true;
-        // With an empty task list the flag stays true, so the bundle is shown as claimable.
+        var allReceived = true;
+        // With an empty task list allReceived stays true, so the bundle is shown as claimable.
         for (var i = 0; i < Singleton<TaskComponent>.Instance.dailyTask.Count; i++)
         {
             if (!Singleton<TaskComponent>.Instance.dailyTask[i].received)
             {
-                flag = false;
+                allReceived = false;
                 break;
             }
         }
-        if (flag)
+        if (allReceived)
         {
             btnReward.enabled = true;
             UIExp.setGray(btnReward.GetComponent<Image>(), false);
