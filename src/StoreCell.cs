@@ -193,18 +193,18 @@ public class StoreCell : ZScrollCell
             {
                 // The reward is granted only when the ad callback reports it finished. The
                 // callback uses storeConfig as it stands when the ad ends.
-                SingletonMono<AdManager>.Instance.ShowRewardAd((flag) =>
+                SingletonMono<AdManager>.Instance.ShowRewardAd((finished) =>
                 {
-                    ZLogger.Log("视屏是否播放完成：" + flag.ToString());
-                    if (flag)
+                    ZLogger.Log("视屏是否播放完成：" + finished.ToString());
+                    if (finished)
                     {
                         Singleton<TaskComponent>.Instance.TaskComplate(TaskType.Task8, 1, 1);
                         Singleton<ItemComponent>.Instance.AddMoney(storeConfig.itemId, storeConfig.num);
-                        TipWinData temp = new TipWinData();
-                        temp.itemId = storeConfig.itemId;
-                        temp.quality = storeConfig.quality;
-                        temp.num = storeConfig.num;
-                        tipItems.Add(temp);
+                        TipWinData tipItem = new TipWinData();
+                        tipItem.itemId = storeConfig.itemId;
+                        tipItem.quality = storeConfig.quality;
+                        tipItem.num = storeConfig.num;
+                        tipItems.Add(tipItem);
                         Singleton<WindowMgr>.Instance.OpenWin("TipWin", tipItems);
                         U8SDKInterface.Instance.UMCollect("LookAd", "GetCurrency", "商店观看视屏获取金币");
                         Singleton<SDKUtils>.Instance.UMCollectItemBuy(storeConfig.itemId, storeConfig.num);
@@ -222,11 +222,11 @@ public class StoreCell : ZScrollCell
                 }
                 Singleton<ItemComponent>.Instance.SubMoney(storeConfig.type, storeConfig.price);
                 Singleton<ItemComponent>.Instance.AddMoney(storeConfig.itemId, storeConfig.num);
-                TipWinData temp = new TipWinData();
-                temp.itemId = storeConfig.itemId;
-                temp.quality = storeConfig.quality;
-                temp.num = storeConfig.num;
-                tipItems.Add(temp);
+                TipWinData tipItem = new TipWinData();
+                tipItem.itemId = storeConfig.itemId;
+                tipItem.quality = storeConfig.quality;
+                tipItem.num = storeConfig.num;
+                tipItems.Add(tipItem);
                 Singleton<WindowMgr>.Instance.OpenWin("TipWin", tipItems);
                 U8SDKInterface.Instance.UMCollect("StoreShop", "ShopItem", storeConfig.num.ToString());
                 Singleton<SDKUtils>.Instance.UMCollectItemBuy(storeConfig.itemId, storeConfig.num, storeConfig.price);
@@ -256,12 +256,12 @@ public class StoreCell : ZScrollCell
                 }
                 Singleton<ItemComponent>.Instance.SubMoney(storeConfig.type, storeConfig.price);
                 Singleton<ItemComponent>.Instance.AddItemNum(storeConfig.itemId, storeConfig.num);
-                TipWinData temp = new TipWinData();
-                temp.itemId = storeConfig.itemId;
+                TipWinData tipItem = new TipWinData();
+                tipItem.itemId = storeConfig.itemId;
                 // Items have no quality variant, so 0 is passed to the tip.
-                temp.quality = 0;
-                temp.num = storeConfig.num;
-                tipItems.Add(temp);
+                tipItem.quality = 0;
+                tipItem.num = storeConfig.num;
+                tipItems.Add(tipItem);
                 Singleton<WindowMgr>.Instance.OpenWin("TipWin", tipItems);
             }
             // Redraws this cell so the owned count reflects the purchase.

@@ -72,23 +72,23 @@ public class StoreWin : WindowBase
                 itemCellCount++;
             }
         }
-        // Despite its name, this flag is true when the toggle changes. In that case onValueChanged
+        // toggleChanged is true when the toggle changes. In that case onValueChanged
         // already calls initData, so it is called here only when the tab was already on, which
         // still rebuilds the list.
-        bool isSameToggle = false;
+        bool toggleChanged = false;
         if ((StoreTagType)winDatas[0] == StoreTagType.Item)
         {
             if (!objToggle2.isOn)
-                isSameToggle = true;
+                toggleChanged = true;
             objToggle2.isOn = true;
         }
         else if ((StoreTagType)winDatas[0] == StoreTagType.Money)
         {
             if (!objToggle1.isOn)
-                isSameToggle = true;
+                toggleChanged = true;
             objToggle1.isOn = true;
         }
-        if (!isSameToggle)
+        if (!toggleChanged)
             initData();
     }
     void SetEveryToggle(bool value)
