@@ -183,7 +183,7 @@ public class MissionItem : MonoBehaviour
                 return;
             }
 
-            ItemConf conf1 = Singleton<ItemConfMgr>.Instance.GetModel(itemConf.itemid);
+            ItemConf item = Singleton<ItemConfMgr>.Instance.GetModel(itemConf.itemid);
 
             // Clicking toggles the selection, and both paths update MissionComponent so the chosen
             // boosts match the display.
@@ -197,7 +197,7 @@ public class MissionItem : MonoBehaviour
                 Singleton<MissionComponent>.Instance.CancelItem(itemId);
                 UIExp.setText(txtNum, curNum);
 
-                UIUtils.ShowPopEffect(conf1.Des, null);
+                UIUtils.ShowPopEffect(item.Des, null);
             }
             else
             {
@@ -210,7 +210,7 @@ public class MissionItem : MonoBehaviour
                 UIExp.setText(txtNum, "");
 
                 // The description pop is anchored to the slot only when the boost is selected.
-                UIUtils.ShowPopEffect(conf1.Des, transform);
+                UIUtils.ShowPopEffect(item.Des, transform);
             }
         }
     }

@@ -98,12 +98,12 @@ public class MissionWin : WindowBase
 	{
 		base.OnShow();
 		giftShow = false;
-		ChapterConf missionConf = Singleton<MissionComponent>.Instance.GetCurChapterConf();
-		Dictionary<int, MissionConf> missions = Singleton<ChapterConfigHepler>.Instance.GetMissions(missionConf.id);
+		ChapterConf chapterConf = Singleton<MissionComponent>.Instance.GetCurChapterConf();
+		Dictionary<int, MissionConf> missions = Singleton<ChapterConfigHepler>.Instance.GetMissions(chapterConf.id);
 		zScroll.Init(missions.Count);
 
 		int starNum = Singleton<MissionComponent>.Instance.GetChapterStarNum(Singleton<MissionComponent>.Instance.SelectChapter);
-		int getGiftStar = missionConf.GetGiftStar(starNum);
+		int getGiftStar = chapterConf.GetGiftStar(starNum);
 
 		// 999 from GetGiftStar means no gift tier is left to reach, so the bar is shown full and
 		// the gift button is disabled.
@@ -124,31 +124,31 @@ public class MissionWin : WindowBase
 			btnGift.enabled = true;
 			aniGift.Play();
 			// Only reached when getGiftStar is a real tier, so it must be a key in gifts.
-			giftItems.SetData(missionConf.gifts[getGiftStar]);
+			giftItems.SetData(chapterConf.gifts[getGiftStar]);
 		}
 
 		UIExp.setText(txtStar, string.Format("{0}/{1}", starNum, getGiftStar));
 		imgProgress.fillAmount = starNum * 1.0f / getGiftStar;
-		UIExp.setText(txtName, missionConf.Name);
+		UIExp.setText(txtName, chapterConf.Name);
 
 
 		// Finds the first mission with fewer than 3 stars; if every mission has 3 stars, index 0
 		// stays selected.
-		int minN = 0;
-		int minnum = 3;
+		int firstUnfinished = 0;
+		int minStar = 3;
 		for (int i = 0; i < missions.Count; i++)
 		{
 			int missionStar = Singleton<MissionComponent>.Instance.GetMissionStarNum(missions.ElementAt(i).Value.id);
-			if (missionStar < minnum)
+			if (missionStar < minStar)
 			{
-				minnum = missionStar;
-				minN = i;
+				minStar = missionStar;
+				firstUnfinished = i;
 				break;
 			}
 		}
 		// Scrolls so the first unfinished mission sits about three cells from the top, e.g.
 		// mission 5 gives position 2.
-		zScroll.UpdateContentPosition(minN - 3);
+		zScroll.UpdateContentPosition(firstUnfinished - 3);
 	}
 
 	private void OnClickClose()

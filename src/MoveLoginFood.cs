@@ -27,11 +27,11 @@ public class MoveLoginFood : MonoBehaviour
 
             // sprites must hold at least one entry; int Random.Range excludes the upper bound, so
             // every index is valid.
-            var obj = GameObject.Instantiate(sprites[UnityEngine.Random.Range(0, sprites.Length)].gameObject, this.transform);
-            obj.transform.localPosition = Vector3.zero;
-            obj.transform.DOLocalMoveX(this.moveDis, this.moveTime).onComplete = () =>
+            var food = GameObject.Instantiate(sprites[UnityEngine.Random.Range(0, sprites.Length)].gameObject, this.transform);
+            food.transform.localPosition = Vector3.zero;
+            food.transform.DOLocalMoveX(this.moveDis, this.moveTime).onComplete = () =>
               {
-                  GameObject.Destroy(obj);
+                  GameObject.Destroy(food);
               };
             curTime = UnityEngine.Random.Range(minUpdateTime, maxUpdateTime);
         }

@@ -21,12 +21,11 @@ public class PropDescriptionCell : ZScrollCell
     {
         base.OnShow(idx);
 
-        ItemConfMgr configMgr = Singleton<ItemConfMgr>.Instance;
-        ItemConf[] datas = configMgr.GetAllModel();
-        ItemConf cell = datas[idx];
+        ItemConf[] datas = Singleton<ItemConfMgr>.Instance.GetAllModel();
+        ItemConf itemConf = datas[idx];
 
         // Icon names containing "_Prefab" are spawned as child objects, so the Image is hidden.
-        if (cell.icon.Contains("_Prefab") == true)
+        if (itemConf.icon.Contains("_Prefab") == true)
         {
         
 
@@ -38,7 +37,7 @@ public class PropDescriptionCell : ZScrollCell
                 Singleton<ResMgr>.Instance.RecycleObj(imgIcon.transform.GetChild(i).gameObject);
             }
 
-            Singleton<ResMgr>.Instance.InstantiateAsync(cell.icon, (obj) => {
+            Singleton<ResMgr>.Instance.InstantiateAsync(itemConf.icon, (obj) => {
                 
                 obj.transform.localPosition = Vector3.zero;
 
@@ -50,7 +49,7 @@ public class PropDescriptionCell : ZScrollCell
         else {
             imgIcon.enabled = true;
 
-            UIExp.setSprite(imgIcon, cell.icon, () => {
+            UIExp.setSprite(imgIcon, itemConf.icon, () => {
                 imgIcon.SetNativeSize();
             }) ;
 
