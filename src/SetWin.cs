@@ -89,21 +89,21 @@ public class SetWin : WindowBase
 
 		// Result 0 to 2 each show a different message; 3 records a completion event, and any other
 		// value does nothing.
-		int abd = Singleton<GiftCodeComponent>.Instance.UseGiftCode(inputField.text);
+		int result = Singleton<GiftCodeComponent>.Instance.UseGiftCode(inputField.text);
 
-		if (abd == 0)
+		if (result == 0)
 		{
 			UIUtils.ShowPopAlert(Singleton<StringConfMgr>.Instance.GetLanguage(10017));
 		}
-		if (abd == 1)
+		if (result == 1)
 		{
 			UIUtils.ShowPopAlert(Singleton<StringConfMgr>.Instance.GetLanguage(10018));
 		}
-		if (abd == 2)
+		if (result == 2)
 		{
 			UIUtils.ShowPopAlert(Singleton<StringConfMgr>.Instance.GetLanguage(10019));
 		}
-		if (abd == 3)
+		if (result == 3)
 		{
 			//埋点
 			U8SDKInterface.Instance.UMCollect("FunctionalPractice","Complete","兑换码");

@@ -57,20 +57,20 @@ public class SignWin : WindowBase
 		for (int i = 0; i < btnSign.Length; i++)
 		{
 			// signConfs needs at least 7 entries, each with at least one item, num and quality.
-			SignConf cell = datas[i];
+			SignConf signConf = datas[i];
 			Image imgIcon = btnSign[i].transform.Find("imgIcon").GetComponent<Image>();
 			Text TxtName = btnSign[i].transform.Find("txtName").GetComponent<Text>();
 			Text TxtNum = btnSign[i].transform.Find("txtNum").GetComponent<Text>();
 
-			ItemConf itemConf = Singleton<ItemConfMgr>.Instance.GetModel(cell.itemid[0]);
+			ItemConf itemConf = Singleton<ItemConfMgr>.Instance.GetModel(signConf.itemid[0]);
 			TxtName.text = itemConf.Name;
-			TxtNum.text = "x" + cell.num[0].ToString();
+			TxtNum.text = "x" + signConf.num[0].ToString();
 
 			string icon = "";
 			// Gold-type rewards pick an icon variant by quality, e.g. icon "_2" for quality 2.
 			if (itemConf.id == Singleton<ItemComponent>.Instance.GoldId || itemConf.id == Singleton<ItemComponent>.Instance.GotId)
 			{
-				icon = itemConf.icon + "_" + cell.quality[0].ToString();
+				icon = itemConf.icon + "_" + signConf.quality[0].ToString();
 			}
 			else
 			{
@@ -117,9 +117,9 @@ public class SignWin : WindowBase
         SignConf[] datas = Singleton<SignComponent>.Instance.signConfs;
         for (int i = 0; i < btnSign.Length; i++)
         {
-            SignConf cell = datas[i];
+            SignConf signConf = datas[i];
             Image imgState = btnSign[i].transform.Find("img_ylq").GetComponent<Image>();
-            ItemConf itemConf = Singleton<ItemConfMgr>.Instance.GetModel(cell.itemid[0]);
+            ItemConf itemConf = Singleton<ItemConfMgr>.Instance.GetModel(signConf.itemid[0]);
             Button btnIn = btnSign[i];
             int day = i + 1;
             // Listeners are replaced on every show so a click never triggers the same claim twice.
@@ -136,13 +136,13 @@ public class SignWin : WindowBase
             {
 				case SignState.Signed:
 					#region 
-					string state1 = "btn_neikuang2";
+					string signedBg = "btn_neikuang2";
 					// The seventh button has its own larger background art for each state.
 					if (i == btnSign.Length - 1)
 					{
-						state1 = "btnSign7Bg1";
+						signedBg = "btnSign7Bg1";
 					}
-					UIExp.setSprite(btnBg, state1, () =>
+					UIExp.setSprite(btnBg, signedBg, () =>
 					{
 						btnBg.SetNativeSize();
 					});
@@ -151,12 +151,12 @@ public class SignWin : WindowBase
 					break;
 				case SignState.CanSign:
 						#region
-						string state2 = "btn_yilingqu";
+						string canSignBg = "btn_yilingqu";
 					if (i == btnSign.Length - 1)
 					{
-						state2 = "btnSign7Bg2";
+						canSignBg = "btnSign7Bg2";
 					}
-					UIExp.setSprite(btnBg, state2, () =>
+					UIExp.setSprite(btnBg, canSignBg, () =>
 					{
 						btnBg.SetNativeSize();
 					});
@@ -167,12 +167,12 @@ public class SignWin : WindowBase
 					break;
 				case SignState.NoSign:
 					#region 
-					string state3 = "btn_neikuang1";
+					string noSignBg = "btn_neikuang1";
 					if (i == btnSign.Length - 1)
 					{
-						state3 = "btnSign7Bg";
+						noSignBg = "btnSign7Bg";
 					}
-					UIExp.setSprite(btnBg, state3, () =>
+					UIExp.setSprite(btnBg, noSignBg, () =>
 					{
 						btnBg.SetNativeSize();
 					});

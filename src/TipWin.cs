@@ -137,17 +137,17 @@ public class TipWin : WindowBase
                 }
             }
 
-            var txtDes = "";
+            var numText = "";
             // Item 1004 shows its amount in minutes rather than as a plain count.
             if (itemConf.id == 1004)
             {
-                txtDes = data[i].num.ToString() + "分钟";
+                numText = data[i].num.ToString() + "分钟";
             }
             else
             {
-                txtDes = data[i].num.ToString();
+                numText = data[i].num.ToString();
             }
-            objItemList[i].transform.Find("txtDes").GetComponent<Text>().text = "x" + txtDes;
+            objItemList[i].transform.Find("txtDes").GetComponent<Text>().text = "x" + numText;
             objItemList[i].gameObject.SetActive(true);
         }
     }
