@@ -78,28 +78,28 @@ public class TurnTableWin : WindowBase
             Text txtNum = item.Find("txtNum").GetComponent<Text>();
             Text txtName = item.Find("txtName").GetComponent<Text>();
             Image icon = item.Find("imgIcon").GetComponent<Image>();
-            var cc = configArr[i - 1];
-            if (cc != null)
+            var conf = configArr[i - 1];
+            if (conf != null)
             {
-                txtNum.text = Convert.ToString(cc.num);
-                var dd = Singleton<ItemConfMgr>.Instance.GetModel(cc.itemid);
-                txtName.text = dd.Name;
-                string quality = "";
-                if (dd.id == Singleton<ItemComponent>.Instance.GoldId || dd.id == Singleton<ItemComponent>.Instance.GotId)
+                txtNum.text = Convert.ToString(conf.num);
+                var itemConf = Singleton<ItemConfMgr>.Instance.GetModel(conf.itemid);
+                txtName.text = itemConf.Name;
+                string iconName = "";
+                if (itemConf.id == Singleton<ItemComponent>.Instance.GoldId || itemConf.id == Singleton<ItemComponent>.Instance.GotId)
                 {
                     // Gold and premium currency icons have a quality suffix, e.g. icon "gold" with
                     // quality 2 gives "gold_2".
-                    quality = dd.icon + "_" + cc.quality;
+                    iconName = itemConf.icon + "_" + conf.quality;
                 }
                 else
                 {
-                    quality = dd.icon;
+                    iconName = itemConf.icon;
                 }
                 // Prefab icons are instantiated under the Image, and the Image is disabled so it
                 // does not draw over them.
-                if (dd.icon.Contains("_Prefab"))
+                if (itemConf.icon.Contains("_Prefab"))
                 {
-                    Singleton<ResMgr>.Instance.InstantiateAsync(dd.icon, (obj) =>
+                    Singleton<ResMgr>.Instance.InstantiateAsync(itemConf.icon, (obj) =>
                     {
                         obj.transform.localPosition = Vector3.zero;
                     }, icon.transform, false, true);
@@ -108,12 +108,12 @@ public class TurnTableWin : WindowBase
                 else
                 {
                     icon.enabled = true;
-                    UIExp.setSprite(icon, quality, () =>
+                    UIExp.setSprite(icon, iconName, () =>
                    {
                        icon.SetNativeSize();
                    });
                 }
-                itemList.Add(cc.id, item);
+                itemList.Add(conf.id, item);
                 objItems.Add(item);
                 objLights.Add(light);
             }
@@ -229,9 +229,9 @@ public class TurnTableWin : WindowBase
         // paramConfig[0] is the number of full turns. For example, 3 turns landing on slot 5
         // tweens to 29, and 29 % 8 = 5.
         var endValue = paramConfig[0] * 8 + rewardIndex;
-        var duryTime = paramConfig[1];
+        var duration = paramConfig[1];
         // The tween starts at the last landing slot, so the lamp continues from where it stopped.
-        tweener = DTContorl.DoToValue(lastRewardIndex, endValue, duryTime, (value) =>
+        tweener = DTContorl.DoToValue(lastRewardIndex, endValue, duration, (value) =>
         {
             int objIndex = value % 8;
             objLamp.transform.position = objItems[objIndex].transform.position;
@@ -264,14 +264,14 @@ public class TurnTableWin : WindowBase
             }
 
             ItemConf itemConf = Singleton<ItemConfMgr>.Instance.GetModel(configArr[rewardIndex].itemid);
-            string quality;
+            string iconName;
             if (itemConf.id == Singleton<ItemComponent>.Instance.GoldId || itemConf.id == Singleton<ItemComponent>.Instance.GotId)
             {
-                quality = itemConf.icon + "_" + configArr[rewardIndex].quality;
+                iconName = itemConf.icon + "_" + configArr[rewardIndex].quality;
             }
             else
             {
-                quality = itemConf.icon;
+                iconName = itemConf.icon;
             }
 
             // Stored so the next spin starts from this slot.
@@ -311,17 +311,17 @@ public class TurnTableWin : WindowBase
         // manager.
         for (var i = 0; i < configs.Length - 1; i++)
         {
-            var index = i;
+            var minIndex = i;
             for (var j = i + 1; j < configs.Length; j++)
             {
-                if (configs[j].probability < configs[index].probability)
-                    index = j;
+                if (configs[j].probability < configs[minIndex].probability)
+                    minIndex = j;
             }
-            if (index != i)
+            if (minIndex != i)
             {
-                var tem = configs[index];
-                configs[index] = configs[i];
-                configs[i] = tem;
+                var smallest = configs[minIndex];
+                configs[minIndex] = configs[i];
+                configs[i] = smallest;
             }
         }
     }
