@@ -197,7 +197,7 @@ public class TurnTableWin : WindowBase
         }
 
         // Weighted draw: with weights 10, 30, 60 and rate 35, entry 0 fails (35 ≥ 10, rate 25),
-        // entry 1 fails (25 ≥ 30 is false → wins). rewardIndex stays 0 if nothing matches by float
+        // entry 1 wins (25 < 30). rewardIndex stays 0 if nothing matches by float
         // rounding.
         float rate = UnityEngine.Random.Range(0, sum);
         rewardIndex = 0;
