@@ -233,30 +233,30 @@ public class UpGradeCell : ZScrollCell
     /// </summary>
     void OnRecommend()
     {
-        var idx = -1;
+        var recommendIdx = -1;
         // The cell's own chapter: a pooled cell left from another chapter's list still gets the
         // upgrade event, and its unlock checks below use selectChapter.
         var afterSortKitchenConf = Singleton<KitchenComponent>.Instance.GetSortKitchenConfData(selectChapter);
-        // Each unlocked item i is compared with item i+1. idx is set once item i is unlocked, and
+        // Each unlocked item i is compared with item i+1. recommendIdx is set once item i is unlocked, and
         // the loop runs to the last item too, so a chapter with only one item, or only its last
         // item unlocked, still gets one; the last item has no i+1 to compare.
         for (int i = 0; i < afterSortKitchenConf.Count; i++)
         {
             if (Singleton<KitchenComponent>.Instance.checkeIsUnLock(selectChapter, afterSortKitchenConf[i].id))
             {
-                if (idx == -1)
+                if (recommendIdx == -1)
                 {
-                    idx = i;
+                    recommendIdx = i;
                 }
                 if (i + 1 < afterSortKitchenConf.Count && Singleton<KitchenComponent>.Instance.checkeIsUnLock(selectChapter, afterSortKitchenConf[i + 1].id))
                 {
-                    var curKitchenConf = afterSortKitchenConf[idx];
+                    var curKitchenConf = afterSortKitchenConf[recommendIdx];
                     var nextKitchenConf = afterSortKitchenConf[i + 1];
                     var curLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, curKitchenConf.id);
                     var nextLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, nextKitchenConf.id);
                     if (nextLevel < curLevel)
                     {
-                        idx = i + 1;
+                        recommendIdx = i + 1;
                     }
                     else if (nextLevel == curLevel)
                     {
@@ -264,13 +264,13 @@ public class UpGradeCell : ZScrollCell
                         var configNextKitchenConf = Singleton<ChapterConfigHepler>.Instance.GetKitchen(selectChapter, nextKitchenConf.id);
                         if (configCurKitchenConf.recommend > configNextKitchenConf.recommend)
                         {
-                            idx = i + 1;
+                            recommendIdx = i + 1;
                         }
                     }
                 }
             }
         }
-        var recomendConf = Singleton<ChapterConfigHepler>.Instance.GetKitchen(selectChapter, afterSortKitchenConf[idx].id);
+        var recomendConf = Singleton<ChapterConfigHepler>.Instance.GetKitchen(selectChapter, afterSortKitchenConf[recommendIdx].id);
         var curKitchenLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, kitchenConf.id);
 
         if (kitchenConf.id == recomendConf.id && curKitchenLevel != 3)

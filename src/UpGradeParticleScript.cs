@@ -7,8 +7,8 @@ public class UpGradeParticleScript : MonoBehaviour
 	
 	
 	void Start () {
-		var pa = GetComponent<ParticleSystem>().main;
-		pa.stopAction = ParticleSystemStopAction.Callback;
+		var main = GetComponent<ParticleSystem>().main;
+		main.stopAction = ParticleSystemStopAction.Callback;
 		isPlay = false;
 	}
 

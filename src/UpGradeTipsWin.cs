@@ -81,7 +81,7 @@ public class UpGradeTipsWin : WindowBase
         // time the popup opens.
         OnRestPool();
         int selectChapter = Singleton<MissionComponent>.Instance.SelectChapter;
-        int curGaread = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, id);
+        int curLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, id);
         this.kitchenConf = Singleton<ChapterConfigHepler>.Instance.GetKitchen(selectChapter,id);
 
         // The icon is instantiated only once per opening; the close paths destroy it and null this
@@ -107,14 +107,14 @@ public class UpGradeTipsWin : WindowBase
         }
         else
         {
-            upGradeScript.SetLevel(curGaread);
+            upGradeScript.SetLevel(curLevel);
         }
 
 
         this.txtName.text = Singleton<StringConfMgr>.Instance.GetLanguage(this.kitchenConf.name);
         // Levels 1 and 2 show current and next values; level 3 is the top, so only the final value
         // is shown, with no current value.
-        switch (curGaread)
+        switch (curLevel)
         {
             case 1:
                 // The price row appears only when the next price is higher, so an equal price
@@ -157,10 +157,10 @@ public class UpGradeTipsWin : WindowBase
 
         // No cost at the top level; upGold and upGot are indexed by level minus one, so level 1
         // reads index 0.
-        if (curGaread != 3)
+        if (curLevel != 3)
         {
-            int upGold = this.kitchenConf.upGold[curGaread - 1];
-            int upGot = this.kitchenConf.upGot[curGaread - 1];
+            int upGold = this.kitchenConf.upGold[curLevel - 1];
+            int upGot = this.kitchenConf.upGot[curLevel - 1];
             UIExp.setText(this.txtCostNum, upGold);
             UIExp.setText(this.txtCostDiamondsNum, upGot);
             // Cost text turns red when the player cannot afford it.
@@ -168,11 +168,11 @@ public class UpGradeTipsWin : WindowBase
             UIUtils.SetRedOrWirte(this.txtCostDiamondsNum, upGot <= Singleton<ItemComponent>.Instance.Got);
         }
 
-        btnOk.gameObject.SetActive(curGaread == 3 ? false : true);
+        btnOk.gameObject.SetActive(curLevel == 3 ? false : true);
 
         for (int i = 0; i < imgGrades.Length; i++)
         {
-            if (i < curGaread)
+            if (i < curLevel)
             {
                 imgGrades[i].gameObject.SetActive(true);
             }
@@ -188,35 +188,35 @@ public class UpGradeTipsWin : WindowBase
     /// </summary>
     void OnUpdateTtributeShow(string icon, string curValue, string nextValue, string des)
     {
-        GameObject obj = null;
+        GameObject row = null;
         if (objUpGradeDesPool.Count > 0)
         {
-            obj = objUpGradeDesPool.Dequeue();
+            row = objUpGradeDesPool.Dequeue();
         }
         else
         {
-            obj = GameObject.Instantiate(objUpGradeDes, this.objttribute.transform);
+            row = GameObject.Instantiate(objUpGradeDes, this.objttribute.transform);
         }
         // All three icons are switched off first because a pooled row keeps whichever icon it
         // showed last.
-        obj.transform.Find("objNextLevel/GameObject/imgTTributeIcon/imgGold").gameObject.SetActive(false);
-        obj.transform.Find("objNextLevel/GameObject/imgTTributeIcon/imgTime").gameObject.SetActive(false);
-        obj.transform.Find("objNextLevel/GameObject/imgTTributeIcon/imgNum").gameObject.SetActive(false);
+        row.transform.Find("objNextLevel/GameObject/imgTTributeIcon/imgGold").gameObject.SetActive(false);
+        row.transform.Find("objNextLevel/GameObject/imgTTributeIcon/imgTime").gameObject.SetActive(false);
+        row.transform.Find("objNextLevel/GameObject/imgTTributeIcon/imgNum").gameObject.SetActive(false);
 
-        currentList.Add(obj);
-        obj.transform.Find("objNextLevel/GameObject/imgTTributeIcon/" + icon).gameObject.SetActive(true);
-        obj.transform.Find("objNextLevel/GameObject/txtNextValue").GetComponent<Text>().text = nextValue;
-        obj.transform.Find("objNextLevel/txtDes").GetComponent<Text>().text = des;
-        obj.gameObject.SetActive(true);
+        currentList.Add(row);
+        row.transform.Find("objNextLevel/GameObject/imgTTributeIcon/" + icon).gameObject.SetActive(true);
+        row.transform.Find("objNextLevel/GameObject/txtNextValue").GetComponent<Text>().text = nextValue;
+        row.transform.Find("objNextLevel/txtDes").GetComponent<Text>().text = des;
+        row.gameObject.SetActive(true);
 
         if (curValue != null)
         {
-            obj.transform.Find("objNextLevel/GameObject/txtCurValue").gameObject.SetActive(true);
-            obj.transform.Find("objNextLevel/GameObject/txtCurValue").GetComponent<Text>().text = curValue;
+            row.transform.Find("objNextLevel/GameObject/txtCurValue").gameObject.SetActive(true);
+            row.transform.Find("objNextLevel/GameObject/txtCurValue").GetComponent<Text>().text = curValue;
         }
         else
         {
-            obj.transform.Find("objNextLevel/GameObject/txtCurValue").gameObject.SetActive(false);
+            row.transform.Find("objNextLevel/GameObject/txtCurValue").gameObject.SetActive(false);
         }
     }
 
@@ -234,9 +234,9 @@ public class UpGradeTipsWin : WindowBase
     {
         for (int i = 0; i < currentList.Count; i++)
         {
-            var obj = currentList[i];
-            obj.gameObject.SetActive(false);
-            objUpGradeDesPool.Enqueue(obj);
+            var row = currentList[i];
+            row.gameObject.SetActive(false);
+            objUpGradeDesPool.Enqueue(row);
         }
         currentList.Clear();
     }
@@ -244,11 +244,11 @@ public class UpGradeTipsWin : WindowBase
     void OnClickOk()
     {
         int selectChapter = Singleton<MissionComponent>.Instance.SelectChapter;
-        int curGaread = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, id);
+        int curLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, id);
         // Guards against a level that changed since the popup was shown.
-        if (curGaread >= 3) return;
-        int upGold = this.kitchenConf.upGold[curGaread - 1];
-        int upGot = this.kitchenConf.upGot[curGaread - 1];
+        if (curLevel >= 3) return;
+        int upGold = this.kitchenConf.upGold[curLevel - 1];
+        int upGot = this.kitchenConf.upGot[curLevel - 1];
         // Diamonds are checked before gold, so a player short of both is sent to the video offer,
         // not the shop.
         if (Singleton<ItemComponent>.Instance.Got < upGot)
@@ -285,9 +285,9 @@ public class UpGradeTipsWin : WindowBase
         int selectChapter = Singleton<MissionComponent>.Instance.SelectChapter;
         // Cost is read before UpKitchenLevel, so it is charged at the pre-upgrade level; swapping
         // these steps would charge the next level's price.
-        int curGaread = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, id);
-        int upGold = this.kitchenConf.upGold[curGaread - 1];
-        int upGot = this.kitchenConf.upGot[curGaread - 1];
+        int curLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(selectChapter, id);
+        int upGold = this.kitchenConf.upGold[curLevel - 1];
+        int upGot = this.kitchenConf.upGot[curLevel - 1];
         Singleton<ItemComponent>.Instance.SubMoney(Singleton<ItemComponent>.Instance.GoldId, upGold);
         Singleton<ItemComponent>.Instance.SubMoney(Singleton<ItemComponent>.Instance.GotId, upGot);
         Singleton<KitchenComponent>.Instance.UpKitchenLevel(selectChapter, id);

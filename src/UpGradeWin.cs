@@ -42,8 +42,8 @@ public class UpGradeWin : WindowBase
     protected override void OnShow()
     {
         base.OnShow();
-        var list1 = Singleton<KitchenComponent>.Instance.GetSortKitchenConfData(Singleton<MissionComponent>.Instance.SelectChapter);
-        this.zScroll.Init(list1.Count);
+        var kitchenConfs = Singleton<KitchenComponent>.Instance.GetSortKitchenConfData(Singleton<MissionComponent>.Instance.SelectChapter);
+        this.zScroll.Init(kitchenConfs.Count);
         var curScene = Singleton<SceneMgr>.Instance.GetCurScene();
         // The currency menu animation depends on which scene opened the list; other scenes play
         // none.
