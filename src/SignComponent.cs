@@ -89,11 +89,11 @@ public class SignComponent : Singleton<SignComponent>
             else
                 Singleton<ItemComponent>.Instance.AddItemNum(conf.itemid[i], conf.num[i]);
             
-            TipWinData item = new TipWinData();
-            item.itemId = conf.itemid[i];
-            item.quality = conf.quality[i];
-            item.num = conf.num[i];
-            tipItems.Add(item);
+            TipWinData tipItem = new TipWinData();
+            tipItem.itemId = conf.itemid[i];
+            tipItem.quality = conf.quality[i];
+            tipItem.num = conf.num[i];
+            tipItems.Add(tipItem);
         }
         Singleton<WindowMgr>.Instance.OpenWin("TipWin", tipItems);
     }

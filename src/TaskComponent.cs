@@ -141,9 +141,9 @@ public class TaskComponent : Singleton<TaskComponent>
                 }
             }
             if (maxIndex != i) {
-                Task minTask = inProgressMainTask[i];
+                Task displaced = inProgressMainTask[i];
                 inProgressMainTask[i] = inProgressMainTask[maxIndex];
-                inProgressMainTask[maxIndex] = minTask;
+                inProgressMainTask[maxIndex] = displaced;
             }
         }
 
