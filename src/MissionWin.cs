@@ -22,7 +22,7 @@ public class MissionWin : WindowBase
 	private Image imgProgress;
 	private RectTransform rectGift;
 	private TimerData timer;
-	private ZHorizontalLayoutGroup zh;
+	private ZHorizontalLayoutGroup giftLayout;
 	private GameObject objOpen;
 	private GameObject objClose;
 	private Animation aniGift;
@@ -52,7 +52,7 @@ public class MissionWin : WindowBase
 			}
 			else
 			{
-				zh.Refresh();
+				giftLayout.Refresh();
 				giftShow = true;
 				aniWin.Play("showgift");
 				// The timer handle is kept so that HideGift or OnHide can cancel it before it
@@ -66,7 +66,7 @@ public class MissionWin : WindowBase
 		txtStar = transform.Find("animObj/txtStar").GetComponent<Text>();
 
 		btnClose.onClick.AddListener(OnClickClose);
-		zh = giftItems.GetComponent<ZHorizontalLayoutGroup>();
+		giftLayout = giftItems.GetComponent<ZHorizontalLayoutGroup>();
 
 		objOpen = transform.Find("animObj/btnGift/objOpen").gameObject;
 		objClose = transform.Find("animObj/btnGift/objClose").gameObject;

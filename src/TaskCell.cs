@@ -128,8 +128,8 @@ public class TaskCell : ZScrollCell
         ItemConf itemCf = Singleton<ItemConfMgr>.Instance.GetModel(taskCf.reward);
         UIExp.setSprite(imgReward, itemCf.icon);
         txtProgress.text = string.Format($"{task.num}/{taskCf.num}");
-        ItemConf refreshIcon = Singleton<ItemConfMgr>.Instance.GetModel(refreshCost[0]);
-        UIExp.setSprite(imgCurrencyIcon, refreshIcon.icon, () => { imgCurrencyIcon.SetNativeSize(); });
+        ItemConf refreshCurrency = Singleton<ItemConfMgr>.Instance.GetModel(refreshCost[0]);
+        UIExp.setSprite(imgCurrencyIcon, refreshCurrency.icon, () => { imgCurrencyIcon.SetNativeSize(); });
         txtRefreshCost.text = (refreshCost[1].ToString());
         // Gives a fraction of the target, for example 3 of 5 gives 0.6. Integer division is
         // avoided by the float cast.
