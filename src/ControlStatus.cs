@@ -64,29 +64,29 @@ public class ControlStatus
 		{
 			return false;
 		}
-		bool flag = false;
-		int num = 0;
+		bool hasAddId = false;
+		int matched = 0;
 		for (int i = 0; i < needFoods.Length; i++)
 		{
 			if (needFoods[i] == addId)
 			{
-				flag = true;
+				hasAddId = true;
 			}
 			for (int j = 0; j < curIds.Count; j++)
 			{
 				if (curIds[j] == needFoods[i])
 				{
-					num++;
+					matched++;
 				}
 			}
 		}
 		// Every current id must appear in the recipe; a duplicate in needFoods would count twice
 		// and make this fail.
-		if (num != curIds.Count)
+		if (matched != curIds.Count)
 		{
 			return false;
 		}
-		return flag;
+		return hasAddId;
 	}
 
 	public bool MatchId(int id)
@@ -145,13 +145,13 @@ public class ControlStatus
 
 	public int GetGold()
 	{
-		int num = 0;
+		int gold = 0;
 		// Assumes a recipe; throws when needFoods is null.
 		for (int i = 0; i < needFoods.Length; i++)
 		{
-			num += Singleton<KitchenComponent>.Instance.GetKitchenGold(needFoods[i]);
+			gold += Singleton<KitchenComponent>.Instance.GetKitchenGold(needFoods[i]);
 		}
-		return num;
+		return gold;
 	}
 
 	public float GetBadTime()
@@ -161,19 +161,19 @@ public class ControlStatus
 
 	public float GetMakeTime()
 	{
-		int num = Singleton<MissionComponent>.Instance.SelectChapter;
+		int chapter = Singleton<MissionComponent>.Instance.SelectChapter;
 		int foodId = GetFoodId();
-		KitchenConf kitchen = Singleton<ChapterConfigHepler>.Instance.GetKitchen(num, foodId);
+		KitchenConf kitchen = Singleton<ChapterConfigHepler>.Instance.GetKitchen(chapter, foodId);
 		if (kitchen != null)
 		{
 			// A variant points to another kitchen entry whose times and level are used instead.
 			if (kitchen.variant > 0)
 			{
-				kitchen = Singleton<ChapterConfigHepler>.Instance.GetKitchen(num, kitchen.variant);
+				kitchen = Singleton<ChapterConfigHepler>.Instance.GetKitchen(chapter, kitchen.variant);
 			}
 			if (kitchen != null)
 			{
-				int kitchenLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(num, kitchen.id);
+				int kitchenLevel = Singleton<KitchenComponent>.Instance.GetKitchenLevel(chapter, kitchen.id);
 				// Needs exactly three times, one per upgrade level 1 to 3; level 2 reads
 				// makeTime[1]. Anything else gives 0.
 				if (kitchen.makeTime != null && kitchen.makeTime.Length == 3)
