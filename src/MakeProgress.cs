@@ -25,7 +25,7 @@ public class MakeProgress : MonoBehaviour {
     Material tmpMakeMaterial;
 
     List<TimeAction> actions;
-    TimeAction ta;
+    TimeAction pendingAction;
     AudioSource badSource;
     /// <summary>
     /// A batch of status cells to enter once make progress reaches fraction t of the total make
@@ -33,7 +33,7 @@ public class MakeProgress : MonoBehaviour {
     /// </summary>
     class TimeAction{
         public float t;
-        public List<StatusCell> ac;
+        public List<StatusCell> cells;
     }
     
     void Start(){
@@ -109,21 +109,21 @@ public class MakeProgress : MonoBehaviour {
             makeTime -= Time.deltaTime;
             // The angle shrinks from 360 to 0; with 4 s total and 1 s left it is 90.
             tmpMakeMaterial.SetFloat("_Angle",makeTime/TotalMakeTime*360f);  
-            if (ta != null) {
+            if (pendingAction != null) {
                 // Elapsed time is compared with t as a fraction: t = 0.5 over 4 s fires once 2 s
                 // have passed.
-                var tx = TotalMakeTime - makeTime;
-                if (tx >= ta.t * TotalMakeTime) {
-                    for (int i = 0; i < ta.ac.Count; i++) {
-                        ta.ac[i].Enter(control);
+                var elapsed = TotalMakeTime - makeTime;
+                if (elapsed >= pendingAction.t * TotalMakeTime) {
+                    for (int i = 0; i < pendingAction.cells.Count; i++) {
+                        pendingAction.cells[i].Enter(control);
                     }
-                    // The pending action is held in ta and the rest queue in actions, so each
-                    // fires at most once, in the order they were added.
+                    // The pending action is held in pendingAction and the rest queue in actions, so
+                    // each fires at most once, in the order they were added.
                     if (actions.Count > 0) {
-                        ta = actions[0];
+                        pendingAction = actions[0];
                         actions.RemoveAt(0);
                     }else{
-                        ta = null;
+                        pendingAction = null;
                     }
                 }
             }          
@@ -155,8 +155,8 @@ public class MakeProgress : MonoBehaviour {
         makeGress.SetActive(false);
         makeVariantGress.SetActive(false);
         safeTip.SetActive(false);
-        // Clearing the queue leaves ta untouched, so an action already pending can still fire on
-        // the next make run.
+        // Clearing the queue leaves pendingAction untouched, so an action already pending can
+        // still fire on the next make run.
         if (actions != null) {
             actions.Clear();
         }
@@ -181,18 +181,18 @@ public class MakeProgress : MonoBehaviour {
     /// t is a fraction of TotalMakeTime, so calls should come in rising order of t, because only
     /// the head of the queue is checked.
     /// </summary>
-    public void AddMakeTimeChange(float t,List<StatusCell> cell){
-        var taa = new TimeAction();
-        taa.t = t;
-        taa.ac = cell;
+    public void AddMakeTimeChange(float t,List<StatusCell> cells){
+        var action = new TimeAction();
+        action.t = t;
+        action.cells = cells;
         if (actions == null) {
             actions = new List<TimeAction>();
         }
         // The first action becomes the pending one; only later ones queue behind it.
-        if (ta == null) {
-            ta = taa;
+        if (pendingAction == null) {
+            pendingAction = action;
         }else{
-            actions.Add (taa);
+            actions.Add (action);
         }
     }
 }
