@@ -16,10 +16,10 @@ public class BatterTip : MonoBehaviour
     public Image lineBg;
     public void Play(int gold)
     {
-        int num = Singleton<MissionComponent>.Instance.BatterNum.Value;
+        int batterNum = Singleton<MissionComponent>.Instance.BatterNum.Value;
         // The combo count picks one of four styles in a cycle. It is clamped when fewer than four
-        // sprites are set. Example: num 5 gives index 2.
-        int index = (num + 1) % 4;
+        // sprites are set. Example: batterNum 5 gives index 2.
+        int index = (batterNum + 1) % 4;
         if (index >= lines.Count)
         {
             index = lines.Count - 1;
@@ -31,8 +31,8 @@ public class BatterTip : MonoBehaviour
         lineBg.sprite = linebgs[index];
         Font font = fonts[index];
         txtNumber.font = font;
-        UIExp.setText(txtNumber, num);
-        UIExp.setText(txtBnumber, num);
+        UIExp.setText(txtNumber, batterNum);
+        UIExp.setText(txtBnumber, batterNum);
         UIExp.setText(txtAdd, gold);
         SingletonMono < SoundMgr > .Instance.PlaySound(audioClips[index]);
 
