@@ -1088,8 +1088,8 @@ public class KitchenControl : MonoBehaviour
             case ControlType.Item:
                 // The item station serves only while the player owns item 1. One item is spent on
                 // each sale, and the display is refreshed.
-                bool showing = Singleton<ItemComponent>.Instance.GetItemNum(1) > 0;
-                if (showing && sellFood == null)
+                bool hasItem = Singleton<ItemComponent>.Instance.GetItemNum(1) > 0;
+                if (hasItem && sellFood == null)
                 {
                     sellFood = fightScene.MathFood(this, ref sellGuest);
                     if (sellFood != null)
@@ -1360,11 +1360,11 @@ public class KitchenControl : MonoBehaviour
             fightWin.UpdateItemCount();
         }
 
-        int needid = Singleton<ItemComponent>.Instance.GetItemNum(1);
+        int itemCount = Singleton<ItemComponent>.Instance.GetItemNum(1);
         // The item count picks the status index directly: 0, 1, 2 or 3 and above all map onto
         // indexes 0 to 3. The status list must therefore hold at least four entries.
-        if (needid > 3) needid = 3;
-        ChangeStatusByStatusId(needid);
+        if (itemCount > 3) itemCount = 3;
+        ChangeStatusByStatusId(itemCount);
     }
 
     void OnNeedLoaded(params object[] datas)
