@@ -657,8 +657,7 @@ public class KitchenControl : MonoBehaviour
 
             int needid = curStatus.GetFoodId();
 
-            var type = controlType;
-            switch (type)
+            switch (controlType)
             {
                 case ControlType.Machine:
                     for (int i = 0, max = targetControl.Count; i < max; i++)
