@@ -138,21 +138,21 @@ public class FightScene : SceneBase
         borntrans = path.transform.Find("rightBorn");
         bornPos[1] = borntrans.position;
 
-        Transform trans, trans2;
+        Transform standTrans, needTrans;
         for (int i = 1; i < 5; i++)
         {
-            trans = path.transform.Find("standPos" + i.ToString());
-            standPosList[i - 1] = trans.position;
-            trans2 = trans.Find("needPos");
-            needPosList[i - 1] = trans2.position;
+            standTrans = path.transform.Find("standPos" + i.ToString());
+            standPosList[i - 1] = standTrans.position;
+            needTrans = standTrans.Find("needPos");
+            needPosList[i - 1] = needTrans.position;
         }
         kitchenRoot = GameObject.Find("kitchenRoot").transform;
         kitchenRootY = kitchenRoot.position.y;
         var kitchens = GameObject.FindGameObjectsWithTag("Kitchen");
         for (int i = 0, iMax = kitchens.Length; i < iMax; i++)
         {
-            GameObject item = kitchens[i];
-            KitchenControl kitchen = item.GetComponent<KitchenControl>();
+            GameObject kitchenObj = kitchens[i];
+            KitchenControl kitchen = kitchenObj.GetComponent<KitchenControl>();
             if (kitchen.controlType == ControlType.Lajitong)
             {
                 lajitong = kitchen;
@@ -161,7 +161,7 @@ public class FightScene : SceneBase
             else
             {
                 kitchenControls.Add(kitchen);
-                item.SetActive(false);
+                kitchenObj.SetActive(false);
             }
         }
 
@@ -261,15 +261,15 @@ public class FightScene : SceneBase
                 fightWin.UpdateItemShowForCamer(false);
             }
 
-            float camerStart = camerSize * 0.703125f;
-            DTContorl.DoToValue(camerSize, camerStart, camerAniTime, (float value) =>
+            float zoomedSize = camerSize * 0.703125f;
+            DTContorl.DoToValue(camerSize, zoomedSize, camerAniTime, (float value) =>
             {
                 Camera.main.orthographicSize = value;
             });
             // Moves the camera down by the amount the zoom shrinks the half-height, so the frame's
             // bottom edge stays in place. For example, base size 6.75 gives a camera target of
             // 3.61 + 4.746 - 6.75 ≈ 1.606.
-            float to = (3.61f + camerStart) - 6.75f;
+            float to = (3.61f + zoomedSize) - 6.75f;
             Camera.main.transform.DOMoveY(to, camerAniTime).onComplete += callback;
 
             // guestActors[0] is expected to be the plot role added by CreatPlotRole.
@@ -347,12 +347,12 @@ public class FightScene : SceneBase
 
     private void MakeAutoMachine()
     {
-        bool animationType = Singleton<MissionComponent>.Instance.HasSelectItem(2);
+        bool hasQuicken = Singleton<MissionComponent>.Instance.HasSelectItem(2);
         foreach (KitchenControl kitchen in kitchenControls)
         {
             if (kitchen.controlType == ControlType.AutoFood)
             {
-                if (animationType)
+                if (hasQuicken)
                 {
                     kitchen.ChangeByAndType(StateType.Complate);
                 }
@@ -422,18 +422,18 @@ public class FightScene : SceneBase
         lPepoles.Clear();
         if (outPepole)
         {
-            int num = Singleton<GlobalConfMgr>.Instance.GetReLivePep();
+            int relivePep = Singleton<GlobalConfMgr>.Instance.GetReLivePep();
             if (missionConf.npc1 >= missionConf.npc2 && missionConf.npc1 >= missionConf.npc3)
             {
-                lPepoles.Add(1, num);
+                lPepoles.Add(1, relivePep);
             }
             else if (missionConf.npc2 >= missionConf.npc1 && missionConf.npc2 >= missionConf.npc3)
             {
-                lPepoles.Add(2, num);
+                lPepoles.Add(2, relivePep);
             }
             else
             {
-                lPepoles.Add(3, num);
+                lPepoles.Add(3, relivePep);
             }
         }
         else
@@ -483,11 +483,11 @@ public class FightScene : SceneBase
             guestList = Singleton<MissionComponent>.Instance.GetActiveGuests();
         }
 
-        int confVal = UnityEngine.Random.Range(0, guestList.Count);
-        GuestConf conf = guestList[confVal];
+        int confIndex = UnityEngine.Random.Range(0, guestList.Count);
+        GuestConf conf = guestList[confIndex];
         if (guestList.Count > 1)
         {
-            guestList.RemoveAt(confVal);
+            guestList.RemoveAt(confIndex);
         }
 
         GuestActor actor = new GuestActor();
