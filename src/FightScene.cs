@@ -247,13 +247,13 @@ public class FightScene : SceneBase
     }
 
     /// <summary>
-    /// With fear true, zooms the camera in to 0.703125 of the base size, moves it and the kitchen
-    /// down, and moves the first actor to its plot pose. With fear false, everything returns to the
+    /// With zoomIn true, zooms the camera in to 0.703125 of the base size, moves it and the kitchen
+    /// down, and moves the first actor to its plot pose. With zoomIn false, everything returns to the
     /// values saved in OnEnter. The callback runs when the camera's Y move finishes.
     /// </summary>
-    private void CamerAni(bool fear, TweenCallback callback)
+    private void CamerAni(bool zoomIn, TweenCallback callback)
     {
-        if (fear)
+        if (zoomIn)
         {
             FightWin fightWin = Singleton<WindowMgr>.Instance.GetWindow<FightWin>("FightWin");
             if (fightWin != null && fightWin.IsShow)
