@@ -242,10 +242,10 @@ public class FightWin : WindowBase
     /// </summary>
     void SetPercentPos(float percent,Transform ptran)
     {
-        float dis = proRect.rect.width;
-        float x = proRect.localPosition.x - dis * 0.5f;
+        float width = proRect.rect.width;
+        float x = proRect.localPosition.x - width * 0.5f;
         Vector3 pos = new Vector3();
-        pos.Set(x + dis * percent, ptran.localPosition.y, 0);
+        pos.Set(x + width * percent, ptran.localPosition.y, 0);
         ptran.localPosition = pos;
     }
 
@@ -392,13 +392,13 @@ public class FightWin : WindowBase
 
     void InitItemPos()
     {
-        GameObject o = GameObject.Find("WanNengCai");
-        if (o != null)
+        GameObject wanNengCai = GameObject.Find("WanNengCai");
+        if (wanNengCai != null)
         {
-            Transform tran = o.transform.Find("num");
+            Transform numTrans = wanNengCai.transform.Find("num");
             // The counter is pinned over the world object's "num" child, converted into this
             // window's UI space.
-            objItem.transform.localPosition = Singleton<WindowMgr>.Instance.WorldToUIPoints(tran.position, RectTransform);
+            objItem.transform.localPosition = Singleton<WindowMgr>.Instance.WorldToUIPoints(numTrans.position, RectTransform);
             UpdateItemCount();
         }
         else
