@@ -394,8 +394,8 @@ public class FightEndWin : WindowBase
                 }
                 tweener = DOTween.To((value) =>
                 {
-                    int a = (int)(Math.Floor(value));
-                    txtWinGold.text = a.ToString() ?? "";
+                    int gold = (int)(Math.Floor(value));
+                    txtWinGold.text = gold.ToString() ?? "";
                 },rewardGold,rewardGold*2,1f).SetEase(Ease.Linear);
             }
 
@@ -408,10 +408,10 @@ public class FightEndWin : WindowBase
 
     void StarArrived1(AnimationEvent evt)
     {
-        int temp = Singleton<MissionComponent>.Instance.CurStarNum;
+        int starNum = Singleton<MissionComponent>.Instance.CurStarNum;
         // winDatas[2] is the level's previous best star count; a "got" marker appears only for
         // stars newly earned this time.
-        if ((int)winDatas[2] < 1 && temp >= 1)
+        if ((int)winDatas[2] < 1 && starNum >= 1)
         {
             objGot1.SetActive(true);
             SingletonMono<SoundMgr>.Instance.PlaySound(45);
@@ -426,8 +426,8 @@ public class FightEndWin : WindowBase
 
     void StarArrived2(AnimationEvent evt)
     {
-        int temp = Singleton<MissionComponent>.Instance.CurStarNum;
-        if ((int)winDatas[2] < 2 && temp >= 2)
+        int starNum = Singleton<MissionComponent>.Instance.CurStarNum;
+        if ((int)winDatas[2] < 2 && starNum >= 2)
         {
             objGot2.SetActive(true);
             SingletonMono<SoundMgr>.Instance.PlaySound(45);
@@ -440,8 +440,8 @@ public class FightEndWin : WindowBase
 
     void StarArrived3(AnimationEvent evt)
     {
-        int temp = Singleton<MissionComponent>.Instance.CurStarNum;
-        if ((int)winDatas[2] < 3 && temp >= 3)
+        int starNum = Singleton<MissionComponent>.Instance.CurStarNum;
+        if ((int)winDatas[2] < 3 && starNum >= 3)
         {
             objGot3.SetActive(true);
             SingletonMono<SoundMgr>.Instance.PlaySound(45);
@@ -478,8 +478,8 @@ public class FightEndWin : WindowBase
         }
         tweener = DOTween.To((value) =>
         {
-            int a = (int)(Math.Floor(value));
-            txtWinGold.text = a.ToString() ?? "";
+            int gold = (int)(Math.Floor(value));
+            txtWinGold.text = gold.ToString() ?? "";
         }, lastGold, lastGold * 2, 1.5f).SetEase(Ease.Linear);
         tweener.onComplete = () =>
         {
@@ -500,13 +500,13 @@ public class FightEndWin : WindowBase
             }
             tweener = DOTween.To((value) =>
             {
-                int a = (int)(Math.Floor(value));
-                txtWinGold.text = a.ToString() ?? "";
+                int gold = (int)(Math.Floor(value));
+                txtWinGold.text = gold.ToString() ?? "";
             }, rewardGold - Singleton<MissionComponent>.Instance.BatterGold, rewardGold, 1.5f).SetEase(Ease.Linear);
             Tweener tr = DOTween.To((value) =>
             {
-                int a = (int)(Math.Floor(value));
-                txtLjReward.text = a.ToString() ?? "";
+                int gold = (int)(Math.Floor(value));
+                txtLjReward.text = gold.ToString() ?? "";
             }, Singleton<MissionComponent>.Instance.BatterGold, 0, 1.5f).SetEase(Ease.Linear);
             tr.onComplete = () => {
                 tr.Kill(false);
@@ -520,18 +520,18 @@ public class FightEndWin : WindowBase
 
     bool ShowChapterGift()
     {
-        int temp = Singleton<MissionComponent>.Instance.CurStarNum;
-        int lsdk = (int)winDatas[2];
+        int starNum = Singleton<MissionComponent>.Instance.CurStarNum;
+        int lastStarNum = (int)winDatas[2];
         // The chapter gift progress only plays when this win raised the level's best star count;
         // otherwise the caller exits directly.
-        if (lsdk < temp)
+        if (lastStarNum < starNum)
         {
             curTotalStar = Singleton<MissionComponent>.Instance.GetChapterStarNum(Singleton<MissionComponent>.Instance.SelectChapter);
             ChapterConf chapter = Singleton<MissionComponent>.Instance.GetCurChapterConf();
 
             // Chapter total before this win: subtract this level's new star count and add back its
             // previous best; e.g. total 20, now 3 stars, before 1, gives 18.
-            lastTotalStar = curTotalStar - temp + lsdk;
+            lastTotalStar = curTotalStar - starNum + lastStarNum;
             lGiftStar = chapter.GetGiftStar(lastTotalStar);
 
             UIExp.setText(txtStar, string.Format("{0}/{1}", lastTotalStar, lGiftStar));
