@@ -395,7 +395,7 @@ public class FightEndWin : WindowBase
                 tweener = DOTween.To((value) =>
                 {
                     int gold = (int)(Math.Floor(value));
-                    txtWinGold.text = gold.ToString() ?? "";
+                    txtWinGold.text = gold.ToString();
                 },rewardGold,rewardGold*2,1f).SetEase(Ease.Linear);
             }
 
@@ -479,7 +479,7 @@ public class FightEndWin : WindowBase
         tweener = DOTween.To((value) =>
         {
             int gold = (int)(Math.Floor(value));
-            txtWinGold.text = gold.ToString() ?? "";
+            txtWinGold.text = gold.ToString();
         }, lastGold, lastGold * 2, 1.5f).SetEase(Ease.Linear);
         tweener.onComplete = () =>
         {
@@ -501,12 +501,12 @@ public class FightEndWin : WindowBase
             tweener = DOTween.To((value) =>
             {
                 int gold = (int)(Math.Floor(value));
-                txtWinGold.text = gold.ToString() ?? "";
+                txtWinGold.text = gold.ToString();
             }, rewardGold - Singleton<MissionComponent>.Instance.BatterGold, rewardGold, 1.5f).SetEase(Ease.Linear);
             Tweener tr = DOTween.To((value) =>
             {
                 int gold = (int)(Math.Floor(value));
-                txtLjReward.text = gold.ToString() ?? "";
+                txtLjReward.text = gold.ToString();
             }, Singleton<MissionComponent>.Instance.BatterGold, 0, 1.5f).SetEase(Ease.Linear);
             tr.onComplete = () => {
                 tr.Kill(false);
@@ -514,7 +514,7 @@ public class FightEndWin : WindowBase
         }
         else
         {
-            txtLjReward.text = 0.ToString() ?? "";
+            txtLjReward.text = 0.ToString();
         }
     }
 
