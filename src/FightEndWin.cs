@@ -373,11 +373,11 @@ public class FightEndWin : WindowBase
     }
 
     /// <summary>
-    /// The parameter hides the result field; here it is the ad outcome, not the level outcome.
+    /// rewarded is the ad outcome, not the level outcome.
     /// </summary>
-    void OnReward(bool result)
+    void OnReward(bool rewarded)
     {
-        if (result)
+        if (rewarded)
         {
             Singleton<TaskComponent>.Instance.TaskComplate(TaskType.Task8, 1, 1);
             // Gold is added once more than rewardGold, making it double, and the label counts from
