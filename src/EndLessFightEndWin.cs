@@ -95,7 +95,6 @@ public class EndLessFightEndWin:WindowBase {
 
 	private void UpdateWinData() {
 		btnDouble.gameObject.SetActive(true);
-		var starNum = MissionComponent.Instance.CurStarNum;
 		rewardGold = MissionComponent.Instance.CurGold;
 		UIExp.setText(txtWinGold,rewardGold);
 		
