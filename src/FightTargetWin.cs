@@ -75,20 +75,20 @@ public class FightTargetWin : WindowBase
         animation.CrossFade(clip.name);
 
         //失败飞入
-        GameObject b = objMissionTag.GetFailObj();
-        if (b != null)
+        GameObject failObj = objMissionTag.GetFailObj();
+        if (failObj != null)
         {
             // The copy keeps its world position, so the flight starts exactly where the original
             // marker sits.
-            GameObject tmpFail = GameObject.Instantiate(b, transform, true);
+            GameObject tmpFail = GameObject.Instantiate(failObj, transform, true);
             FightWin win = WindowMgr.Instance.GetWindow<FightWin>("FightWin");
             if (win != null)
             {
-                Vector3 v = win.GetFailPos();
+                Vector3 failPos = win.GetFailPos();
                 // Separate X and Y tweens with different eases give a curved path, and both last
                 // one clip length so they finish with the reverse animation.
-                tmpFail.transform.DOMoveX(v.x, clip.length).SetEase(Ease.InBack);
-                tmpFail.transform.DOMoveY(v.y, clip.length).SetEase(Ease.InCubic).onComplete += () =>
+                tmpFail.transform.DOMoveX(failPos.x, clip.length).SetEase(Ease.InBack);
+                tmpFail.transform.DOMoveY(failPos.y, clip.length).SetEase(Ease.InCubic).onComplete += () =>
                 {
                     GameObject.Destroy(tmpFail);
                     this.Hide();
