@@ -80,9 +80,9 @@ public class GuestActor
         // waitFood is reset here because a pooled actor can be reused for a new guest.
         Singleton<ResMgr>.Instance.InstantiateAsync(guestConf.res, OnLoadModel, null,false,true);
     }
-    protected void OnLoadModel(GameObject sp)
+    protected void OnLoadModel(GameObject modelObj)
     {
-        model = sp;
+        model = modelObj;
         // Leave can run before the load finishes. In that case the model is handed straight back
         // to the pool and never shown.
         if (statusType == GuestStatusType.Leaved)
@@ -477,22 +477,22 @@ public class GuestActor
     {
         if (statusType != GuestStatusType.Stand)
             return null;
-        KitchenControl temp = needList.GetMatchFood(kitchenControl);
-        if(temp != null)
+        KitchenControl matched = needList.GetMatchFood(kitchenControl);
+        if(matched != null)
         {
             waitFood++;
         }
-        return temp;
+        return matched;
     }
     public virtual void OnFoodSell(KitchenControl sellfood)
     {
         if (statusType != GuestStatusType.Stand)
             return;   
         waitFood--;
-        int ret = needList.OnFoodSell(sellfood);
+        int sellResult = needList.OnFoodSell(sellfood);
        
         Singleton<MissionComponent>.Instance.OnFoodSell();
-        switch (ret)
+        switch (sellResult)
         {
             case 0:
                 break;
