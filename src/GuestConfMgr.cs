@@ -38,11 +38,11 @@ public class GuestConf : ITableModel
             }
 
             List<int> list = null;
-            int curPageId = MissionComponent.Instance.CurChapter;
-            if (talkMap!=null&&talkMap.TryGetValue(curPageId,out list))
+            int curChapter = MissionComponent.Instance.CurChapter;
+            if (talkMap!=null&&talkMap.TryGetValue(curChapter,out list))
             {
-                var t = list[UnityEngine.Random.Range(0, list.Count)];
-                return Singleton<StringConfMgr>.Instance.GetLanguage(t);
+                var stringId = list[UnityEngine.Random.Range(0, list.Count)];
+                return Singleton<StringConfMgr>.Instance.GetLanguage(stringId);
             }
             return "";
         }
