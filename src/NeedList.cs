@@ -218,7 +218,7 @@ public class NeedList
                 
                 // The doubling happens before the wait-colour scaling; with 10 gold, the item and
                 // a yellow rate of 0.8, the payout is floor(20*0.8)=16.
-                if (MissionComponent.Instance.HasSelectItem(4)) {
+                if (MissionComponent.Instance.HasSelectItem(ItemType.DoubleItem)) {
                     addGold *= 2;
                 }
                 
