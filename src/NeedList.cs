@@ -101,17 +101,17 @@ public class NeedList
                 needConfs.Add(nc);
             }
         }else{
-            int n = needNum;
-            // Draws until n non-null configs are found; if GetNeedFood never yields a known id,
+            int remaining = needNum;
+            // Draws until needNum non-null configs are found; if GetNeedFood never yields a known id,
             // this loop never ends.
-            while (n > 0) {
-                var i = MissionComponent.Instance.GetNeedFood();
-                NeedConf nc = ChapterConfigHepler.Instance.GetNeed(MissionComponent.Instance.SelectChapter, i);
+            while (remaining > 0) {
+                var needId = MissionComponent.Instance.GetNeedFood();
+                NeedConf nc = ChapterConfigHepler.Instance.GetNeed(MissionComponent.Instance.SelectChapter, needId);
                 if (nc == null) {
                     continue;
                 }
                 needConfs.Add(nc);
-                n--;
+                remaining--;
             }
         }
     }
@@ -150,16 +150,16 @@ public class NeedList
             UpdateFoodPos();
             for (int i = 0; i < needNum; i++)
             {
-                KitchenControl temp = kitchenControls[i];
-                temp.InitShow();
-                temp.ChangeStatusByIds(needConfs[i].id);
+                KitchenControl needFood = kitchenControls[i];
+                needFood.InitShow();
+                needFood.ChangeStatusByIds(needConfs[i].id);
                 if (kitchenControls[i].GetCurStatus() == null) {
                     ZLogger.Log("状态切换失败+"+needConfs[i].id.ToString());
                 }
                 // 将控制器和碰撞体都禁用掉
-                temp.GetComponent<BoxCollider>().enabled = false;
-                temp.HidePot(temp.transform);
-                temp.gameObject.SetActive(true);
+                needFood.GetComponent<BoxCollider>().enabled = false;
+                needFood.HidePot(needFood.transform);
+                needFood.gameObject.SetActive(true);
             }
 
             // For guide 26 on its configured mission, the customer is forced to red and the guide
@@ -190,14 +190,14 @@ public class NeedList
         }
         for (int i = 0; i < kitchenControls.Count; ++i)
         {
-            KitchenControl temp = kitchenControls[i];
-            if (temp.MatchControl(control))
+            KitchenControl needFood = kitchenControls[i];
+            if (needFood.MatchControl(control))
             {
                 // The match moves into sellFood so that OnFoodSell can later confirm it and pay
                 // for it.
                 kitchenControls.RemoveAt(i);
-                sellFood.Add(temp);
-                return temp;
+                sellFood.Add(needFood);
+                return needFood;
             }
         }
         return null;
@@ -281,23 +281,23 @@ public class NeedList
         return 3;
     }
 
-    private void PlayBatterAni(int gold,Vector3 tp){
+    private void PlayBatterAni(int gold,Vector3 worldPos){
         // A zero combo plays a sound in place of the tip.
         if (gold == 0) {
             SoundMgr.Instance.PlaySound(49);
             return;
         }
         var win = WindowMgr.Instance.GetWindow<FightWin>("FightWin");
-        ResMgr.Instance.InstantiateAsync("BatterTip", value => {
-            if (value == null){return;}
+        ResMgr.Instance.InstantiateAsync("BatterTip", tipObj => {
+            if (tipObj == null){return;}
             // The tip loads asynchronously, so if the window has closed in the meantime it is
             // recycled unseen.
             if (!win.IsShow) {
-                ResMgr.Instance.RecycleObj(value);
+                ResMgr.Instance.RecycleObj(tipObj);
                 return;
             }
-            value.GetComponent<BatterTip>().Play(gold);
-            value.transform.localPosition = WindowMgr.Instance.WorldToUIPoints(tp,win.RectTransform);
+            tipObj.GetComponent<BatterTip>().Play(gold);
+            tipObj.transform.localPosition = WindowMgr.Instance.WorldToUIPoints(worldPos,win.RectTransform);
         },win.SceneCache, false, true);
     }
 
