@@ -89,7 +89,7 @@ public class ReLiveWin : WindowBase
         string reTip = Singleton<StringConfMgr>.Instance.GetLanguage(90011);
         // Bad, Ashcan and Angry failures first show a highlighted fail hint. Time and people
         // limits go straight to the retry panel.
-        bool countdown = true;
+        bool showFailTip = true;
         switch (reliveType)
         {
             case ReLiveType.Bad:
@@ -103,12 +103,12 @@ public class ReLiveWin : WindowBase
                 U8SDKInterface.Instance.UMCollect("FunctionalPractice", "Complete", "丢弃食物失败");
                 break;
             case ReLiveType.Time:
-                countdown = false;
+                showFailTip = false;
                 tip2 = Singleton<StringConfMgr>.Instance.GetLanguage(90007);
                 reTip = Singleton<StringConfMgr>.Instance.GetLanguage(90008, Singleton<GlobalConfMgr>.Instance.GetReLiveTime());
                 break;
             case ReLiveType.Pep:
-                countdown = false;
+                showFailTip = false;
                 tip2 = Singleton<StringConfMgr>.Instance.GetLanguage(90009);
                 reTip = Singleton<StringConfMgr>.Instance.GetLanguage(90010, Singleton<GlobalConfMgr>.Instance.GetReLivePep());
                 U8SDKInterface.Instance.UMCollect("FunctionalPractice", "Complete", "客人走完失败");
@@ -121,7 +121,7 @@ public class ReLiveWin : WindowBase
         txtFailTip2.setText(tip2);
         txtTip.setText(reTip);
         txtCost.setText(Singleton<GlobalConfMgr>.Instance.GetReLiveCost());
-        if (countdown)
+        if (showFailTip)
         {
             btnFailTip.gameObject.SetActive(true);
             objReliveContent.SetActive(false);
