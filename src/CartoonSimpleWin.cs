@@ -244,7 +244,7 @@ public class CartoonSimpleWin : WindowBase
         base.Update();
         if (stup == 4)
         {
-            // This flag is never set in the shown code, so step 4 always runs.
+            // Nothing sets this flag, so step 4 always runs.
             if (stop)
                 return;
             if (objEnergy.activeSelf && energyAddIndex < imgEnergyList.Count)
