@@ -69,7 +69,7 @@ public class DialogComponent : Singleton<DialogComponent>
         endType = conf.food;
         if(curRole !=null)
         {
-            if(conf.talker == 1)
+            if(conf.talker == (int)DialogueType.npc)
             {
                 curRole.PlayAni(conf.ani);
             }            

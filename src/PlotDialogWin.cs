@@ -120,8 +120,8 @@ public class PlotDialogWin : WindowBase
     {
         // Talker values 1 and 3 use the role panel, 2 uses the player panel, and any other value
         // hides both.
-        objRole.SetActive(newValue == 1 || newValue == 3);
-        objPlayer.SetActive(newValue == 2);
+        objRole.SetActive(newValue == (int)DialogueType.npc || newValue == 3);
+        objPlayer.SetActive(newValue == (int)DialogueType.player);
     }
 
     private void UpdateDes(string oldValue, string newValue)
