@@ -200,7 +200,7 @@ public class GuideWin : WindowBase
             curTalk.gameObject.SetActive(true);
             UIExp.setText(curTalk.transform.Find("text").GetComponent<Text>(), guideConf.Talk);
         }
-        switch ((GuideHideC)guideConf.hidec)
+        switch (guideConf.hidec)
         {
             case GuideHideC.ClickHole:
                 holeImage.isPassEvent = true;
