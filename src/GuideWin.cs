@@ -29,7 +29,7 @@ public class GuideWin : WindowBase
     /// <summary>
     /// Off-screen parking spot; anything moved here is hidden without being deactivated.
     /// </summary>
-    private Vector3 tmpVec = new Vector3(2000, 0, 0);
+    private Vector3 offScreenPos = new Vector3(2000, 0, 0);
 
 
     public override WinType winType => WinType.Tip;
@@ -51,10 +51,10 @@ public class GuideWin : WindowBase
         // repeated id throws here.
         foreach (Transform tran in holeRoot)
         {
-            var strs = tran.name.Split('_');
-            var headTran = tran.GetComponent<RectTransform>();
+            var nameParts = tran.name.Split('_');
+            var holeRect = tran.GetComponent<RectTransform>();
             tran.GetComponent<Image>().enabled = false;
-            holePosMap.Add(int.Parse(strs[1]), headTran);
+            holePosMap.Add(int.Parse(nameParts[1]), holeRect);
             tran.gameObject.SetActive(true);
         }
 
@@ -62,8 +62,8 @@ public class GuideWin : WindowBase
         // Child names must be "prefix_id"; a repeated id makes Add throw.
         foreach (Transform tran in talkRoot)
         {
-            var strs = tran.name.Split('_');
-            talkMap.Add(int.Parse(strs[1]), tran.gameObject);
+            var nameParts = tran.name.Split('_');
+            talkMap.Add(int.Parse(nameParts[1]), tran.gameObject);
             tran.gameObject.SetActive(false);
         }
         talkRoot.gameObject.SetActive(true);
@@ -115,7 +115,7 @@ public class GuideWin : WindowBase
         {
             image.color = new Color(0, 0, 0, 0);
             SingletonMono<TimerMgr>.Instance.AddTimer(guideConf.delay, DelayShow);
-            hand.position = tmpVec;
+            hand.position = offScreenPos;
         }
         else
         {
@@ -146,15 +146,15 @@ public class GuideWin : WindowBase
         image.color = new Color(0, 0, 0, 0.35f);
         if(holePosMap.TryGetValue(guideConf.id,out curHole))
         {
-            string[] strs = curHole.name.Split('_');
+            string[] nameParts = curHole.name.Split('_');
             holeType = HoleType.Circel;
             // A "none" hole is parked off-screen but still registered, so the hole logic keeps
             // running with nothing visible to tap.
-            if (strs[2] == "none")
+            if (nameParts[2] == "none")
             {
-                curHole.position = tmpVec;
+                curHole.position = offScreenPos;
             }
-            if (strs[2] == "rect")
+            if (nameParts[2] == "rect")
             {
                 holeType = HoleType.Rect;
                 UIExp.setSprite(line.GetComponent<Image>(), "guide_rectline");
@@ -192,7 +192,7 @@ public class GuideWin : WindowBase
         {
             // A step with no hole hides the hand, and curHole stays null, so ClickInTarget accepts
             // any point.
-            hand.position = tmpVec;
+            hand.position = offScreenPos;
         }
         if (talkMap.TryGetValue(guideConf.id, out curTalk))
         {
@@ -210,7 +210,7 @@ public class GuideWin : WindowBase
                 holeImage.isPassEvent = false;
                 holeImage.SetClickBlakBack(null);
                 // In screen-tap mode taps are not passed to the target, so the hand is hidden.
-                hand.position = tmpVec;
+                hand.position = offScreenPos;
                 break;
             default:
                 holeImage.isPassEvent = true;
