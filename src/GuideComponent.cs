@@ -150,10 +150,10 @@ public class GuideComponent:Singleton<GuideComponent>
             if (config.id == curGroupId) continue;
             // Id of the showing guide before the callback, so a change means the callback showed a
             // guide and the scan stops at the first hit.
-            var temp = 0;
+            var shownId = 0;
             if (curGuide != null)
             {
-                temp = curGuide.id;
+                shownId = curGuide.id;
             }
             if (curGroupIds == null)
             {
@@ -171,7 +171,7 @@ public class GuideComponent:Singleton<GuideComponent>
                 }
             }
 
-            if (curGuide != null && curGuide.id != temp)
+            if (curGuide != null && curGuide.id != shownId)
             {
                 break;
             }
