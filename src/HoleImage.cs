@@ -51,7 +51,7 @@ public class HoleImage : MonoBehaviour, IPointerClickHandler
 
     //非指引物的中心位置的临时保存
     private Vector3 tempCenter;
-    System.Action action;
+    System.Action clickBack;
     System.Action blackBack;
     private float scaleR;
     private float scaleW;
@@ -94,15 +94,15 @@ public class HoleImage : MonoBehaviour, IPointerClickHandler
     /// <summary>
     /// The point must be in screen space, and only the first target counts.
     /// </summary>
-    public bool ClickOnHole(Vector3 vector3)
+    public bool ClickOnHole(Vector3 screenPoint)
     {
-        if (target1 != null && RectTransformUtility.RectangleContainsScreenPoint(target1, vector3, canvas.worldCamera))
+        if (target1 != null && RectTransformUtility.RectangleContainsScreenPoint(target1, screenPoint, canvas.worldCamera))
             return true;
         return false;
     }
     public void SetClickBack(System.Action cback)
     {
-        action = cback;
+        clickBack = cback;
     }
     public void SetClickBlakBack(System.Action black)
     {
@@ -274,12 +274,12 @@ public class HoleImage : MonoBehaviour, IPointerClickHandler
         // When pass-through is off, any click on the mask runs the click callback.
         if (!isPassEvent)
         {
-            action?.Invoke();
+            clickBack?.Invoke();
             return;
         }
         if (target1 != null && RectTransformUtility.RectangleContainsScreenPoint(target1, eventData.position, canvas.worldCamera))
         {
-            action?.Invoke();
+            clickBack?.Invoke();
             // The callback runs first, then the click is sent on to what lies beneath the hole.
             Psss<IPointerClickHandler>(eventData, ExecuteEvents.pointerClickHandler);
         }
@@ -299,11 +299,11 @@ public class HoleImage : MonoBehaviour, IPointerClickHandler
         // at the first object that handles the event.
         EventSystem.current.RaycastAll(data, raycastResults);
 
-        GameObject goxx = data.pointerCurrentRaycast.gameObject;
+        GameObject clickedObject = data.pointerCurrentRaycast.gameObject;
 
         for (int i = 0; i < raycastResults.Count; i++)
         {
-            if (goxx != raycastResults[i].gameObject)
+            if (clickedObject != raycastResults[i].gameObject)
             {
                 if (ExecuteEvents.Execute(raycastResults[i].gameObject, data, function))
                     break;
