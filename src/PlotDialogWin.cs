@@ -22,7 +22,7 @@ public class PlotDialogWin : WindowBase
     /// Full length of the current line, while desCount is how many characters are still to be
     /// revealed.
     /// </summary>
-    private int DesCount;
+    private int desLength;
     private PlotConf plotConf;
 
     public override WinType winType
@@ -133,7 +133,7 @@ public class PlotDialogWin : WindowBase
         }
         curDes = newValue;
         desCount = curDes.Length;
-        DesCount = desCount;
+        desLength = desCount;
         txtRole.text = "";
         txtPlayer.text = "";
     }
@@ -168,9 +168,9 @@ public class PlotDialogWin : WindowBase
         if (desCount > 0 && EnableUpdate())
         {
             // With a length of 5 and 5 left, this shows 1 character; with 1 left, it shows all 5.
-            string s = curDes.Substring(0, DesCount - desCount + 1);
-            txtRole.text = s;
-            txtPlayer.text = s;
+            string shownText = curDes.Substring(0, desLength - desCount + 1);
+            txtRole.text = shownText;
+            txtPlayer.text = shownText;
             desCount--;
         }
     }
