@@ -42,8 +42,7 @@ public class PlotActor : GuestActor
 
     public override void Leave()
     {
-        GuestStatusType tempType = statusType;
-        switch (tempType)
+        switch (statusType)
         {
             case GuestStatusType.MoveOut:
             case GuestStatusType.Leaved:
