@@ -145,11 +145,11 @@ public class DialogComponent : Singleton<DialogComponent>
         FightScene scene = Singleton<SceneMgr>.Instance.GetCurScene() as FightScene;
         scene.OnPlotFoodMakeEnd();
         System.TimeSpan timeSpan = Singleton<TimeUtils>.Instance.GetCurrentTime() - scene.plotStartTime;
-        int tp = (int)timeSpan.TotalSeconds;
+        int seconds = (int)timeSpan.TotalSeconds;
         // Rounds elapsed seconds up into 20 s analytics buckets. 0–19 s becomes 20, and 45 s
         // becomes 60.
-        tp = Mathf.FloorToInt(tp/ 20) * 20+20;
-        U8SDKInterface.Instance.UMCollect("PlotFight", "PlotFight_"+ tp.ToString(),"true");
+        seconds = Mathf.FloorToInt(seconds/ 20) * 20+20;
+        U8SDKInterface.Instance.UMCollect("PlotFight", "PlotFight_"+ seconds.ToString(),"true");
     }
 
     public  void PlotEnd()
