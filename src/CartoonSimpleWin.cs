@@ -152,10 +152,10 @@ public class CartoonSimpleWin : WindowBase
             var aniGroup = aniMap[stup];
             for (int i = 0; i < aniGroup.Length; i++)
             {
-                var tTime = aniGroup[i];
-                if (tTime > ani[ani_name].normalizedTime)
+                var stopTime = aniGroup[i];
+                if (stopTime > ani[ani_name].normalizedTime)
                 {
-                    time = tTime;
+                    time = stopTime;
                     break;
                 }
             }
