@@ -77,7 +77,7 @@ public class SpineAniHandle : MonoBehaviour
 
     public void OnAniEixt(string name)
     {
-        Queue<Action> queue = null; ;
+        Queue<Action> queue = null;
         if (complateBacks.TryGetValue(name, out queue))
         {
             // Runs only the callbacks present at entry. One enqueued during a callback waits for
