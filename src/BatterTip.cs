@@ -34,7 +34,7 @@ public class BatterTip : MonoBehaviour
         UIExp.setText(txtNumber, batterNum);
         UIExp.setText(txtBnumber, batterNum);
         UIExp.setText(txtAdd, gold);
-        SingletonMono < SoundMgr > .Instance.PlaySound(audioClips[index]);
+        SingletonMono<SoundMgr>.Instance.PlaySound(audioClips[index]);
 
     }
 

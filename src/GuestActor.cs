@@ -340,7 +340,7 @@ public class GuestActor
         statusType = GuestStatusType.MoveOut;
         // The exit side is random and independent of the entry side. The sprite is re-flipped to
         // face it.
-        int leaveIndex = Random.value < 0.5f ? 1 : 0; ;
+        int leaveIndex = Random.value < 0.5f ? 1 : 0;
         bool flip = GetFlip();
         if(leaveIndex == 1)
         {

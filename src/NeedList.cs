@@ -135,8 +135,7 @@ public class NeedList
             ResMgr.Instance.RecycleObj(objFood);
             return;
         }
-        KitchenControl control = objFood.GetComponent<KitchenControl>()
-            ;
+        KitchenControl control = objFood.GetComponent<KitchenControl>();
         control.SetIsNeed(true);
         
             
