@@ -27,8 +27,7 @@ public static class DTContorl
     }
 
     /// <summary>
-    /// Moves the transform's world position. The trailing flag's meaning is not known from the
-    /// callers; it changes nothing here.
+    /// Moves the transform's world position. The trailing flag changes nothing.
     /// </summary>
     public static Tweener Move(Transform trans, Vector3 target, float duration, Action onComplete = null, bool flag = false)
     {
