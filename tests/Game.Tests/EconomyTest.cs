@@ -1,4 +1,4 @@
-// J20-J25: the economy (kitchen upgrades, store, free diamonds, energy, sign-in, turntable).
+// The economy (kitchen upgrades, store, free diamonds, energy, sign-in, turntable).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -335,7 +335,7 @@ public class EconomyTest
         Assert.True(WindowMgr.Instance.HasShow("FreeGetGotWin"));
         Assert.Equal((500, 5), (ItemComponent.Instance.Gold, ItemComponent.Instance.Got));
         TestWorld.Seconds(5);
-        TestWorld.Tap(Pop + "FreeGetGotWin/animObj/btnOk");             // its ad: 20 diamonds (J22)
+        TestWorld.Tap(Pop + "FreeGetGotWin/animObj/btnOk");             // its ad: 20 diamonds
         TestWorld.Frames(2);
         Assert.Equal(25, ItemComponent.Instance.Got);
         Assert.Equal("x20", Tip());

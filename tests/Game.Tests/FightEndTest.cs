@@ -1,4 +1,4 @@
-// J16-J19: failing and reviving, the win/lose screens, endless mode and the mission gift.
+// Failing and reviving, the win/lose screens, endless mode and the mission gift.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -104,7 +104,7 @@ public class FightEndTest
     }
 
 
-    // J16 on mission 1001 (3 guests, no fail types): nobody is served, so when the last guest has left with 0
+    // On mission 1001 (3 guests, no fail types): nobody is served, so when the last guest has left with 0
     // stars ReLiveWin offers a revive for global[1007] = 10 diamonds; paying gives a new budget of
     // global[1006] = 5 guests and the fight goes on; when those run out too, closing gives up: the loss
     // screen shows, counts the food goal not met once (not the target window before the fight) and the
@@ -136,7 +136,7 @@ public class FightEndTest
         Assert.Empty(errors);
     }
 
-    // J17 and J19 on mission 1001: serving all 4 dishes wins 3 stars. OnWin saves them, pays the star
+    // On mission 1001: serving all 4 dishes wins 3 stars. OnWin saves them, pays the star
     // rewards 5+5+10 diamonds, the gold, the first-clear energy refund and, as the chapter now has 3 stars,
     // chapter gift 101 (10 diamonds, 200 gold); FightEndWin shows the stars as new. Next plays the chapter
     // gift, shows its TipWin and returns to the map, where the mission's gift (giftmap 201: 100 gold and
@@ -177,7 +177,7 @@ public class FightEndTest
         Assert.Empty(errors);
     }
 
-    // J18 and J19 on endless mission 1003 (45 s, target 3 guests served while still patient): each dish adds a
+    // On endless mission 1003 (45 s, target 3 guests served while still patient): each dish adds a
     // second; when time runs out with stars, no stars are saved, the gold is paid and EndLessFightEndWin shows
     // this run's count against the old record (0), saving the new one; as the max target is reached for the
     // first time, Next opens the mission's gift, free for an endless mission even after a first gift.
@@ -209,7 +209,7 @@ public class FightEndTest
         Assert.Empty(errors);
     }
 
-    // J16 and J17 on mission 1002 (60 s, fails on Angry/Bad/Ashcan): an unserved guest's patience runs out,
+    // On mission 1002 (60 s, fails on Angry/Bad/Ashcan): an unserved guest's patience runs out,
     // so ReLiveWin first highlights the failure; with 5 diamonds, paying the 10 is refused and FreeGetGotWin
     // opens instead, then ReLiveWin comes back on its close; past mission global[1031] an ad revives (all
     // guests' patience refills). When time runs out with 0 stars the revive offer is for time; giving up shows
@@ -259,7 +259,7 @@ public class FightEndTest
         Assert.Empty(errors);
     }
 
-    // J17 on mission 1002 (gold target 100 in 60 s; not in global[1026]): every guest served until time runs out wins.
+    // On mission 1002 (gold target 100 in 60 s; not in global[1026]): every guest served until time runs out wins.
     // The gold is at least global[1023] = "500,3,5000"[0], so LookAdDouble counts today's double offers (under 3: shown,
     // saved as 1) and FightEndWin shows Double; its ad adds the won gold once more, counts the label up to twice it
     // and hides the button.
@@ -282,7 +282,7 @@ public class FightEndTest
         Assert.Empty(errors);
     }
 
-    // J19 for a later mission, from the entry chain: 1002 passed but its gift (giftmap 202: 5 diamonds) not taken, after a
+    // For a later mission, from the entry chain: 1002 passed but its gift (giftmap 202: 5 diamonds) not taken, after a
     // first gift. GiftWin needs an ad; a failed ad grants and saves nothing; Close asks to confirm and leaves the gift
     // unclaimed, so the next launch's entry chain shows it again, where a watched ad grants and saves it.
     [Fact]

@@ -1,4 +1,4 @@
-// J10-J13, J15: playing a fight (service, throwing away, the universal dish, the story segment, pause).
+// Playing a fight (service, throwing away, the universal dish, the story segment, pause).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +14,7 @@ public class FightTest
     public FightTest(ITestOutputHelper output) { this.output = output; }
 
 
-    // J10: mission 1001 (4 dishes wanted, 3 guests, needs 1 and 2 = kitchens 111 and 112 at level 1: 10 and 12
+    // Mission 1001 (4 dishes wanted, 3 guests, needs 1 and 2 = kitchens 111 and 112 at level 1: 10 and 12
     // gold). Every dish served pays its price plus combo gold (2 from the third dish in a row), counts toward
     // the target, and a guest whose order is complete leaves; when the last guest has left, the 4/4 target
     // gives 3 stars and the gold is paid. (Needs the 3 guests to order 1, 1 and 2 dishes: see the RandomNum fix.)
@@ -41,7 +41,7 @@ public class FightTest
         Assert.Empty(errors);
     }
 
-    // J13: mission 1001 with its plot (1: role 2, dish need 1) not done: the role walks in and talks (the talk's
+    // Mission 1001 with its plot (1: role 2, dish need 1) not done: the role walks in and talks (the talk's
     // time is reported in 20 s steps); at the line that asks for food its dish is cooked and served (gold kept
     // apart as plot gold), which saves the plot and unlocks the role; after the last line the role leaves and
     // normal service starts.
@@ -72,7 +72,7 @@ public class FightTest
 
     const string Dialog = FightWorld.UI + "/PopPanel/PlotDialogWin";
 
-    // J12: on mission 1002 (item 1 unlocked there) with 2 of item 1, a tap on the item station ("WanNengCai",
+    // On mission 1002 (item 1 unlocked there) with 2 of item 1, a tap on the item station ("WanNengCai",
     // status i shows i items) serves the first dish of a waiting order and spends one.
     [Fact]
     public void UniversalDishServesAnOrder()
@@ -101,7 +101,7 @@ public class FightTest
         item.gameObject.SetActive(true);
     }
 
-    // J11: on mission 1002, whose fail types include Ashcan, a double tap on a complete bowl that nobody
+    // On mission 1002, whose fail types include Ashcan, a double tap on a complete bowl that nobody
     // waits for opens ReLiveWin first and the bowl keeps its dish; reviving (10 diamonds) then throws the dish
     // away and the bowl is empty again.
     [Fact]
@@ -130,7 +130,7 @@ public class FightTest
         Assert.Empty(errors);
     }
 
-    // J11 + J16 (Bad): a fire pot (kitchen 113: 5 s to cook, burns 8 s after it is done). On mission 1002, whose fail
+    // A fire pot (kitchen 113: 5 s to cook, burns 8 s after it is done). On mission 1002, whose fail
     // types include Bad, the burnt pot opens ReLiveWin for the Bad cause and the fight pauses; paying the revive
     // (10 diamonds) applies the Bad revive (KitchenControl.ReLiveBad): the burnt dish is done again, so on a Bad
     // mission a burnt pot never stays to be thrown away. On endless mission 1003, which lists no fail type, the pot
@@ -170,7 +170,7 @@ public class FightTest
         Assert.Empty(errors);
     }
 
-    // J11: a machine (kitchen 111, 3 s) that sells to no other station: a tap starts it making while the finger is
+    // A machine (kitchen 111, 3 s) that sells to no other station: a tap starts it making while the finger is
     // down; the release still lifts it back to its size, and a tap once it is done starts it again.
     [Fact]
     public void AMachineTakesTheNextTapAfterStartingToMake()
@@ -193,7 +193,7 @@ public class FightTest
         Assert.Empty(errors);
     }
 
-    // J11: a fire pot whose cooking restarts its steam (off, then on) half way: the steam restarts once a cook.
+    // A fire pot whose cooking restarts its steam (off, then on) half way: the steam restarts once a cook.
     [Fact]
     public void AFirePotsTimedEffectPlaysOnceACook()
     {
@@ -251,7 +251,7 @@ public class FightTest
         }
     }
 
-    // J15: on mission 1002 once passed (the pause button shows), pausing opens PauseWin and freezes the fight
+    // On mission 1002 once passed (the pause button shows), pausing opens PauseWin and freezes the fight
     // time; GoOn resumes it; Exit asks, ends the fight and returns to the map without paying the fight's gold.
     [Fact]
     public void PauseResumeAndQuit()

@@ -1,4 +1,4 @@
-// J2 (first play: comic, plot, mission 1001), J3 (the entry popup chain on the map), J14 (tutorial guides).
+// First play (comic, plot, mission 1001), the entry popup chain on the map and the tutorial guides.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -38,7 +38,7 @@ public class FirstPlayTest
         return list;
     }
 
-    // J2: a new player's Enter opens the comic; Next jumps page 1 to its next stop, and from the last one to its
+    // A new player's Enter opens the comic; Next jumps page 1 to its next stop, and from the last one to its
     // end, whose event turns to page 2; Skip asks, OK saves "firstplay". The plot of mission 1001 follows: the dialog's lines advance
     // on taps, its food line waits for the dish (cooked at the stations: FightWorld's kitchen), which saves
     // the plot; the last line ends it, the target window shows and the fight starts.
@@ -101,7 +101,7 @@ public class FirstPlayTest
         TestWorld.Tap(TestWorld.Enter);
     }
 
-    // J3: 1001 and 1002 passed (sign-in and the spin open), the map guide done. Each popup opens as the one
+    // 1001 and 1002 passed (sign-in and the spin open), the map guide done. Each popup opens as the one
     // before closes: the pre-registration gift, SignWin, TurnTableWin, the oldest unclaimed mission gift.
     // A second launch the same day skips the gift and the sign-in done, and opens the spin still free.
     [Fact]
@@ -140,7 +140,7 @@ public class FirstPlayTest
         Assert.Equal(gold + 100, ItemComponent.Instance.Gold);
     }
 
-    // J14: guide group 7 (shown over MainWin, each step hidden by a tap on the screen) for a player back on the
+    // Guide group 7 (shown over MainWin, each step hidden by a tap on the screen) for a player back on the
     // map: GuideWin shows its talk and pauses the game; a tap chains step 8, which stays until its own tap saves
     // the group and resumes; it never shows again.
     [Fact]
@@ -173,7 +173,7 @@ public class FirstPlayTest
         Assert.False(WindowMgr.Instance.HasShow("GuideWin"));
     }
 
-    // J14, guide 7 with an empty group (what a group cell of "," reads as): its tap ends it and leaves no group
+    // Guide 7 with an empty group (what a group cell of "," reads as): its tap ends it and leaves no group
     // running, so a lone type-2 step asked for later (guide 26, as the guide mission's orders ask) is refused.
     [Fact]
     public void GuideWithAnEmptyGroupLeavesNoGroupRunning()
@@ -189,7 +189,7 @@ public class FirstPlayTest
         Assert.Empty(errors);
     }
 
-    // J14 with guides switched off (global 1022 not "1"): a guide set to show when the entry gift's TipWin
+    // With guides switched off (global 1022 not "1"): a guide set to show when the entry gift's TipWin
     // hides stays away when the player closes it.
     [Fact]
     public void SwitchedOffGuideDoesNotShowWhenItsWindowHides()
@@ -208,7 +208,7 @@ public class FirstPlayTest
         Assert.Empty(errors);
     }
 
-    // J2, the comic left to play: the pages turn on their clips' end events; on the system dialog page Next
+    // The comic left to play: the pages turn on their clips' end events; on the system dialog page Next
     // shows the next line at once, and the lines then follow by themselves until the last closes the comic.
     [Fact]
     public void ComicPlayedToItsEndSavesFirstPlay()

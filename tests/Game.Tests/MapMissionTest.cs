@@ -1,4 +1,4 @@
-// J4-J9: the chapter map, chapter unlock, the mission list and data windows, boost items, item
+// The chapter map, chapter unlock, the mission list and data windows, boost items, item
 // descriptions and the start of a fight. The map (scene "Main") and the list windows' cell templates
 // are authored content, built here with Unity's calls.
 using System;
@@ -88,7 +88,7 @@ public class MapMissionTest : IDisposable
     static bool Playing(string clip) => Engine.BootRoot.GetComponents<AudioSource>().Any(a => a.isPlaying && a.clip?.name == clip);
 
     [Fact]
-    public void J4_TappingChapterNodesOpensTheListOrTheUnlockOffer()
+    public void TappingChapterNodesOpensTheListOrTheUnlockOffer()
     {
         EnterMap(() => AuthorMap(1, 2, 3));
         Assert.Equal(5f, Camera.main.transform.position.y);   // focused on the current chapter
@@ -119,7 +119,7 @@ public class MapMissionTest : IDisposable
     }
 
     [Fact]
-    public void J5_PayingDiamondsUnlocksTheNextChapter()
+    public void PayingDiamondsUnlocksTheNextChapter()
     {
         EnterMap(() => AuthorMap(1, 2), ("chapterstarkey_1_1001", 1), ("itemnumkey_1002", 60));
         Assert.True(TestWorld.Shown("Chapter2/objlock"));
@@ -139,7 +139,7 @@ public class MapMissionTest : IDisposable
     }
 
     [Fact]
-    public void J5_UnlockOptionsFollowTheStarsAndShortDiamondsAreRefused()
+    public void UnlockOptionsFollowTheStarsAndShortDiamondsAreRefused()
     {
         EnterMap(() => AuthorMap(1, 2), ("itemnumkey_1001", 600), ("itemnumkey_1002", 19));
         TestWorld.Tap("Chapter2");
@@ -157,7 +157,7 @@ public class MapMissionTest : IDisposable
     }
 
     [Fact]
-    public void J6_TheListShowsTheMissionsAndOpensTheirDetails()
+    public void TheListShowsTheMissionsAndOpensTheirDetails()
     {
         OpenMissionList(0);
         Assert.Equal("3/3", TestWorld.Text(Pop + "MissionWin/animObj/txtStar"));   // no gift tier left
@@ -188,7 +188,7 @@ public class MapMissionTest : IDisposable
     }
 
     [Fact]
-    public void J6_TheEndlessMissionOpensItsOwnWindowWithTheRecord()
+    public void TheEndlessMissionOpensItsOwnWindowWithTheRecord()
     {
         OpenMissionList(2, ("chapterstarkey_1_1002", 1), ("endlesstargetrecord_1003", 2));
         TestWorld.Tap(Cell.TrimEnd('/'));
@@ -201,7 +201,7 @@ public class MapMissionTest : IDisposable
     }
 
     [Fact]
-    public void J7_BoostSlotsSelectOwnedItemsOrOpenTheItemStore()
+    public void BoostSlotsSelectOwnedItemsOrOpenTheItemStore()
     {
         OpenMissionList(1, ("itemnumkey_2", 2));
         TestWorld.Tap(Cell.TrimEnd('/'));
@@ -219,7 +219,7 @@ public class MapMissionTest : IDisposable
     }
 
     [Fact]
-    public void J8_ItemDescriptionsListTheItemRows()
+    public void ItemDescriptionsListTheItemRows()
     {
         OpenMissionList(0);
         AuthorList<PropDescriptionCell>("PropDescriptionWin");
@@ -237,7 +237,7 @@ public class MapMissionTest : IDisposable
     }
 
     [Fact]
-    public void J9_StartSpendsEnergyAndItemsAndEntersTheChapterScene()
+    public void StartSpendsEnergyAndItemsAndEntersTheChapterScene()
     {
         OpenMissionList(0, ("itemnumkey_1003", 5), ("itemnumkey_2", 2));
         TestWorld.Tap(Cell.TrimEnd('/'));
@@ -253,7 +253,7 @@ public class MapMissionTest : IDisposable
     }
 
     [Fact]
-    public void J9_NoEnergyOpensTheEnergyWindowAndUnlimitedEnergyIsNotSpent()
+    public void NoEnergyOpensTheEnergyWindowAndUnlimitedEnergyIsNotSpent()
     {
         // MainWin's currency bar keeps the energy refill time that the energy window counts from.
         OpenMissionList(() => Engine.CreatePrefab("MainWin").transform.Find("CurrencyMenu").gameObject.AddComponent<CurrencyMenu>(), 0);

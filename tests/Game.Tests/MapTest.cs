@@ -1,4 +1,4 @@
-// J31-J34: the map's main menu (gating, red dots, daily login, GM unlock) and interstitial ads on return.
+// The map's main menu (gating, red dots, daily login, GM unlock) and interstitial ads on return.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,7 +45,7 @@ public class MapTest : IDisposable
     static GameObject Dot(string button) => Engine.Lookup(Main + "/" + button + "/redPoint");
     static Color Bg(string button) => Engine.Lookup(Main + "/" + button + "/imgBg").GetComponent<Image>().color;
 
-    // J31: mission 1002 won opens the wheel; dots for sign-in, the free spin and, once an ad completes
+    // Mission 1002 won opens the wheel; dots for sign-in, the free spin and, once an ad completes
     // today's daily task (the save holds task 103, "watch 1 video"), the task button.
     [Fact]
     public void MainWinShowsUnlockedButtonsAndRedDots()
@@ -66,7 +66,7 @@ public class MapTest : IDisposable
         TestWorld.Until(() => Dot("GameObject/btnTask").activeSelf, 2);
     }
 
-    // J31, the locked branches: the wheel (mission 1002 not won) is hidden; a locked feature (the
+    // The locked branches: the wheel (mission 1002 not won) is hidden; a locked feature (the
     // achievements, here locked behind 2001 in the loaded table) is greyed, shows no dot although a
     // main task is claimable, and its tap shows the unlock alert instead of the window.
     [Fact]
@@ -86,7 +86,7 @@ public class MapTest : IDisposable
         Assert.Equal("Unlocks after mission 2-1", Engine.Lookup(TestWorld.UI + "/TipPanel/AlertTip/txtAlertDes").GetComponent<Text>().text);
     }
 
-    // J32: the first map of a new day counts task 14 (task 3, "log in on 7 days", listed once task 1
+    // The first map of a new day counts task 14 (task 3, "log in on 7 days", listed once task 1
     // is claimed) and saves the day.
     [Fact]
     public void FirstMapOfTheDayCountsTheLogin()
@@ -96,7 +96,7 @@ public class MapTest : IDisposable
         Assert.Equal(DateTime.Today, Convert.ToDateTime(DataUtils.GetStringData("lastlogintimekey")).Date);
     }
 
-    // J32: a second map on the same day counts nothing and keeps the saved time.
+    // A second map on the same day counts nothing and keeps the saved time.
     [Fact]
     public void SecondMapOfTheDayDoesNotCount()
     {
@@ -106,7 +106,7 @@ public class MapTest : IDisposable
         Assert.Equal(earlier, DataUtils.GetStringData("lastlogintimekey"));
     }
 
-    // J33: back from more than global 1029[0] = 60 s in the background, the map shows one interstitial;
+    // Back from more than global 1029[0] = 60 s in the background, the map shows one interstitial;
     // back from less, none; focus coming back again with no new background shows no other.
     [Fact]
     public void LongBackgroundShowsAnAdOnTheMap()
@@ -127,7 +127,7 @@ public class MapTest : IDisposable
         Assert.Equal(1, Ads);
     }
 
-    // J33: a long background during a fight shows its interstitial once the player is back on the map
+    // A long background during a fight shows its interstitial once the player is back on the map
     // (here by leaving the fight from the pause window).
     [Fact]
     public void LongBackgroundInAFightShowsAnAdBackOnTheMap()
@@ -148,7 +148,7 @@ public class MapTest : IDisposable
         Assert.Equal(1, Ads);
     }
 
-    // J33: POPADCONF "3,1001" shows an interstitial on every third return to the map after a mission
+    // POPADCONF "3,1001" shows an interstitial on every third return to the map after a mission
     // above 1001 is won; the save has counted two such returns ("popadshow" 3), the third shows one and
     // restarts the count. Authored: FightEndWin's combo fonts and sprites (3 styles).
     [Fact]
@@ -171,7 +171,7 @@ public class MapTest : IDisposable
         Assert.Equal(1, PlayerPrefs.GetInt("popadshow", 0));
     }
 
-    // J34: GM gives one star to missions 1002-1026 and 2001-2026 in their own chapters, raises
+    // GM gives one star to missions 1002-1026 and 2001-2026 in their own chapters, raises
     // "curchapter" to 2 and re-sorts the kitchens (kitchen 113, entered with 1002, now leads chapter 1).
     [Fact]
     public void GmUnlocksTheMissionsOfBothChapters()

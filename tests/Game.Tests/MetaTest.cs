@@ -1,4 +1,4 @@
-// J26 daily tasks, J27 achievements, J28 gift codes, J29 settings, J30 the illustrated collection: the
+// Daily tasks, achievements, gift codes, settings and the illustrated collection: the
 // menus of the map, reached from MainWin by a returning player.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// J1: the boot, from the host's boot root to UpdateWin's Enter button, and what Enter opens for a new
+// The boot, from the host's boot root to UpdateWin's Enter button, and what Enter opens for a new
 // and for a returning player.
 using UnityEngine;
 using UnityEngine.SceneManagement;
